@@ -1,0 +1,4 @@
+/// <summary>
+/// Defines a parameterless callback type with no return value.
+/// </summary>
+public delegate void ActionDelegate();

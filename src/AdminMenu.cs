@@ -1,0 +1,7 @@
+public class AdminMenu : Menu
+{
+    public void TimescaleMenu()
+    {
+        manager.clManager.ShowTimescaleMenu();
+    }
+}

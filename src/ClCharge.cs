@@ -1,0 +1,9 @@
+/*
+ * Behaves exactly as ClExplosion and adds nothing of its own.
+ */
+using UnityEngine;
+
+public class ClCharge : ClExplosion
+{
+
+}

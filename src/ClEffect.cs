@@ -1,0 +1,8 @@
+/*
+ * Inherits ClThrown's destroy-time prefab spawning without changes.
+ */
+using UnityEngine;
+
+public class ClEffect : ClThrown
+{
+}

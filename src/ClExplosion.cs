@@ -1,0 +1,8 @@
+/*
+ * Behaves exactly as ClThrown, spawning its destroy prefab when destroyed.
+ */
+using UnityEngine;
+
+public class ClExplosion : ClThrown
+{
+}

@@ -1,0 +1,32 @@
+using UnityEngine;
+using BeardedManStudios.Forge.Networking;
+
+public class ClFurniture : ClPlaceable {
+
+    public override void RefreshActions () {
+        base.RefreshActions();
+        actions.Add(new Action("Sell", OwnerTest, RemoveAction));
+        actions.Add(new Action("Buy & Equip", BuyFurnitureTest, BuyFurnitureAction));
+    }
+
+    protected override bool CollectTest () {
+        return base.CollectTest() && OwnerTest();
+    }
+
+    protected bool BuyFurnitureTest () {
+        return ButtonTest() && buttonInfo.myPlayer.ApartmentCount() < buttonInfo.manager.apartmentLimit;
+    }
+
+    protected bool OwnerTest () {
+        return clManager && clManager.myPlayer.InOwnApartment() && clManager.myPlayer.ownedPlace == entity.GetPlace();
+    }
+
+    protected void RemoveAction () {
+        clManager.SendToServer(Channel.Reliable, MsgType.removeEntity, entity.ID);
+    }
+
+    protected void BuyFurnitureAction () {
+        buttonInfo.manager.clManager.SendToServer(Channel.Reliable, MsgType.buyEntity, entity.index);
+        buttonInfo.manager.clManager.DestroyCurrentMenu();
+    }
+}

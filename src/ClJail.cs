@@ -1,0 +1,11 @@
+using UnityEngine;
+using BeardedManStudios.Forge.Networking;
+
+public class ClJail : ClEntity {
+    [SerializeField] private ShJail jail;
+
+    public override void Initialize() {
+        base.Initialize();
+        Destroy(jail.jailSpawn.gameObject);
+    }
+}

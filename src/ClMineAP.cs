@@ -1,0 +1,8 @@
+/*
+ * Behaves exactly as ClExplosion and adds nothing of its own.
+ */
+using UnityEngine;
+
+public class ClMineAP : ClExplosion
+{
+}

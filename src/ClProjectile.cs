@@ -1,0 +1,4 @@
+using Barebones.MasterServer;
+
+public class ClProjectile : ClUsable {
+}

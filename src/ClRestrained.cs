@@ -1,0 +1,8 @@
+using UnityEngine;
+using Barebones.MasterServer;
+
+using UMA.CharacterSystem;
+
+/* Client Restrained version */
+public class ClRestrained : ClUsable {
+}

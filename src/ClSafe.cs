@@ -1,0 +1,16 @@
+using Barebones.MasterServer;
+
+public class ClSafe : ClEntity {
+	public override void RefreshActions() {
+		actions.Add(new Action("Rob", TrueTest, RobAction));
+		base.RefreshActions();
+	}
+
+	protected override bool ViewTest () {
+		return false;
+	}
+
+	protected void RobAction() {
+		clManager.SendToServer(Channel.Reliable, MsgType.robEntity, entity.ID);
+	}
+}

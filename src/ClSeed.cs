@@ -1,0 +1,5 @@
+using UnityEngine;
+
+/* Client Seed version */
+public class ClSeed : ClPlaceable {
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class ClShield : ClEquipable
+{
+}

@@ -1,0 +1,8 @@
+/*
+ * Behaves exactly as ShExplosion and adds nothing of its own.
+ */
+using UnityEngine;
+
+public class ShCharge : ShExplosion
+{
+}

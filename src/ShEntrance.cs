@@ -1,0 +1,10 @@
+/*
+ * Links an entrance to its clEntrance and svEntrance components.
+ */
+using UnityEngine;
+
+public class ShEntrance : ShDoor
+{
+    public ClEntrance clEntrance;
+    public SvEntrance svEntrance;
+}

@@ -1,0 +1,9 @@
+/*
+ * Adds nothing to ShDoor beyond being a distinct type.
+ */
+using UnityEngine;
+
+public class ShExit : ShDoor
+{
+
+}

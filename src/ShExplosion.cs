@@ -1,0 +1,8 @@
+/*
+ * Behaves exactly as ShThrown and adds nothing of its own.
+ */
+using UnityEngine;
+
+public class ShExplosion : ShThrown
+{
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+// Shared script for a fire.
+public class ShFire : ShDamage
+{
+    
+}

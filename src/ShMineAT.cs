@@ -1,0 +1,9 @@
+/*
+ * Behaves exactly as ShExplosion and adds nothing of its own.
+ */
+using UnityEngine;
+
+public class ShMineAT : ShExplosion
+{
+
+}

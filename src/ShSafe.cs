@@ -1,0 +1,3 @@
+/* Shared Safe version */
+public class ShSafe : ShEntity {
+}

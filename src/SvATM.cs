@@ -1,0 +1,9 @@
+/*
+ * Server ATM entity type that adds nothing to SvEntity.
+ */
+using UnityEngine;
+
+public class SvATM : SvEntity
+{
+
+}

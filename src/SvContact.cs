@@ -1,0 +1,23 @@
+/*
+ * Explodes on its first collision while enabled, sending a reliable Destroy message with its pose
+ * first. It never sends periodic position updates.
+ */
+using UnityEngine;
+using System.Collections;
+
+public class SvContact : SvExplosion
+{
+    protected void OnCollisionEnter(Collision collision)
+    {
+        if (isActiveAndEnabled)
+        {
+            Send(2, Channel.Reliable, (byte)ClEntity.SentMessage.Destroy, physical.ID, physical.GetPosition(), physical.GetRotation());
+            physical.Destroy();
+        }
+    }
+
+    protected override IEnumerator SendUpdatesToPlayers()
+    {
+        yield break;
+    }
+}

@@ -1,0 +1,5 @@
+using BeardedManStudios.Forge.Networking;
+using UnityEngine;
+
+public abstract class SvItem : SvEntity {
+}

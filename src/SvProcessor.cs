@@ -1,0 +1,7 @@
+using UnityEngine;
+using UMA.CharacterSystem;
+
+/* Server Processor version */
+public class SvProcessor : SvFurniture {
+
+}

@@ -1,0 +1,3 @@
+/* Server Projectile version */
+public class SvProjectile : SvUsable {
+}

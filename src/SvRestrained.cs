@@ -1,0 +1,3 @@
+/* Server Restrained version */
+public class SvRestrained : SvUsable {
+}

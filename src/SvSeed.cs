@@ -1,0 +1,3 @@
+/* Server Seed version */
+public class SvSeed : SvPlaceable {
+}

@@ -1,0 +1,4 @@
+using UnityEngine;
+
+public abstract class SvUsable : SvEquipable {
+}

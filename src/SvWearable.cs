@@ -1,0 +1,4 @@
+using BeardedManStudios.Forge.Networking;
+
+public class SvWearable : SvItem {
+}
