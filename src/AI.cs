@@ -55,7 +55,7 @@ public abstract class MovingState : State
 
 	public override void EnterState()
 	{
-		if (!player.ActiveControlled())
+		if (!player.ActiveMovable())
 			player.svPlayer.SvExitTransport();
 
 		jumped = false;
@@ -66,7 +66,7 @@ public abstract class MovingState : State
 	{
 		if (base.UpdateState())
 		{
-			ShMovable movable = player.ActiveControlled();
+			ShMovable movable = player.ActiveMovable();
 			if (!movable)
 			{
 				player.svPlayer.SvExitTransport();
@@ -172,10 +172,10 @@ public class WaypointState : MovingState
 		{
 			if (player.svPlayer.onWaypoints)
 			{
-				player.ActiveControlled().svMovable.MoveWaypointPath();
+				player.ActiveMovable().svMovable.MoveWaypointPath();
 			} else
 			{
-				if (!player.ActiveControlled().svMovable.MoveNavPath())
+				if (!player.ActiveMovable().svMovable.MoveNavPath())
 					player.svPlayer.onWaypoints = true;
 			}
 			
@@ -204,7 +204,7 @@ public abstract class NavmeshState : MovingState
 	{
 		if (base.UpdateState())
 		{
-			if (!player.ActiveControlled().svMovable.MoveNavPath())
+			if (!player.ActiveMovable().svMovable.MoveNavPath())
 			{
 				ReachedTarget();
 				return false;
@@ -438,7 +438,7 @@ public class StopState : MovingState
 				player.svPlayer.LookAt(player.originalRotation);
 			} else
 			{
-				if (!player.ActiveControlled().svMovable.MoveNavPath())
+				if (!player.ActiveMovable().svMovable.MoveNavPath())
 				{
 					player.ZeroInputs();
 					onOrigin = true;
@@ -662,7 +662,7 @@ public class RobState : CloseDistanceState
 		{
 			if (!player.svPlayer.TargetInRange())
 			{
-				player.svPlayer.SetState(11);
+				player.svPlayer.SetState(13);
 				return false;
 			}
 			
@@ -680,12 +680,12 @@ public class RobState : CloseDistanceState
 					if (UnityEngine.Random.value < 0.25f)
 					{
 						int transferCount = UnityEngine.Random.Range(1, invItem.count);
-						target.TransferItem(Inventory.Target, invItem.item.index, transferCount, true);
-						player.TransferItem(Inventory.Player, invItem.item.index, transferCount, true);
+						target.TransferItem(DeltaInv.RemoveFromMe, invItem.item.index, transferCount, true);
+						player.TransferItem(DeltaInv.AddToMe, invItem.item.index, transferCount, true);
 					}
 				}
 				
-				player.svPlayer.SvAddCrime(Offense.StoleItemsFromAssault, target);
+				player.svPlayer.SvAddCrime(CrimeIndex.Robbery, target);
 				player.svPlayer.ResetAI();
 				return false;
 			}

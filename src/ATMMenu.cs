@@ -19,13 +19,13 @@ public class ATMMenu : Menu
 
     public void Deposit()
     {
-        manager.clManager.SendToServer(Channel.Reliable, (byte)MessageC2S.DepositRequest, int.Parse(inputField.text));
+        manager.clManager.SendToServer(Channel.Reliable, MessageTypes.Deposit, int.Parse(inputField.text));
         inputField.text = "0";
     }
 
     public void Withdraw()
     {
-        manager.clManager.SendToServer(Channel.Reliable, (byte)MessageC2S.WithdrawRequest, int.Parse(inputField.text));
+        manager.clManager.SendToServer(Channel.Reliable, MessageTypes.Withdraw, int.Parse(inputField.text));
         inputField.text = "0";
     }
 }

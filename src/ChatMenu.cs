@@ -32,11 +32,11 @@ public class ChatMenu : Menu
                     if (manager.clManager.myPlayer.clPlayer.typingState == TypingState.Local)
                     {
                         manager.clManager.ShowGameMessage(inputField.text);
-                        manager.clManager.SendToServer(Channel.Unsequenced, (byte)MessageC2S.LocalChatRequest, inputField.text);
+                        manager.clManager.SendToServer(Channel.Unsequenced, MessageTypes.LocalMessage, inputField.text);
                     }
                     else
                     {
-                        manager.clManager.SendToServer(Channel.Unsequenced, (byte)MessageC2S.GlobalChatRequest, inputField.text);
+                        manager.clManager.SendToServer(Channel.Unsequenced, MessageTypes.GlobalMessage, inputField.text);
                     }
                 }
                 DestroyMenu();

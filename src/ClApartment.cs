@@ -27,7 +27,7 @@ public class ClApartment : ClEntrance
 
     protected void BuyApartmentAction()
     {
-        clManager.SendToServer(Channel.Reliable, (byte)ClPlayer.SentMessage.BuyApartment, entity.ID);
+        clManager.SendToServer(Channel.Reliable, MessageTypes.BuyApartment, entity.ID);
     }
 
     protected bool PreviewTest()
@@ -43,6 +43,6 @@ public class ClApartment : ClEntrance
 
     protected void SellApartmentAction()
     {
-        clManager.SendToServer(Channel.Reliable, (byte)ClPlayer.SentMessage.SellApartment);
+        clManager.SendToServer(Channel.Reliable, MessageTypes.SellApartment);
     }
 }

@@ -18,7 +18,7 @@ public class ClConsumable : ClPlaceable
     // Consumes the consumable clEntity.
     public void ConsumeAction()
     {
-        buttonInfo.myPlayer.clPlayer.clManager.SendToServer(Channel.Reliable, (int)QueryType.Consume,
+        buttonInfo.myPlayer.clPlayer.clManager.SendToServer(Channel.Reliable, MessageTypes.Consume,
             buttonInfo.invItem.item.index);
     }
 }

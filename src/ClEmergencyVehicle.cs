@@ -83,7 +83,7 @@ public class ClEmergencyVehicle : ClVehicle
 
     protected void SirenOnAction()
     {
-        clManager.SendToServer(Channel.Reliable, (byte)ClPlayer.SentMessage.SirenSet, true);
+        clManager.SendToServer(Channel.Reliable, MessageTypes.SetSiren, true);
     }
 
     protected bool SirenOffTest()
@@ -93,6 +93,6 @@ public class ClEmergencyVehicle : ClVehicle
 
     protected void SirenOffAction()
     {
-        clManager.SendToServer(Channel.Reliable, (byte)ClPlayer.SentMessage.SirenSet, false);
+        clManager.SendToServer(Channel.Reliable, MessageTypes.SetSiren, false);
     }
 }

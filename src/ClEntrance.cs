@@ -20,6 +20,6 @@ public class ClEntrance : ClDoor
 
     protected void EnterPlaceAction()
     {
-        clManager.SendToServer(Channel.Reliable, (byte)ClPlayer.SentMessage.Enter, entity.ID);
+        clManager.SendToServer(Channel.Reliable, MessageTypes.EnterPlace, entity.ID);
     }
 }

@@ -22,7 +22,7 @@ public class ClEquipable : ClItem
     protected virtual bool CanZoom()
     {
         return !equipable.player.switching && equipable.player.clPlayer.IsFirstPerson() &&
-            (equipable.player.curTransport || equipable.player.mode != PlayerMode.Car);
+            (equipable.player.curTransport || equipable.player.mode != MoveMode.Fast);
     }
 
     // Determines if a clEntity can zoom then starts zooming.

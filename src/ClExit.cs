@@ -20,6 +20,6 @@ public class ClExit : ClDoor
 
     protected void ExitPlaceAction()
     {
-        clManager.SendToServer(Channel.Reliable, (byte)ClPlayer.SentMessage.Exit, entity.ID);
+        clManager.SendToServer(Channel.Reliable, MessageTypes.ExitPlace, entity.ID);
     }
 }

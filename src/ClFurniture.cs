@@ -1,5 +1,4 @@
 using UnityEngine;
-using BeardedManStudios.Forge.Networking;
 
 public class ClFurniture : ClPlaceable {
 
@@ -22,11 +21,11 @@ public class ClFurniture : ClPlaceable {
     }
 
     protected void RemoveAction () {
-        clManager.SendToServer(Channel.Reliable, MsgType.removeEntity, entity.ID);
+        clManager.SendToServer(Channel.Reliable, MessageTypes.RemoveEntity, entity.ID);
     }
 
     protected void BuyFurnitureAction () {
-        buttonInfo.manager.clManager.SendToServer(Channel.Reliable, MsgType.buyEntity, entity.index);
+        buttonInfo.manager.clManager.SendToServer(Channel.Reliable, MessageTypes.BuyFurniture, entity.index);
         buttonInfo.manager.clManager.DestroyCurrentMenu();
     }
 }

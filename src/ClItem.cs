@@ -76,7 +76,7 @@ public abstract class ClItem : ClEntity
     // Determines if clEntity can be removed.
     protected bool RemoveTest()
     {
-        return ButtonTest() && buttonInfo.type == ButtonType.Inventory && !buttonInfo.myPlayer.lockedTrade;
+        return ButtonTest() && buttonInfo.type == ButtonType.Mine && !buttonInfo.myPlayer.lockedTrade;
     }
 
     // Determines if the object can be taken.
@@ -162,6 +162,6 @@ public abstract class ClItem : ClEntity
     // Sends a query item value request for the clEntity.
     protected void GetItemValueAction()
     {
-        buttonInfo.manager.clManager.SendToServer(Channel.Reliable, (int)QueryType.Value, entity.index);
+        buttonInfo.manager.clManager.SendToServer(Channel.Reliable, MessageTypes.GetItemValue, entity.index);
     }
 }

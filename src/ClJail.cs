@@ -1,5 +1,4 @@
 using UnityEngine;
-using BeardedManStudios.Forge.Networking;
 
 public class ClJail : ClEntity {
     [SerializeField] private ShJail jail;

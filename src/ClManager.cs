@@ -202,6 +202,7 @@ public class ClManager : MonoBehaviour {
         trailBuffer.Initialize(trailPrefab, 16);
         ShowLoginMenu();
         StartCoroutine(ClientLoop());
+        StartCoroutine(CheckEventKeys());
     }
 
     public int Compress(float[] input, ref byte[] output) {
@@ -680,7 +681,7 @@ public class ClManager : MonoBehaviour {
     }
 
     void Force(NetworkReader reader) {
-        myPlayer.ActiveControlled().positionRB.AddForce(reader.ReadVector3(),ForceMode.Impulse);
+        myPlayer.ActiveMovable().positionRB.AddForce(reader.ReadVector3(),ForceMode.Impulse);
     }
 
     void Experience(NetworkReader reader) {
@@ -715,7 +716,7 @@ public class ClManager : MonoBehaviour {
     void Horn(NetworkReader reader) {
         ShPlayer player = manager.FindByID<ShPlayer>(reader.ReadInt32());
         if (player) {
-            ShMovable controlled = player.ActiveControlled();
+            ShMovable controlled = player.ActiveMovable();
             if (controlled) controlled.clMovable.PlayHorn();
         }
     }
@@ -797,7 +798,7 @@ public class ClManager : MonoBehaviour {
                 case NetworkEventType.Nothing:
                     if (Time.time > nextPingTime)
                     {
-                        SendToServer((int)Channel.Unsequenced, 2);
+                        SendToServer((int)Channel.Unsequenced, MessageTypes.Ping);
                         nextPingTime = Time.time + manager.pingDelay;
                     }
                     yield return null;
@@ -1113,7 +1114,7 @@ public class ClManager : MonoBehaviour {
             }
             for (KeyCode keyCode = KeyCode.F1; keyCode <= KeyCode.F12; keyCode++) {
                 if (Input.GetKeyDown(keyCode)) {
-                    SendToServer((int)Channel.Reliable, 79, (byte)(keyCode-KeyCode.F1+1));
+                    SendToServer((int)Channel.Reliable, MessageTypes.FunctionKey, (byte)(keyCode-KeyCode.F1+1));
                 }
             }
             if (GetKeyDown(Key.Screenshot))

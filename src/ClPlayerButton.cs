@@ -70,7 +70,7 @@ public class ClPlayerButton : ClButton
     protected void VoteKickAction()
     {
         // The byte value is written ahead of the target ID in the vote-kick message.
-        buttonInfo.manager.clManager.SendToServer(Channel.Reliable, MessageTypes.KickVote, (byte)1, playerInfo.player.ID);
+        buttonInfo.manager.clManager.SendToServer(Channel.Reliable, MessageTypes.StartVote, (byte)1, playerInfo.player.ID);
     }
 
     /// <summary>

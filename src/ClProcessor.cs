@@ -1,5 +1,4 @@
 using UnityEngine;
-using Barebones.MasterServer;
 
 public class ClProcessor : ClFurniture {
 
@@ -13,6 +12,6 @@ public class ClProcessor : ClFurniture {
     }
 
     protected void ProcessAction () {
-        clManager.SendToServer(Channel.Reliable, MsgType.proceesDrugs, (byte)0, entity.ID);
+        clManager.SendToServer(Channel.Reliable, MessageTypes.ProgressAction, ProgressIndex.Process, entity.ID);
     }
 }

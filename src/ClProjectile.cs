@@ -1,4 +1,2 @@
-using Barebones.MasterServer;
-
 public class ClProjectile : ClUsable {
 }

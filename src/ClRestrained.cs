@@ -1,7 +1,5 @@
 using UnityEngine;
-using Barebones.MasterServer;
 
-using UMA.CharacterSystem;
 
 /* Client Restrained version */
 public class ClRestrained : ClUsable {

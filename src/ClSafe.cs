@@ -1,5 +1,3 @@
-using Barebones.MasterServer;
-
 public class ClSafe : ClEntity {
 	public override void RefreshActions() {
 		actions.Add(new Action("Rob", TrueTest, RobAction));
@@ -11,6 +9,6 @@ public class ClSafe : ClEntity {
 	}
 
 	protected void RobAction() {
-		clManager.SendToServer(Channel.Reliable, MsgType.robEntity, entity.ID);
+		clManager.SendToServer(Channel.Reliable, MessageTypes.Rob, entity.ID);
 	}
 }

@@ -45,7 +45,7 @@ public abstract class ClTransport : ClMovable {
     }
 
     protected void BuyTransportAction() {
-        clManager.SendToServer(Channel.Reliable, (byte)Jobs.BUYTRANSPORT, entity.ID);
+        clManager.SendToServer(Channel.Reliable, MessageTypes.BuyTransport, entity.ID);
     }
 
     protected bool DriveTest() {
@@ -55,7 +55,7 @@ public abstract class ClTransport : ClMovable {
     }
     
     protected void DriveAction() {
-        clManager.SendToServer(Channel.Reliable, (byte)Jobs.PUTIN, transport.ID);
+        clManager.SendToServer(Channel.Reliable, MessageTypes.Drive, transport.ID);
     }
 
     protected bool PassengerTest() {
@@ -68,7 +68,7 @@ public abstract class ClTransport : ClMovable {
     }
 
     protected void PassengerAction() {
-        clManager.SendToServer(Channel.Reliable, (byte)Jobs.JOINTRANSPORT, entity.ID);
+        clManager.SendToServer(Channel.Reliable, MessageTypes.Passenger, entity.ID);
     }
 
     protected bool GetOutTest() {
@@ -76,7 +76,7 @@ public abstract class ClTransport : ClMovable {
     }
 
     protected void GetOutAction() {
-        clManager.SendToServer(Channel.Reliable, (byte)Jobs.EXIT);	
+        clManager.SendToServer(Channel.Reliable, MessageTypes.ExitTransport);	
     }
 
     protected bool LockTest() {
@@ -84,7 +84,7 @@ public abstract class ClTransport : ClMovable {
     }
 
     protected void LockAction() {
-        clManager.SendToServer(Channel.Reliable, (byte)Jobs.LOCK, entity.ID, (byte)1);
+        clManager.SendToServer(Channel.Reliable, MessageTypes.SetTransport, entity.ID, (byte)1);
     }
 
     protected bool UnlockTest() {
@@ -92,7 +92,7 @@ public abstract class ClTransport : ClMovable {
     }
 
     protected void UnlockAction() {
-        clManager.SendToServer(Channel.Reliable, (byte)Jobs.LOCK, entity.ID, (byte)0);
+        clManager.SendToServer(Channel.Reliable, MessageTypes.SetTransport, entity.ID, (byte)0);
     }
 
     protected bool LockpickTest() {
@@ -103,7 +103,7 @@ public abstract class ClTransport : ClMovable {
 
     protected void LockpickAction() {
 
-        clManager.SendToServer(Channel.Reliable, (byte)Jobs.LOCKPICK, (byte)LockpickType.TRANSPORT, entity.ID);
+        clManager.SendToServer(Channel.Reliable, MessageTypes.ProgressAction, ProgressIndex.Lockpick, entity.ID);
     }
 
     protected bool RepairTest() {
@@ -113,7 +113,7 @@ public abstract class ClTransport : ClMovable {
     }
 
     protected void RepairAction() {
-        clManager.SendToServer(Channel.Reliable, (byte)Jobs.LOCKPICK, (byte)ToolkitType.TRANSPORT, entity.ID);	
+        clManager.SendToServer(Channel.Reliable, MessageTypes.ProgressAction, ProgressIndex.Repair, entity.ID);	
     }
 
     public void Explode() {

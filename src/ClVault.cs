@@ -81,6 +81,6 @@ public class ClVault : ClEntity
     // Sets the server to bomb the vault
     protected void BombAction()
     {
-        clManager.SendToServer(Channel.Reliable, (byte)ClPacket.VaultOption, (byte)VaultOption.Bomb, vault.ID);
+        clManager.SendToServer(Channel.Reliable, MessageTypes.ProgressAction, ProgressIndex.Bomb, vault.ID);
     }
 }

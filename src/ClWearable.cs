@@ -1,5 +1,4 @@
 using UnityEngine;
-using BeardedManStudios.Forge.Networking;
 
 public class ClWearable : ClItem {
 	[SerializeField] protected ShWearable wearable;

@@ -146,7 +146,7 @@ public abstract class InventoryMenu : ListMenu
 
     public override void CloseMenu()
     {
-        manager.clManager.SendToServer(Channel.Reliable, (byte)MessageC2S.MenuClosed);
+        manager.clManager.SendToServer(Channel.Reliable, MessageTypes.StopInventory);
         base.CloseMenu();
     }
 

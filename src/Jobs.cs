@@ -282,8 +282,8 @@ public class SpecOps : RandomTargetJob
     {
         // Marks the target for the hunter and messages both sides.
         player.svPlayer.StartGoalMarker(targetPlayer);
-        player.svPlayer.Send((int)Tags.ClientMessage, Channel.Unsequenced, (byte)MessageIndex.Client, "Assassination target: " + targetPlayer.username);
-        targetPlayer.svPlayer.Send((int)Tags.ClientMessage, Channel.Unsequenced, (byte)MessageIndex.Client, "SpecOps dispatched!");
+        player.svPlayer.Send(SendTo.Self, Channel.Unsequenced, ClPacket.GameMessage, "Assassination target: " + targetPlayer.username);
+        targetPlayer.svPlayer.Send(SendTo.Self, Channel.Unsequenced, ClPacket.GameMessage, "SpecOps dispatched!");
     }
 
     public override void ServerCoroutine()

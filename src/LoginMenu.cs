@@ -10,7 +10,7 @@ public class LoginMenu : CredentialMenu
     {
         base.Confirm();
         registerButton.interactable = false;
-        manager.clManager.SendToServer(Channel.Reliable, (byte)MessageC2S.LoginRequest, manager.version, usernameField.text, Animator.StringToHash(passwordField.text));
+        manager.clManager.SendToServer(Channel.Reliable, MessageTypes.Login, manager.version, usernameField.text, Animator.StringToHash(passwordField.text));
     }
 
     public override void Fail()

@@ -144,7 +144,7 @@ public class VotePanel : MonoBehaviour {
 			yield return null;
 
 			if (Input.GetKeyDown(KeyCode.PageUp)) {
-				manager.clManager.SendToServer(Channel.Reliable, Networking.CmdToServer.Vote);
+				manager.clManager.SendToServer(Channel.Reliable, MessageTypes.VoteYes);
 				voteText.color = Color.green;
 				break;
 			}

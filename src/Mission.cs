@@ -29,7 +29,7 @@ public abstract class Mission {
 	/// the open menu.
 	/// </summary>
 	public void StartVote(){
-		manager.clManager.SendToServer(Channel.Reliable, 53, (byte)0, index);
+		manager.clManager.SendToServer(Channel.Reliable, MessageTypes.StartVote, (byte)0, index);
 		manager.clManager.DestroyCurrentMenu();
 	}
 
@@ -46,7 +46,7 @@ public class BattleRoyale : Mission {
 
 	private void SendCount(int count){
 		lastCount = count;
-		deathZome.svEntity.Send(SvSendType.Subscribed, Channel.Reliable, ClPacket.CounterUpdate, count);
+		deathZome.svEntity.Send(SendTo.All, Channel.Reliable, ClPacket.CounterUpdate, count);
 	}
 
 	public override void EnterMission(){
@@ -69,7 +69,7 @@ public class BattleRoyale : Mission {
 			if (player.IsDead()) removeList.Add(player);
 		}
 		foreach(ShPlayer player in removeList){
-			player.svPlayer.Send(SvSendType.Self, Channel.Reliable, ClPacket.CounterUpdate, 0);
+			player.svPlayer.Send(SendTo.Self, Channel.Reliable, ClPacket.CounterUpdate, 0);
 			deathZome.svEntity.RemoveSubscribedPlayer(player);
 		}
 		// Example: four players start and two die, so the count of 2 differs from lastCount 4 and
@@ -78,8 +78,8 @@ public class BattleRoyale : Mission {
 		if (deathZome.svEntity.subscribedPlayers.Count != lastCount){
 			if (deathZome.svEntity.subscribedPlayers.Count <= 1){
 				foreach (ShPlayer winner in deathZome.svEntity.subscribedPlayers) {
-					winner.svEntity.Send(SvSendType.All, Channel.Unsequenced, ClPacket.GameMessage, winner.username + " has won Battle Royale!");
-					winner.TransferMoney(Transfer.Mission, 3000, true);
+					winner.svEntity.Send(SendTo.All, Channel.Unsequenced, ClPacket.GameMessage, winner.username + " has won Battle Royale!");
+					winner.TransferMoney(DeltaInv.AddToMe, 3000, true);
                     break;
 				}
 				manager.svManager.curMission = null;

@@ -27,7 +27,7 @@ public class PauseMenu : Menu {
             manager.clManager.ShowGameMessage("Cannot suicide when cuffed");
         }
         else {
-            manager.clManager.SendToServer(Channel.Reliable, Networking.CmdToServer.Suicide);
+            manager.clManager.SendToServer(Channel.Reliable, MessageTypes.Suicide);
         }
     }
 

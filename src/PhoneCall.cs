@@ -17,6 +17,6 @@ public sealed class PhoneCall {
 
 	public void SendCall(){
 		manager.clManager.DestroyCurrentMenu ();
-		manager.clManager.SendToServer (Channel.Reliable, 74, callIndex);
+		manager.clManager.SendToServer (Channel.Reliable, MessageTypes.SendCall, callIndex);
 	}
 }

@@ -24,7 +24,7 @@ public class PlayersMenu : ListMenu {
     }
 
     public void ServerInfo() {
-        manager.clManager.SendToServer(Channel.Reliable, Networking.CmdToServer.ServerInfo);
+        manager.clManager.SendToServer(Channel.Reliable, MessageTypes.RequestServerInfo);
         // The menu closes right after sending; no reply is awaited here.
         DestroyMenu();
     }

@@ -16,6 +16,6 @@ public sealed class RequestItem {
     }
 
     public void RequestAdd() {
-        manager.clManager.SendToServer(Channel.Reliable, 75, index);
+        manager.clManager.SendToServer(Channel.Reliable, MessageTypes.RequestAdd, index);
     }
 }

@@ -16,6 +16,6 @@ public class SearchingMenu : InventoryMenu {
     public override void TakeAmount(int index, int amount) {
         // Only a request is sent with the byte 11, the index and the amount; no item counts change
         // here.
-        manager.clManager.SendToServer(Channel.Reliable, Networking.CmdToServer.TakeItem, (byte)11, index, amount);
+        manager.clManager.SendToServer(Channel.Reliable, MessageTypes.TransferSearch, DeltaInv.StealFromOther, index, amount);
     }
 }

@@ -58,9 +58,9 @@ public sealed class Sector
     public void GetSectorLimits(int range, out int minX, out int maxX, out int minZ, out int maxZ)
     {
         minX = x - range;
-        maxX = x + range;
+        maxX = x + range + 1;
         minZ = z - range;
-        maxZ = z + range;
+        maxZ = z + range + 1;
     }
 
     /// <summary>

@@ -22,7 +22,7 @@ public class ShDeathZone : ShEntity
             // Inside FixedUpdate, Time.deltaTime is the fixed step. After 60 seconds the radius is
             // 1200, and the zone is scaled to 1200 on x and z.
             radius -= Time.deltaTime * 5f;
-            GetPositionT().localScale = new Vector3(radius, mainT.localScale.y, radius);
+            GetPositionT().localScale = new Vector3(radius, GetPositionT().localScale.y, radius);
         }
         else if (radius < 0)
         {

@@ -23,7 +23,7 @@ public class ShHealer : ShHitscan
         {
             if (canRevive)
             {
-                if (shPlayer.GetStanceIndex() == StanceIndex.Downed)
+                if (shPlayer.GetStanceIndex() == StanceIndex.KnockedOut)
                 {
                     shPlayer.StartCoroutine(shPlayer.svPlayer.Recover());
                     if (player.job is Paramedic)

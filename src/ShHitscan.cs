@@ -29,7 +29,7 @@ public abstract class ShHitscan : ShUsable
         {
             if (player.clPlayer.isMain)
             {
-                manager.clManager.SendToServer(Channel.Reliable, (int)ActionTarget.HitScan, player.originT.rotation,
+                manager.clManager.SendToServer(Channel.Reliable, MessageTypes.CheckHit, player.originT.rotation,
                     hitTarget.ID, currentBurst, NetworkTransport.GetNetworkTimestamp());
             }
         }

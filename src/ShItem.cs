@@ -1,5 +1,4 @@
 using UnityEngine;
-using BeardedManStudios.Forge.Networking;
 using System;
 
 public abstract class ShItem : ShEntity {
@@ -8,6 +7,8 @@ public abstract class ShItem : ShEntity {
 	public bool needItem, illegal;
 	public ShItem license;
 	public float weight;
+	public Texture2D texture;
+	public int sortIndex;
 
 	[NonSerialized]
 	public ShPlayer player;

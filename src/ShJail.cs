@@ -1,8 +1,4 @@
 using UnityEngine;
-using BeardedManStudios.Forge.Networking.Unity;
-using BeardedManStudios.Forge.Networking;
-using Barebones.MasterServer;
-using UMA.CharacterSystem;
 
 public class ShJail : ShEntity {
 	public SvJail svJail;

@@ -291,12 +291,12 @@ public class ShManager : MonoBehaviour
 
         if (direction)
         {
-            if (modTime > cycleHalf) return 0; // green
+            if (modTime > cycleHalf) return 0; // red
             else if (modTime > cycleHalf - 1f) return 1; // yellow
-            else return 2; // red
+            else return 2; // green
         }
-        else if (modTime < cycleHalf) return 0; // green
-        else if (modTime < cycle - 1f) return 2; // red
+        else if (modTime < cycleHalf) return 0; // red
+        else if (modTime < cycle - 1f) return 2; // green
         else return 1; // yellow
     }
 

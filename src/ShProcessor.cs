@@ -1,5 +1,4 @@
 using UnityEngine;
-using UMA.CharacterSystem;
 
 public class ShProcessor : ShFurniture {
     [SerializeField] private InventoryItem[] input, output;
@@ -7,7 +6,7 @@ public class ShProcessor : ShFurniture {
     public void Process (ShPlayer player) {
         foreach (InventoryItem item in input) {
             if (player.MyItemCount(item.item.index) < item.count) {
-                player.svPlayer.Send(0, Barebones.Networking.Channel.Unsequenced, Barebones.MasterServer.MsgType.chat, "Don't have enough " + item.item.itemName);
+                player.svPlayer.Send(SendTo.Self, Channel.Unsequenced, ClPacket.GameMessage, "Don't have enough " + item.item.itemName);
                 return;
             }
         }

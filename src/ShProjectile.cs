@@ -22,7 +22,7 @@ public class ShProjectile : ShUsable {
                 player.svPlayer.thrown.Add(thrown);
             }
             else
-                player.svPlayer.Send(0, Barebones.Networking.Channel.Unsequenced, Barebones.MasterServer.MsgType.chat, "Throwable limit reached, reconnect to reset");
+                player.svPlayer.Send(SendTo.Self, Channel.Unsequenced, ClPacket.GameMessage, "Throwable limit reached, reconnect to reset");
         }
         else if (ammoItem.index == index && renderers != null) {
             foreach (Renderer ren in renderers)
@@ -39,7 +39,7 @@ public class ShProjectile : ShUsable {
         yield return new WaitForSeconds(1);
         if (player.HaveAmmo(this)) {
             if (manager.isServer)
-                player.SetEquipable(index);
+                player.svPlayer.SvSetEquipable(index);
             else
                 player.clPlayer.ClSetEquipable(index);
         }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UMA.CharacterSystem;
 
 /* Shared Restrained version */
 public class ShRestrained : ShUsable {

@@ -28,7 +28,7 @@ public class ShRestraint : ShHitscan
         if (target.job.info.groupIndex == GroupIndex.LawEnforcement &&
             target.wantedLevel == 0)
         {
-            player.svPlayer.SvAddCrime((int)CrimeIndex.Arrest, target);
+            player.svPlayer.SvAddCrime(CrimeIndex.Obstruction, target);
         }
         else if (player.svPlayer.IsServerside() && player.job is Police)
         {

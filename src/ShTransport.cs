@@ -189,7 +189,7 @@ public abstract class ShTransport : ShMovable {
 
     protected override void MoveControlled(ShPlayer driver) {
 
-        forwardVelocity = mainT.InverseTransformDirection(positionRB.velocity).z;
+        forwardVelocity = GetPositionT().InverseTransformDirection(positionRB.velocity).z;
         normalizedVelocity = forwardVelocity / maxSpeed;
 
         if (driver.input.x < 0.0f) {

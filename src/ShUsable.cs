@@ -1,5 +1,4 @@
 using UnityEngine;
-using BeardedManStudios.Forge.Networking;
 using System;
 
 public abstract class ShUsable : ShEquipable {
@@ -34,7 +33,7 @@ public abstract class ShUsable : ShEquipable {
             return false;
         
         if (!automatic)
-            return manager.isServer || !player.clPlayer.isMain || manager.clManager.GetKeyDown(KeyBind.Key.Fire);
+            return manager.isServer || !player.clPlayer.isMain || manager.clManager.GetKeyDown(Key.Fire);
 
         return true;
     }

@@ -1,6 +1,4 @@
 using UnityEngine;
-using BeardedManStudios.Forge.Networking;
-using UMA.CharacterSystem;
 
 public class ShWearable : ShItem {
 	public SkinnedMeshRenderer skinnedMesh;

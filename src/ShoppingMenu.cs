@@ -17,10 +17,10 @@ public class ShoppingMenu : InventoryMenu {
 
     public override void GiveAmount(int index, int amount) {
         // Give and take share the Trade command and differ only in the byte, 5 or 6.
-        manager.clManager.SendToServer(Channel.Reliable, Networking.CmdToServer.Trade, (byte)5, index, amount);
+        manager.clManager.SendToServer(Channel.Reliable, MessageTypes.TransferShop, DeltaInv.MeToOther, index, amount);
     }
 
     public override void TakeAmount(int index, int amount) {
-        manager.clManager.SendToServer(Channel.Reliable, Networking.CmdToServer.Trade, (byte)6, index, amount);
+        manager.clManager.SendToServer(Channel.Reliable, MessageTypes.TransferShop, DeltaInv.OtherToMe, index, amount);
     }
 }

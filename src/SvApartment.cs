@@ -49,8 +49,8 @@ public class SvApartment : SvEntrance
         clones[offsetIndex].transform = buyer.ownedPlace.transform;
 
         //Set
-        Send(3, Channel.Reliable, (byte)ClPlayer.SentMessage.SetOwner, buyer.ownedPlace.GetIndex(), place.GetIndex(), offsetIndex);
+        Send(SendTo.All, Channel.Reliable, ClPacket.CloneInterior, buyer.ownedPlace.GetIndex(), place.GetIndex(), offsetIndex);
         // Only the buyer is told the apartment ID and its own place index.
-        buyer.svPlayer.Send(0, Channel.Reliable, (byte)ClPlayer.SentMessage.SetApartment, apartment.ID, buyer.ownedPlace.GetIndex());
+        buyer.svPlayer.Send(SendTo.Self, Channel.Reliable, ClPacket.ApartmentOwner, apartment.ID, buyer.ownedPlace.GetIndex());
     }
 }

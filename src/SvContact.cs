@@ -1,5 +1,5 @@
 /*
- * Explodes on its first collision while enabled, sending a reliable Destroy message with its pose
+ * Explodes on its first collision while enabled, sending a reliable Relocate message with its pose
  * first. It never sends periodic position updates.
  */
 using UnityEngine;
@@ -11,7 +11,7 @@ public class SvContact : SvExplosion
     {
         if (isActiveAndEnabled)
         {
-            Send(2, Channel.Reliable, (byte)ClEntity.SentMessage.Destroy, physical.ID, physical.GetPosition(), physical.GetRotation());
+            Send(SendTo.LocalOthers, Channel.Reliable, ClPacket.Relocate, physical.ID, physical.GetPosition(), physical.GetRotation());
             physical.Destroy();
         }
     }

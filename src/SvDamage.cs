@@ -31,7 +31,7 @@ public class SvDamage : SvDestroyable
             // Go through players within the radius of the fire and damage them!
             foreach(ShPlayer player in this.GetLocalInRange<ShPlayer>(radius))
             {
-                player.svMovable.Damage(DamageIndex.Null, 15f);
+                player.svMovable.Damage(DamageIndex.Null, 15f, null, null);
             }
 
             // The underwater check runs after the damage pass, so players in range are still hit

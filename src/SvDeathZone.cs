@@ -30,7 +30,7 @@ public class SvDeathZone : SvEntity
                 // takes damage and one 1100 away does not.
                 if (entity.Distance(player) > deathZone.radius)
                 {
-                    player.svPlayer.Damage(DamageIndex.Null, 10f);
+                    player.svPlayer.Damage(DamageIndex.Null, 10f, null, null);
                 }
             }
         }

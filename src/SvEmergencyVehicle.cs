@@ -38,9 +38,9 @@ public class SvEmergencyVehicle : SvVehicle
                     ShPlayer driver = otherCar.ActiveController();
                     // Only drivers whose svPlayer is IsServerside, has no targetEntity and is not
                     // already in Stop are switched to Stop.
-                    if (driver && driver.svPlayer.IsServerside() && !driver.svPlayer.targetEntity && driver.svPlayer.currentState.index != (byte)SvPlayer.StateIndex.Stop)
+                    if (driver && driver.svPlayer.IsServerside() && !driver.svPlayer.targetEntity && driver.svPlayer.currentState.index != StateIndex.Stop)
                     {
-                        driver.svPlayer.SetState((byte)SvPlayer.StateIndex.Stop);
+                        driver.svPlayer.SetState(StateIndex.Stop);
                     }
                 }
             }

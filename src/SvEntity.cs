@@ -104,7 +104,7 @@ public class SvEntity : MonoBehaviour
         entity.SetTransform(t.position, t.rotation, true);
 
         // Inform client
-        Send(SendTo.Local, Channel.Reliable, (byte)(SvPacket.Relocate), entity.ID, t.position, t.rotation);
+        Send(SendTo.Local, Channel.Reliable, ClPacket.Relocate, entity.ID, t.position, t.rotation);
     }
 
     // Informs the client of random position & rotation (same place), without instantiating a new one.
@@ -114,7 +114,7 @@ public class SvEntity : MonoBehaviour
         entity.SetTransform(position, rotation, true);
 
         // Inform client
-        Send(SendTo.Local, Channel.Reliable, (byte)(SvPacket.Relocate), entity.ID, position, rotation);
+        Send(SendTo.Local, Channel.Reliable, ClPacket.Relocate, entity.ID, position, rotation);
     }
     #endregion
 
@@ -135,7 +135,7 @@ public class SvEntity : MonoBehaviour
             ActivateParameters();
             
             // Make subscribedPlayers visible when they enter the sectors (set their bool).
-            other.svEntity.Send(SendTo.Self, Channel.Reliable, (byte)(SvPacket.Activate), activateArgs);
+            other.svEntity.Send(SendTo.Self, Channel.Reliable, ClPacket.ActivateEntity, activateArgs);
         }
     }
 
@@ -145,7 +145,7 @@ public class SvEntity : MonoBehaviour
         if (other != entity)
         {
             // Make subscribedPlayers visible when they enter the sectors (set their bool).
-            other.svEntity.Send(SendTo.Self, Channel.Reliable, (byte)(SvPacket.Deactivate), entity.ID);
+            other.svEntity.Send(SendTo.Self, Channel.Reliable, ClPacket.DeactivateEntity, entity.ID);
         }
     }
 
@@ -154,7 +154,7 @@ public class SvEntity : MonoBehaviour
     {
         object[] args = null;
         InitializeParameters(ref args, false);
-        Send(SendTo.AllOthers, Channel.Reliable, (byte)SvPacket.Entity, args);
+        Send(SendTo.AllOthers, Channel.Reliable, ClPacket.AddEntity, args);
     }
 
     // Initializes entity server-side
@@ -194,7 +194,7 @@ public class SvEntity : MonoBehaviour
                 {
                     int itemCount = UnityEngine.Random.Range(io.minCount, io.maxCount);
                     if (itemCount > 0)
-                        entity.TransferItem(Transaction.Add, io.option.index, itemCount, false);
+                        entity.TransferItem(DeltaInv.AddToMe, io.option.index, itemCount, false);
                 }
     }
 
@@ -230,7 +230,7 @@ public class SvEntity : MonoBehaviour
         subscribedPlayers.Add(player);        
         object[] args = null; 
         InitializeParameters(ref args, false);
-        player.svPlayer.Send(SendTo.Self, Channel.Reliable, (byte)(SvPacket.Entity), args);         // Add the player as visible on the client
+        player.svPlayer.Send(SendTo.Self, Channel.Reliable, ClPacket.AddEntity, args);         // Add the player as visible on the client
         SendActivateToOther(player);                                                                // Add this as visible on the client
         player.svPlayer.subscribedEntities.Add(entity);
     }
@@ -238,7 +238,7 @@ public class SvEntity : MonoBehaviour
     // Removes a player from this entity's myTransform and physics subscription. Useful when being kicked from a vehicle or getting dismounted.
     public void RemoveSubscribedPlayer(ShPlayer player)
     {
-        player.svPlayer.Send(SendTo.Self, Channel.Reliable, (byte)(SvPacket.Destroy), entity.ID);   // Remove entity on the client
+        player.svPlayer.Send(SendTo.Self, Channel.Reliable, ClPacket.DestroyEntity, entity.ID);   // Remove entity on the client
         subscribedPlayers.Remove(player);                                                           // Remove the player on the client
         player.svPlayer.subscribedEntities.Remove(entity);
     }
@@ -351,7 +351,7 @@ public class SvEntity : MonoBehaviour
             RemoveSectors(false);
 
             // Remove myself from the scene client wide
-            Send(SendTo.AllOthers, Channel.Reliable, (byte)(SvPacket.Destroy), entity.ID);
+            Send(SendTo.AllOthers, Channel.Reliable, ClPacket.DestroyEntity, entity.ID);
 
             // Remove all server-sync'ed viewers. A viewer is basically a 'bool' that says whether or not a player
             // Can see a certain object outside of the sector. E.G. Getting into a vehicle with a driver seat
@@ -490,7 +490,7 @@ public class SvEntity : MonoBehaviour
     // Informs the client of this entity's new position & rotation w/o instantiating a new one.
     public void SvReset(Vector3 position, Quaternion rotation, byte placeIndex)
     {
-        Send(SendTo.Local, Channel.Reliable, (byte)SvPacket.Reset, entity.ID, position, rotation, placeIndex);
+        Send(SendTo.Local, Channel.Reliable, ClPacket.Reset, entity.ID, position, rotation, placeIndex);
         entity.Reset(position, rotation, entity.manager.places[placeIndex].transform);
     }
 
@@ -570,12 +570,12 @@ public class SvEntity : MonoBehaviour
     {
         if (buyer.MyMoneyCount() >= entity.value)
         {
-            buyer.TransferMoney(Transaction.Remove, entity.value);
+            buyer.TransferMoney(DeltaInv.RemoveFromMe, entity.value, true);
             return true;
         }
 
         // Custom error message!
-        buyer.svPlayer.Send(SendTo.Self, Channel.Unsequenced, (byte)SvPacket.Message, "Not enough funds");
+        buyer.svPlayer.Send(SendTo.Self, Channel.Unsequenced, ClPacket.GameMessage, "Not enough funds");
         return false;
     }
     #endregion
@@ -619,7 +619,7 @@ public class SvEntity : MonoBehaviour
 
 
         foreach (int missing in removableKeys)
-            entity.TransferItem(Transaction.Remove, missing, Mathf.CeilToInt(entity.MyItemCount(missing) * amount));
+            entity.TransferItem(DeltaInv.RemoveFromMe, missing, Mathf.CeilToInt(entity.MyItemCount(missing) * amount), false);
 
         // Gets rid of extra defaults and adds necessary
         foreach (KeyValuePair<int, InventoryItem> x in defaultItems)
@@ -628,12 +628,12 @@ public class SvEntity : MonoBehaviour
             if (difference > 0)
             {
                 difference = Mathf.CeilToInt(difference * amount);
-                entity.TransferItem(Transaction.Remove, x.Key, difference);
+                entity.TransferItem(DeltaInv.RemoveFromMe, x.Key, difference, false);
             }
             else if (difference < 0)
             {
                 difference = Mathf.FloorToInt(difference * amount);
-                entity.TransferItem(Transaction.Add, x.Key, -difference);
+                entity.TransferItem(DeltaInv.AddToMe, x.Key, -difference, false);
             }
         }
     }
@@ -651,7 +651,7 @@ public class SvEntity : MonoBehaviour
     {
         customer.otherEntity = entity;
         entity.viewers.Add(customer);
-        customer.svPlayer.Send(SendTo.Self, Channel.Reliable, (byte)SvPacket.Option, entity.ID, (byte)entity.SerializeShop());
+        customer.svPlayer.Send(SendTo.Self, Channel.Reliable, ClPacket.Shopping, entity.ID, entity.SerializeShop());
     }
     #endregion
 

@@ -8,7 +8,7 @@ public class SvEntrance : SvDoor
 
     public override void Initialize()
     {
-        place = entity.manager.places[other.GetPlaceIndex()];
+        place = other.GetPlace();
 
         base.Initialize();
     }

@@ -1,4 +1,3 @@
-using BeardedManStudios.Forge.Networking;
 using UnityEngine;
 
 public abstract class SvItem : SvEntity {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using BeardedManStudios.Forge.Networking;
 
 public class SvJail : SvEntity {
     public ShJail jail;
@@ -19,7 +18,7 @@ public class SvJail : SvEntity {
                 if (pleyer && !pleyer.svPlayer.IsServerside() && pleyer.job is Prisoner && pleyer.CanMove()) { //if not serverside and is a prisoner
                     pleyer.svPlayer.SvAddCrime(9, null);
                     pleyer.svPlayer.SvResetJob(false);
-                    pleyer.svPlayer.Send(0, Channel.Reliable, MsgType.exited);
+                    pleyer.svPlayer.Send(SendTo.Self, Channel.Reliable, ClPacket.DestroyTimer);
                 }
             }
 		}

@@ -509,7 +509,7 @@ public class SvManager : MonoBehaviour
 
     void RequestAdd(NetworkReader reader, ShPlayer sender)
     {
-        sender.svPlayer.RequestAdd(reader.ReadInt32());
+        sender.svPlayer.SvRequestAdd(reader.ReadInt32());
     }
 
     void AcceptRequest(NetworkReader reader, ShPlayer sender)
@@ -892,6 +892,7 @@ public class SvManager : MonoBehaviour
             }
         }
 
+        UpdateAdmins();
         // handlers
         handler.Add(3, Fire);
         handler.Add(4, TransferView);
@@ -1271,7 +1272,7 @@ public class SvManager : MonoBehaviour
     void FailPassword(int connection)
     {
         Buffers.writer.SeekZero();
-        Buffers.writer.Write((byte)49);
+        Buffers.writer.Write(ClPacket.FailPassword);
         SendToConnection(connection, Channel.Reliable);
     }
 

@@ -8,12 +8,12 @@ public abstract class SvMovable : SvPhysical {
 
     public override void Damage(DamageIndex type, float amount, ShPlayer attacker, Collider collider) {
         base.Damage(type, amount, attacker, collider);
-        Send(1, Channel.Reliable, (byte)29, movable.ID, movable.health);
+        Send(SendTo.Local, Channel.Reliable, ClPacket.UpdateHealth, movable.ID, movable.health);
     }
 
     public override void Heal(float amount) {
         base.Heal(amount);
-        Send(1, Channel.Reliable, (byte)29, movable.ID, movable.health);
+        Send(SendTo.Local, Channel.Reliable, ClPacket.UpdateHealth, movable.ID, movable.health);
     }
 
     public override void Destroy() {
@@ -50,7 +50,7 @@ public abstract class SvMovable : SvPhysical {
             Despawn();
         }
         else if (movable.IsDead()) {
-            Send(1, Channel.Reliable, (byte)36, movable.ID, movable.originalPosition, movable.originalRotation, GetOriginalParentIndex());
+            Send(SendTo.Local, Channel.Reliable, ClPacket.Spawn, movable.ID, movable.originalPosition, movable.originalRotation, GetOriginalParentIndex());
             movable.Spawn(movable.originalPosition, movable.originalRotation, movable.originalParent);
         }
         else

@@ -48,7 +48,7 @@ public class SvPhysical : SvDestroyable
         {
             // The impulse is also sent to a controller that is not IsServerside, since IsSimulated
             // lets that player's machine run the body.
-            master.svPlayer.Send(0, Channel.Reliable, (byte)ClPlayer.SentMessage.Force, force);
+            master.svPlayer.Send(SendTo.Self, Channel.Reliable, ClPacket.Force, force);
         }
     }
 
@@ -71,7 +71,7 @@ public class SvPhysical : SvDestroyable
                     {
                         if (!ent.svEntity.IsServerside() && ent != entity.ActiveController())
                         {
-                            ent.svEntity.Send(0, Channel.Unreliable, (byte)ClEntity.SentMessage.Update, physical.ID, physical.GetPosition(), physical.GetRotation());
+                            ent.svEntity.Send(SendTo.Self, Channel.Unreliable, ClPacket.UpdateSmooth, physical.ID, physical.GetPosition(), physical.GetRotation());
                         }
                     }
                 }

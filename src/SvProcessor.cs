@@ -1,5 +1,4 @@
 using UnityEngine;
-using UMA.CharacterSystem;
 
 /* Server Processor version */
 public class SvProcessor : SvFurniture {

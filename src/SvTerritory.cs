@@ -41,7 +41,7 @@ public class SvTerritory : SvEntity
 		territory.attackerIndex = attacker;
 		
 		// Set this on all the clients!
-		Send(SendTo.LocalOthers, Channel.Reliable, (byte)(SvPacket.SetTerritory), entity.ID, owner, attacker);
+		Send(SendTo.LocalOthers, Channel.Reliable, ClPacket.SetTerritory, entity.ID, owner, attacker);
 	}
 
 	// Begins war on the territory by the attacker
@@ -85,7 +85,7 @@ public class SvTerritory : SvEntity
 	// Sends the state of the territory stats: defenderLimit, attackerLimit, time left
 	public void SendTerritoryStats()
 	{
-		Send(SendTo.All, Channel.Reliable, (byte)(SvPacket.UpdateTerritory), defenderLimit - defendersKilled, attackerLimit - attackersKilled, 
+		Send(SendTo.All, Channel.Reliable, ClPacket.TerritoryStats, defenderLimit - defendersKilled, attackerLimit - attackersKilled, 
 			(int)(endTime - Time.time));
 	}
 

@@ -53,7 +53,7 @@ public abstract class SvTransport : SvMovable {
 
     public override void PreRespawn () {
 
-        Send(2, Channel.Reliable, (byte)55, transport.ID);
+        Send(SendTo.LocalOthers, Channel.Reliable, ClPacket.Explode, transport.ID);
         ExplosionDamage(20.0f, 1500.0f, null);
 
         if (Physics.Raycast(transport.GetPosition() + Vector3.up, Vector3.down, out RaycastHit hit, 10.0f, 1)) { 
@@ -140,12 +140,12 @@ public abstract class SvTransport : SvMovable {
 
             buyer.ownedTransports.Add(transport);
             transport.owner = buyer;
-            buyer.svPlayer.Send(0, Channel.Reliable, (byte)28, transport.ID); 
+            buyer.svPlayer.Send(SendTo.Self, Channel.Reliable, ClPacket.TransportOwner, transport.ID); 
             transport.state = 1;
         }
         else
             transport.state = initialState;
 
-        Send(2, Channel.Reliable, (byte)27, transport.ID, transport.state);
+        Send(SendTo.LocalOthers, Channel.Reliable, ClPacket.TransportState, transport.ID, transport.state);
     }
 }

@@ -37,7 +37,7 @@ public class SvVault : SvEntity
         }
 
         // Update clients
-        Send(SendTo.LocalOthers, Channel.Reliable, (byte)SvPacket.VaultSetting, vault.ID, setting);
+        Send(SendTo.LocalOthers, Channel.Reliable, ClPacket.SetVault, vault.ID, setting);
     }
 
     // Bomb systems

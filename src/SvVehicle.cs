@@ -29,7 +29,7 @@ public class SvVehicle : SvTransport
                 // direction.
                 bool isLongitudinalRoad = Mathf.Abs(Vector3.Dot(carT.forward, Vector3.forward)) < 0.5f;
 
-                return vehicle.manager.GetIntersectionColor(isLongitudinalRoad) != (byte)ShIntersectionManager.IntersectionStateIndex.Go;
+                return vehicle.manager.GetIntersectionColor(isLongitudinalRoad) != LightColor.Green;
             }
             else if (raycastHit.transform.CompareTag("Junction"))
             {

@@ -1,4 +1,2 @@
-using BeardedManStudios.Forge.Networking;
-
 public class SvWearable : SvItem {
 }

@@ -13,7 +13,7 @@ public class Target : MonoBehaviour {
 			ShPlayer player = thrown.svThrown.thrower;
 			if (player){
 				int distanceValue = Mathf.RoundToInt(Mathf.Pow(Vector3.Distance(positionT.position, player.GetPosition ()), 1.5f));
-                player.TransferMoney(Transfer.Mission, distanceValue, true);
+                player.TransferMoney(DeltaInv.AddToMe, distanceValue, true);
 			}
 			// The object is destroyed even when it has no thrower.
 			thrown.Destroy();

@@ -11,7 +11,7 @@ public class TimescaleMenu : Menu {
         float timeScale;
 
         if (float.TryParse(inputField.text, out timeScale)) {
-            manager.clManager.SendToServer(Channel.Reliable, Networking.CmdToServer.ChangeTimescale, timeScale);
+            manager.clManager.SendToServer(Channel.Reliable, MessageTypes.Timescale, timeScale);
             DestroyMenu();
         }
     }

@@ -16,10 +16,10 @@ public class ViewMenu : InventoryMenu {
 
     public override void GiveAmount(int index, int amount) {
         // GiveAmount sends 5 and TakeAmount sends 6.
-        manager.clManager.SendToServer(Channel.Reliable, Networking.CmdToServer.Take, (byte)5, index, amount);
+        manager.clManager.SendToServer(Channel.Reliable, MessageTypes.TransferView, DeltaInv.MeToOther, index, amount);
     }
 
     public override void TakeAmount(int index, int amount) {
-        manager.clManager.SendToServer(Channel.Reliable, Networking.CmdToServer.Take, (byte)6, index, amount);
+        manager.clManager.SendToServer(Channel.Reliable, MessageTypes.TransferView, DeltaInv.OtherToMe, index, amount);
     }
 }

@@ -1,0 +1,3 @@
+// The gang job (JobIndex.GangsterRed, GangsterGreen, GangsterBlue).
+public class Gangster : Job {
+}

@@ -1,0 +1,3 @@
+// Creates an account: the registerMenu prefab's menu.
+public class RegisterMenu : CredentialMenu {
+}

@@ -1,0 +1,203 @@
+/*
+ * The shared part of every entity. SvEntity (server) and ClEntity (client) are its two sides; the
+ * manager keeps the one its side needs in PreInitialize. Places are the children of
+ * ShManager.placesT, and an entity's parent is its place.
+ */
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class ShEntity : MonoBehaviour
+{
+    [NonSerialized] public int ID;
+    public int index;
+    [NonSerialized] public ShManager manager;
+    public SvEntity svEntity;
+    public ClEntity clEntity;
+
+    [NonSerialized] public bool isWorldEntity;
+    public bool hasInventory;
+    public bool shop;
+    public int value;
+
+    [NonSerialized] public Renderer[] renderers;
+    [NonSerialized] protected Collider mainCollider;
+    [NonSerialized] public List<Collider> colliders;
+
+    [NonSerialized] public Transform originalParent;
+    [NonSerialized] public Vector3 originalPosition;
+    [NonSerialized] public Quaternion originalRotation;
+
+    [NonSerialized] public Dictionary<int, InventoryItem> myItems = new Dictionary<int, InventoryItem>();
+    [NonSerialized] public Dictionary<int, InventoryItem> tradeItems = new Dictionary<int, InventoryItem>();
+    [NonSerialized] public HashSet<ShPlayer> viewers = new HashSet<ShPlayer>();
+
+    public void PreInitialize(int ID, ShManager manager, SvManager svManager)
+    {
+        throw new NotImplementedException();
+    }
+
+    public void PreInitialize(int ID, ShManager manager, ClManager clManager)
+    {
+        throw new NotImplementedException();
+    }
+
+    public virtual void Initialize()
+    {
+        throw new NotImplementedException();
+    }
+
+    public virtual void Spawn(Vector3 position, Quaternion rotation, Transform placeT)
+    {
+        throw new NotImplementedException();
+    }
+
+    public virtual void Reset(Vector3 position, Quaternion rotation, Transform placeT)
+    {
+        SetParent(placeT);
+        SetTransform(position, rotation, true);
+    }
+
+    public virtual void SetTransform(Vector3 position, Quaternion rotation, bool zeroVelocity)
+    {
+        GetPositionT().SetPositionAndRotation(position, rotation);
+    }
+
+    public virtual void Destroy()
+    {
+        throw new NotImplementedException();
+    }
+
+    protected IEnumerator DestroyDelay(float delay)
+    {
+        yield return new WaitForSeconds(delay);
+        Destroy();
+    }
+
+    public virtual void CleanUp()
+    {
+        throw new NotImplementedException();
+    }
+
+    public virtual void DestroyExtras()
+    {
+    }
+
+    public virtual ShItem GetCollectedItem()
+    {
+        return null;
+    }
+
+    public virtual bool IsAttackable(ShPlayer attacker)
+    {
+        return true;
+    }
+
+    public virtual ShMovable ActiveMovable()
+    {
+        return null;
+    }
+
+    public virtual ShPlayer ActiveController()
+    {
+        return null;
+    }
+
+    public Transform GetPositionT()
+    {
+        return transform;
+    }
+
+    public Transform GetParent()
+    {
+        return GetPositionT().parent;
+    }
+
+    public void SetParent(Transform t)
+    {
+        GetPositionT().SetParent(t);
+    }
+
+    public Vector3 GetPosition()
+    {
+        return GetPositionT().position;
+    }
+
+    public void SetPosition(Vector3 position)
+    {
+        GetPositionT().position = position;
+    }
+
+    public Quaternion GetRotation()
+    {
+        return GetPositionT().rotation;
+    }
+
+    public virtual Vector3 GetOrigin()
+    {
+        return GetPosition();
+    }
+
+    public Vector3 GetWaterline()
+    {
+        return GetPosition();
+    }
+
+    public bool IsUnderwater()
+    {
+        Vector3 p = GetWaterline();
+        return p.y < OceanJob.WaterLevel(Time.time, manager.weatherFraction, p.x, p.z);
+    }
+
+    public Place GetPlace()
+    {
+        return manager.places[GetParent().GetSiblingIndex()];
+    }
+
+    public bool IsOutside()
+    {
+        return GetParent() == manager.places[0].transform;
+    }
+
+    public float Distance(ShEntity other)
+    {
+        return Distance(other.GetPosition());
+    }
+
+    public float Distance(Vector3 position)
+    {
+        return Vector3.Distance(GetPosition(), position);
+    }
+
+    public float SquareDistance(Vector3 position)
+    {
+        return (GetPosition() - position).sqrMagnitude;
+    }
+
+    public virtual void TransferItem(byte deltaType, int itemIndex, int amount, bool dispatch)
+    {
+        throw new NotImplementedException();
+    }
+
+    public int MyItemCount(int itemIndex)
+    {
+        return ItemCount(myItems, itemIndex);
+    }
+
+    public int ItemCount(Dictionary<int, InventoryItem> items, int itemIndex)
+    {
+        InventoryItem item;
+        return items.TryGetValue(itemIndex, out item) ? item.count : 0;
+    }
+
+    public void ClearAllViewers()
+    {
+        throw new NotImplementedException();
+    }
+
+    public SizedArray SerializeShop()
+    {
+        throw new NotImplementedException();
+    }
+}

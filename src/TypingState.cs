@@ -1,0 +1,2 @@
+// Which text input the local player is typing into.
+public enum TypingState { None, Local, Global }

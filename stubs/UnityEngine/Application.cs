@@ -1,0 +1,78 @@
+// Plain stand-in for the engine.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+    public class Application
+    {
+        static string persistent;
+        public static bool isEditor => false;
+        public static int targetFrameRate { get; set; } = -1;
+        public static string dataPath => AppContext.BaseDirectory + "Data";
+        public static string persistentDataPath => persistent ??= Directory.CreateDirectory(Environment.GetEnvironmentVariable("GAME_DATA")
+            ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".game")).FullName;
+    }
+
+    public static class Debug
+    {
+        public static void Log(object message) => Console.WriteLine(message);
+    }
+
+    public sealed class Screen
+    {
+        public static int width { get; private set; } = 1280;
+        public static int height { get; private set; } = 720;
+        public static bool fullScreen { get; set; }
+        public static Resolution currentResolution => new() { width = width, height = height, refreshRate = 60 };
+        public static Resolution[] resolutions => new Resolution[] { new() { width = 1280, height = 720, refreshRate = 60 }, new() { width = 1920, height = 1080, refreshRate = 60 } };
+
+        public static void SetResolution(int width, int height, bool fullscreen)
+        {
+            Screen.width = width;
+            Screen.height = height;
+            fullScreen = fullscreen;
+        }
+    }
+
+    public struct Resolution
+    {
+        public int width { get; set; }
+        public int height { get; set; }
+        public int refreshRate { get; set; }
+    }
+
+    public static class QualitySettings
+    {
+        public static int antiAliasing { get; set; }
+    }
+
+    public static class RenderSettings
+    {
+        public static Color fogColor { get; set; }
+        public static float fogStartDistance { get; set; }
+        public static float fogEndDistance { get; set; } = 300;
+    }
+
+    public static class ScreenCapture
+    {
+        public static void CaptureScreenshot(string filename) =>
+            File.WriteAllBytes(filename, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAAAAAA6fptVAAAACklEQVR4nGNgAAAAAgABSK+kcQAAAABJRU5ErkJggg=="));
+    }
+
+    public static class Resources
+    {
+        public static Object Load(string path) => null;
+    }
+
+    public class GUI
+    {
+        public static bool Button(Rect position, string text) => false;
+    }
+
+    public class ColorUtility
+    {
+        public static string ToHtmlStringRGB(Color color) => $"{B(color.r):X2}{B(color.g):X2}{B(color.b):X2}";
+        static int B(float v) => (int)Math.Round(Math.Clamp(v, 0, 1) * 255);
+    }
+}

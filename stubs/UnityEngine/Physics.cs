@@ -1,0 +1,235 @@
+// Plain stand-in for the engine.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public class Physics
+    {
+        static HashSet<(BoxCollider a, BoxCollider b)> touching = new();
+        static readonly Dictionary<Type, bool> listens = new();
+        public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) => Raycast(origin, direction, out _, maxDistance, layerMask);
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        {
+            hitInfo = default;
+            direction = direction.normalized;
+            foreach (var c in Colliders(layerMask))
+                if (Hit(c.Box(), origin, direction, out float d, out Vector3 n) && d <= maxDistance && (hitInfo.collider == null || d < hitInfo.distance))
+                    hitInfo = new RaycastHit { collider = c, distance = d, normal = n, point = origin + direction * d };
+            return hitInfo.collider != null;
+        }
+
+        public static bool CheckBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layermask)
+        {
+            var b = new[] { center, orientation * new Vector3(halfExtents.x, 0, 0), orientation * new Vector3(0, halfExtents.y, 0), orientation * new Vector3(0, 0, halfExtents.z) };
+            foreach (var c in Colliders(layermask)) if (Overlap(c.Box(), b)) return true;
+            return false;
+        }
+
+        static List<BoxCollider> Colliders(int mask)
+        {
+            var l = new List<BoxCollider>();
+            foreach (var c in Object.FindObjectsOfType<BoxCollider>())
+                if (c.enabled && (1 << c.gameObject.layer & mask) != 0) l.Add(c);
+            return l;
+        }
+
+        static bool Hit(Vector3[] b, Vector3 o, Vector3 d, out float t0, out Vector3 n)
+        {
+            float t1 = float.MaxValue;
+            t0 = 0;
+            n = default;
+            for (int i = 1; i < 4; i++)
+            {
+                float e = b[i].magnitude;
+                if (e == 0) return false;
+                var u = b[i] * (1 / e);
+                float p = Vector3.Dot(b[0] - o, u), q = Vector3.Dot(d, u);
+                if (Math.Abs(q) < 1e-9f)
+                {
+                    if (Math.Abs(p) > e) return false;
+                    continue;
+                }
+                float s0 = (p - e) / q, s1 = (p + e) / q;
+                if (s0 > s1) (s0, s1) = (s1, s0);
+                if (s0 > t0) { t0 = s0; n = u * -Math.Sign(q); }
+                t1 = Math.Min(t1, s1);
+                if (t0 > t1) return false;
+            }
+            return t0 > 0;
+        }
+
+        static bool Overlap(Vector3[] a, Vector3[] b)
+        {
+            var axes = new List<Vector3>();
+            for (int i = 1; i < 4; i++)
+            {
+                axes.Add(a[i]);
+                axes.Add(b[i]);
+                for (int j = 1; j < 4; j++) axes.Add(Vector3.Cross(a[i], b[j]));
+            }
+            foreach (var l in axes) if (Math.Abs(Vector3.Dot(b[0] - a[0], l)) > R(a, l) + R(b, l)) return false;
+            return true;
+        }
+
+        static float R(Vector3[] a, Vector3 l) => Math.Abs(Vector3.Dot(a[1], l)) + Math.Abs(Vector3.Dot(a[2], l)) + Math.Abs(Vector3.Dot(a[3], l));
+
+        internal static GameObject Body(Collider c) => (c.GetComponentInParent<Rigidbody>() ?? (Component)c).gameObject;
+
+        static bool Listens(GameObject g)
+        {
+            foreach (var m in g.GetComponents<MonoBehaviour>())
+            {
+                var t = m.GetType();
+                if (!listens.TryGetValue(t, out bool r))
+                {
+                    for (var x = t; x != null && !r; x = x.BaseType)
+                        foreach (var mi in x.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                            r |= mi.Name is "OnTriggerEnter" or "OnTriggerExit";
+                    listens[t] = r;
+                }
+                if (r) return true;
+            }
+            return false;
+        }
+
+        internal static void Step()
+        {
+            var all = Colliders(-1);
+            var box = all.ConvertAll(c => c.Box());
+            var body = all.ConvertAll(Body);
+            var now = new HashSet<(BoxCollider a, BoxCollider b)>();
+            for (int i = 0; i < all.Count; i++)
+                if (Listens(all[i].gameObject) || Listens(body[i]))
+                    for (int j = 0; j < all.Count; j++)
+                        if (body[i] != body[j] && !now.Contains((all[j], all[i])) && Overlap(box[i], box[j])) now.Add((all[i], all[j]));
+            foreach (var p in now) if (!touching.Contains(p) && !touching.Contains((p.b, p.a))) Tell(p, "OnTriggerEnter");
+            foreach (var p in touching)
+                if (!now.Contains(p) && !now.Contains((p.b, p.a)) && all.Contains(p.a) && all.Contains(p.b)) Tell(p, "OnTriggerExit");
+            touching = now;
+        }
+
+        static void Tell((BoxCollider a, BoxCollider b) p, string msg)
+        {
+            Tell(p.a, p.b, msg);
+            Tell(p.b, p.a, msg);
+        }
+
+        static void Tell(Collider c, Collider other, string msg)
+        {
+            var g = c.gameObject;
+            foreach (var m in g.GetComponents<MonoBehaviour>()) PlayerLoop.Send(m, msg, other);
+            if (Body(c) != g) foreach (var m in Body(c).GetComponents<MonoBehaviour>()) PlayerLoop.Send(m, msg, other);
+        }
+    }
+
+    public struct RaycastHit
+    {
+        public Collider collider { get; internal set; }
+        public Transform transform => collider ? Physics.Body(collider).transform : null;
+        public Vector3 normal { get; set; }
+        public Vector3 point { get; set; }
+        public float distance { get; set; }
+    }
+
+    public class Collider : Component
+    {
+        public bool enabled { get; set; } = true;
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; } = Vector3.one;
+
+        internal Vector3[] Box()
+        {
+            var t = transform;
+            return new[] { t.TransformPoint(center), t.TransformVector(size.x / 2, 0, 0), t.TransformVector(0, size.y / 2, 0), t.TransformVector(0, 0, size.z / 2) };
+        }
+    }
+
+    public class WheelCollider : Collider
+    {
+        public float motorTorque { get; set; }
+        public float brakeTorque { get; set; }
+        public float steerAngle { get; set; }
+        public float radius { get; set; } = 0.5f;
+        public float rpm => 0;
+
+        public bool GetGroundHit(out WheelHit hit)
+        {
+            hit = default;
+            return false;
+        }
+
+        public void GetWorldPose(out Vector3 pos, out Quaternion quat)
+        {
+            pos = transform.position;
+            quat = transform.rotation;
+        }
+    }
+
+    public struct WheelHit
+    {
+        public float force { get; set; }
+        public float forwardSlip { get; set; }
+        public float sidewaysSlip { get; set; }
+    }
+
+    public class Rigidbody : Component
+    {
+        public Vector3 velocity { get; set; }
+        public Vector3 angularVelocity { get; set; }
+        public bool isKinematic { get; set; }
+        public float mass { get; set; } = 1;
+        public float drag { get; set; }
+        public float angularDrag { get; set; } = 0.05f;
+        public RigidbodyInterpolation interpolation { get; set; }
+
+        public bool IsSleeping() => velocity.sqrMagnitude + angularVelocity.sqrMagnitude < 0.01f;
+
+        Vector3 Change(Vector3 f, ForceMode m) => isKinematic ? Vector3.zero : m switch
+        {
+            ForceMode.Acceleration => f * Time.fixedDeltaTime,
+            ForceMode.Impulse => f * (1 / mass),
+            _ => f
+        };
+
+        public void AddForce(Vector3 force, ForceMode mode) => velocity += Change(force, mode);
+        public void AddRelativeForce(Vector3 force, ForceMode mode) => AddForce(transform.TransformDirection(force), mode);
+        public void AddTorque(Vector3 torque, ForceMode mode) => angularVelocity += Change(torque, mode);
+        public void AddRelativeTorque(Vector3 torque, ForceMode mode) => AddTorque(transform.TransformDirection(torque), mode);
+
+        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode)
+        {
+            AddForce(force, mode);
+            AddTorque(Vector3.Cross(position - transform.position, force), mode);
+        }
+
+        public void MovePosition(Vector3 position) => transform.position = position;
+        public void MoveRotation(Quaternion rot) => transform.rotation = rot;
+    }
+
+    public enum RigidbodyInterpolation { Interpolate = 1 }
+
+    public enum ForceMode { Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+
+    public class Collision
+    {
+        public Collider collider { get; internal set; }
+        public ContactPoint[] contacts { get; internal set; }
+        public Vector3 relativeVelocity { get; internal set; }
+    }
+
+    public struct ContactPoint
+    {
+        public Collider thisCollider { get; internal set; }
+        public Vector3 normal { get; internal set; }
+        public Vector3 point { get; internal set; }
+    }
+}
