@@ -7,6 +7,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Networking;
 
 public class ShEntity : MonoBehaviour
 {
@@ -33,24 +34,55 @@ public class ShEntity : MonoBehaviour
     [NonSerialized] public Dictionary<int, InventoryItem> tradeItems = new Dictionary<int, InventoryItem>();
     [NonSerialized] public HashSet<ShPlayer> viewers = new HashSet<ShPlayer>();
 
+    static byte[] shopBuffer = new byte[4096];
+    static NetworkWriter shopWriter = new NetworkWriter(shopBuffer);
+
+    void PreInitialize(int ID, ShManager manager)
+    {
+        this.ID = ID;
+        this.manager = manager;
+        isWorldEntity = true;
+        renderers = GetComponentsInChildren<Renderer>();
+        mainCollider = GetComponent<Collider>();
+        colliders = new List<Collider>(GetComponentsInChildren<Collider>());
+        originalParent = GetParent();
+        originalPosition = GetPosition();
+        originalRotation = GetRotation();
+    }
+
     public void PreInitialize(int ID, ShManager manager, SvManager svManager)
     {
-        throw new NotImplementedException();
+        PreInitialize(ID, manager);
+        svEntity.svManager = svManager;
+        Destroy(clEntity);
+        clEntity = null;
+        svEntity.enabled = true;
+        enabled = true;
     }
 
     public void PreInitialize(int ID, ShManager manager, ClManager clManager)
     {
-        throw new NotImplementedException();
+        PreInitialize(ID, manager);
+        clEntity.clManager = clManager;
+        Destroy(svEntity);
+        svEntity = null;
+        clEntity.enabled = true;
+        enabled = true;
     }
 
     public virtual void Initialize()
     {
-        throw new NotImplementedException();
+        if (manager.isServer)
+            svEntity.Initialize();
+        else
+            clEntity.Initialize();
     }
 
     public virtual void Spawn(Vector3 position, Quaternion rotation, Transform placeT)
     {
-        throw new NotImplementedException();
+        SetParent(placeT);
+        SetTransform(position, rotation, true);
+        gameObject.SetActive(true);
     }
 
     public virtual void Reset(Vector3 position, Quaternion rotation, Transform placeT)
@@ -66,7 +98,11 @@ public class ShEntity : MonoBehaviour
 
     public virtual void Destroy()
     {
-        throw new NotImplementedException();
+        if (manager.isServer)
+            svEntity.Destroy();
+        else
+            clEntity.Destroy();
+        Destroy(gameObject);
     }
 
     protected IEnumerator DestroyDelay(float delay)
@@ -77,7 +113,8 @@ public class ShEntity : MonoBehaviour
 
     public virtual void CleanUp()
     {
-        throw new NotImplementedException();
+        if (manager.isServer)
+            ClearAllViewers();
     }
 
     public virtual void DestroyExtras()
@@ -177,7 +214,50 @@ public class ShEntity : MonoBehaviour
 
     public virtual void TransferItem(byte deltaType, int itemIndex, int amount, bool dispatch)
     {
-        throw new NotImplementedException();
+        switch (deltaType)
+        {
+            case DeltaInv.AddToMe:
+            case DeltaInv.OtherToMe:
+            case DeltaInv.StealFromOther:
+                AddItem(myItems, itemIndex, amount);
+                break;
+            case DeltaInv.RemoveFromMe:
+            case DeltaInv.MeToOther:
+                AddItem(myItems, itemIndex, -amount);
+                break;
+            case DeltaInv.MeToTrade:
+                AddItem(myItems, itemIndex, -amount);
+                AddItem(tradeItems, itemIndex, amount);
+                break;
+            case DeltaInv.TradeToMe:
+                AddItem(tradeItems, itemIndex, -amount);
+                AddItem(myItems, itemIndex, amount);
+                break;
+        }
+
+        if (dispatch && manager.isServer)
+        {
+            svEntity.Send(SendTo.Self, Channel.Reliable, ClPacket.TransferItem, deltaType, itemIndex, amount);
+            byte viewerDelta = DeltaInv.ViewerDelta[deltaType];
+            if (viewerDelta != DeltaInv.Null)
+                foreach (ShPlayer viewer in viewers)
+                    viewer.svPlayer.Send(SendTo.Self, Channel.Reliable, ClPacket.TransferItem, viewerDelta, itemIndex, amount);
+        }
+    }
+
+    protected void AddItem(Dictionary<int, InventoryItem> items, int itemIndex, int amount)
+    {
+        InventoryItem invItem;
+        if (items.TryGetValue(itemIndex, out invItem))
+        {
+            invItem.count += amount;
+            if (invItem.count <= 0)
+                items.Remove(itemIndex);
+        }
+        else if (amount > 0)
+        {
+            items[itemIndex] = new InventoryItem(manager.GetEntity<ShItem>(itemIndex), amount);
+        }
     }
 
     public int MyItemCount(int itemIndex)
@@ -193,11 +273,23 @@ public class ShEntity : MonoBehaviour
 
     public void ClearAllViewers()
     {
-        throw new NotImplementedException();
+        foreach (ShPlayer viewer in viewers)
+        {
+            viewer.otherEntity = null;
+            viewer.svPlayer.Send(SendTo.Self, Channel.Reliable, ClPacket.DestroyMenu);
+        }
+        viewers.Clear();
     }
 
     public SizedArray SerializeShop()
     {
-        throw new NotImplementedException();
+        shopWriter.SeekZero();
+        foreach (InventoryItem invItem in myItems.Values)
+        {
+            shopWriter.Write(invItem.item.index);
+            shopWriter.Write(invItem.count);
+            shopWriter.Write(invItem.item.GetValue(invItem.count, true));
+        }
+        return new SizedArray(shopBuffer, shopWriter.Position);
     }
 }

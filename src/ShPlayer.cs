@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Networking;
 using System;
 using System.Collections.Generic;
 
@@ -8,6 +9,8 @@ public class ShPlayer : ShMovable {
     public SvPlayer svPlayer;
 
     public Transform originT;
+    public Transform rotationT;
+    public WearableOptions[] wearableOptions;
     public float slowInput;
     public float fastInput;
     public float weightLimit;
@@ -39,6 +42,37 @@ public class ShPlayer : ShMovable {
     [NonSerialized] public bool switching;
     [NonSerialized] public int currentEffect;
     [NonSerialized] public BoxCollider shieldCollider;
+    [NonSerialized] public float[] stats;
+    [NonSerialized] public float armor;
+
+    public override void Initialize() {
+        jobs = new Job[] { new Citizen(), new Criminal(), new Prisoner(), new Police(), new Paramedic(), new Firefighter(),
+            new Gangster(), new Gangster(), new Gangster(), new Mayor(), new Job(), new Job(), new SpecOps() };
+        for (byte i = 0; i < jobs.Length; i++)
+            jobs[i].Initialize(this, manager.jobInfo[i], i);
+        job = jobs[0];
+        stance = manager.stances[StanceIndex.Stand];
+        curWearables = new ShWearable[manager.nullWearable.Length];
+        foreach (ShWearable w in manager.nullWearable)
+            SetWearable(w.index);
+        SetEquipable(manager.hands.index);
+        RestoreStats();
+        base.Initialize();
+    }
+
+    public override void RestoreStats() {
+        stats = new float[] { 1f, 1f, 1f, 0f };
+        base.RestoreStats();
+    }
+
+    public override void TransferItem(byte deltaType, int itemIndex, int amount, bool dispatch) {
+        int count = MyItemCount(itemIndex);
+        base.TransferItem(deltaType, itemIndex, amount, dispatch);
+        if (IsClientMain() && count != MyItemCount(itemIndex)) {
+            manager.clManager.ShowInventoryMessage(manager.GetEntity<ShItem>(itemIndex), MyItemCount(itemIndex) - count);
+            manager.clManager.RefreshListMenu<InventoryMenu>();
+        }
+    }
 
     public override ShPlayer ActiveController() {
         return this;
@@ -49,8 +83,17 @@ public class ShPlayer : ShMovable {
         mode = MoveMode.Normal;
     }
 
-    protected override void MoveControlled(ShPlayer driver) { throw new NotImplementedException(); }
-    public override float GetSpeedLimit() { throw new NotImplementedException(); }
+    protected override void MoveControlled(ShPlayer driver) {
+        if (curTransport)
+            return;
+        Vector3 velocity = CanMove() ? GetPositionT().TransformDirection(new Vector3(input.z, 0f, input.x)) * GetSpeedLimit() : Vector3.zero;
+        velocity.y = positionRB.velocity.y;
+        positionRB.velocity = velocity;
+    }
+
+    public override float GetSpeedLimit() {
+        return maxSpeed * stance.input * curEquipable.moveSpeed * (mode == MoveMode.Slow ? slowInput : mode == MoveMode.Fast ? fastInput : 1f);
+    }
 
     public bool IsDriving() {
         return curTransport && curTransport.ActiveController() == this;
@@ -72,9 +115,16 @@ public class ShPlayer : ShMovable {
         return manager.isClient && clPlayer.isMain;
     }
 
-    public bool IsVisible() { throw new NotImplementedException(); }
+    public bool IsVisible() {
+        return !curTransport;
+    }
+
     public bool CanSeeEntity(ShEntity e) { throw new NotImplementedException(); }
-    public Transform GetRotationT() { throw new NotImplementedException(); }
+
+    public Transform GetRotationT() {
+        return rotationT;
+    }
+
     public void TrySetInput(float x, float z) { throw new NotImplementedException(); }
 
     public void ZeroInputs() {
@@ -93,25 +143,88 @@ public class ShPlayer : ShMovable {
         TransferItem(deltaType, manager.money.index, amount, dispatch);
     }
 
-    public bool HaveAmmo(ShEquipable e) { throw new NotImplementedException(); }
-    public int AmmoCount(ShEquipable e) { throw new NotImplementedException(); }
+    public bool HaveAmmo(ShEquipable e) {
+        return !e.ammoItem || HasItem(e.ammoItem.index);
+    }
+
+    public int AmmoCount(ShEquipable e) {
+        return e.ammoItem ? MyItemCount(e.ammoItem.index) : 0;
+    }
 
     public bool InOwnApartment() {
         return ownedPlace != null && GetPlace() == ownedPlace;
     }
 
     public int ApartmentCount() { throw new NotImplementedException(); }
-    public void SetEquipable(int itemIndex) { throw new NotImplementedException(); }
-    public void SetWearable(int itemIndex) { throw new NotImplementedException(); }
-    public void RecalculateArmor() { throw new NotImplementedException(); }
+
+    public void SetEquipable(int itemIndex) {
+        if (curEquipable)
+            Destroy(curEquipable.gameObject);
+        curEquipable = Instantiate(manager.GetEntity<ShEquipable>(itemIndex), originT, false);
+        curEquipable.InitializeOnPlayer(this);
+    }
+
+    public void SetWearable(int itemIndex) {
+        ShWearable wearable = manager.GetEntity<ShWearable>(itemIndex);
+        int type = (int)wearable.type;
+        if (curWearables[type])
+            Destroy(curWearables[type].gameObject);
+        curWearables[type] = wearable = Instantiate(wearable, GetPositionT(), false);
+        wearable.InitializeOnPlayer(this);
+    }
+
+    public void RecalculateArmor() {
+        armor = 0f;
+        foreach (ShWearable w in curWearables)
+            if (w)
+                armor += w.protection;
+    }
+
     public void StartEffect(byte effectIndex) { throw new NotImplementedException(); }
     public void Consume(int itemIndex) { throw new NotImplementedException(); }
     public void Fire() { throw new NotImplementedException(); }
-    public void AddCrime(byte crimeIndex, ShPlayer witness) { throw new NotImplementedException(); }
-    public void ClearCrimes() { throw new NotImplementedException(); }
-    public void DeserializeOffenses(byte[] data) { throw new NotImplementedException(); }
-    public void DeserializeMyItems(byte[] data) { throw new NotImplementedException(); }
-    public void DeserializeWearables(byte[] data) { throw new NotImplementedException(); }
+
+    public void AddCrime(byte crimeIndex, ShPlayer witness) {
+        offenses.Add(new Offense(manager, crimeIndex, witness, false));
+        UpdateWanted();
+    }
+
+    public void ClearCrimes() {
+        offenses.Clear();
+        UpdateWanted();
+    }
+
+    void UpdateWanted() {
+        wantedLevel = Mathf.Min(offenses.Count, 5);
+        wantedNormalized = wantedLevel / 5f;
+    }
+
+    public void DeserializeOffenses(byte[] data) {
+        offenses.Clear();
+        NetworkReader reader = new NetworkReader(data);
+        for (int i = 0; i < data.Length / 10; i++) {
+            Offense offense = new Offense(manager, reader.ReadByte(), manager.FindByID<ShPlayer>(reader.ReadInt32()), reader.ReadBoolean());
+            offense.commitTime -= reader.ReadSingle();
+            offenses.Add(offense);
+        }
+        UpdateWanted();
+    }
+
+    public void DeserializeMyItems(byte[] data) {
+        myItems.Clear();
+        NetworkReader reader = new NetworkReader(data);
+        for (int i = 0; i < data.Length / 8; i++)
+            AddItem(myItems, reader.ReadInt32(), reader.ReadInt32());
+        if (IsClientMain())
+            manager.clManager.RefreshListMenu<InventoryMenu>();
+    }
+
+    public void DeserializeWearables(byte[] data) {
+        NetworkReader reader = new NetworkReader(data);
+        for (int i = 0; i < data.Length / 4; i++)
+            SetWearable(reader.ReadInt32());
+    }
+
     public void RequestAdd(ShPlayer requester, RequestItem item) { throw new NotImplementedException(); }
     public void RequestRemove(ShPlayer requester) { throw new NotImplementedException(); }
     public void RemoveWitness(ShPlayer witness) { throw new NotImplementedException(); }

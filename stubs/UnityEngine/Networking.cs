@@ -56,7 +56,10 @@ namespace UnityEngine.Networking
 
 	public class HostTopology
 	{
-		public HostTopology(ConnectionConfig defaultConfig, int maxDefaultConnections) { }
+		public HostTopology(ConnectionConfig defaultConfig, int maxDefaultConnections)
+		{
+			if (maxDefaultConnections <= 0) throw new ArgumentOutOfRangeException("maxDefaultConnections", "Number of connections should be > 0");
+		}
 		public float MessagePoolSizeGrowthFactor { get; set; }
 		public ushort ReceivedMessagePoolSize { get; set; }
 		public ushort SentMessagePoolSize { get; set; }

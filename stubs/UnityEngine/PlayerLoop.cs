@@ -24,7 +24,8 @@ namespace UnityEngine
         {
             scene = scene0;
             Load();
-            for (;;) RunFrame();
+            TextConsole.Start();
+            for (;;) { TextConsole.Before(); RunFrame(); TextConsole.After(); }
         }
 
         static void Load()
