@@ -36,6 +36,7 @@ public abstract class ClTransport : ClMovable {
         actions.Add(new Action("Unlock", UnlockTest, UnlockAction));
         actions.Add(new Action("Lockpick", LockpickTest, LockpickAction));
         actions.Add(new Action("Repair", RepairTest, RepairAction));
+        actions.Add(new Action("Take Out", () => !clManager.myPlayer.curTransport && Captive(), () => clManager.SendToServer(Channel.Reliable, MessageTypes.Disembark, Captive().ID)));
 
         base.RefreshActions();
     }
@@ -114,6 +115,13 @@ public abstract class ClTransport : ClMovable {
 
     protected void RepairAction() {
         clManager.SendToServer(Channel.Reliable, MessageTypes.ProgressAction, ProgressIndex.Repair, entity.ID);	
+    }
+
+    ShPlayer Captive() {
+        foreach (ShPlayer rider in transport.riders)
+            if (rider && rider.IsRestrained())
+                return rider;
+        return null;
     }
 
     public void Explode() {

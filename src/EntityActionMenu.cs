@@ -1,8 +1,6 @@
-using System;
-
-// The action menu of the highlighted entity.
+// The action menu of the highlighted entity, or of the own player when nothing is highlighted.
 public class EntityActionMenu : ActionMenu {
     public void InitializeEntityActionMenu(ShManager manager, ShEntity entity) {
-        throw new NotImplementedException();
+        FillActions(manager, (entity ? entity : manager.clManager.myPlayer).clEntity);
     }
 }

@@ -56,7 +56,13 @@ public static class Program
         Interface(clManager, prefabs);
         Hud(manager, clManager, prefabs);
         World(manager, prefabs);
+        Effects(clManager, prefabs);
         Players(manager, prefabs);
+        Combat(manager, prefabs);
+        Economy(manager, prefabs);
+        Property(manager, prefabs);
+        Events(manager, prefabs);
+        Crime(manager, prefabs);
     }
 
     static void Sky(ClManager clManager)
@@ -90,13 +96,13 @@ public static class Program
             "entityActionMenu", UI(prefabs, typeof(EntityActionMenu), "", "actionButton", actionButton),
             "buttonActionMenu", UI(prefabs, typeof(ButtonActionMenu), "", "actionButton", actionButton),
             "timescaleMenu", UI(prefabs, typeof(TimescaleMenu), "Set:SendTimescale"),
-            "equipmentInventoryMenu", UI(prefabs, typeof(EquipmentMenu), "", inventory),
+            "equipmentInventoryMenu", UI(prefabs, typeof(EquipmentMenu), "Drop", inventory),
             "furnitureInventoryMenu", UI(prefabs, typeof(FurnitureMenu), "", inventory),
             "viewInventoryMenu", UI(prefabs, typeof(ViewMenu), "", inventory),
             "shoppingInventoryMenu", UI(prefabs, typeof(ShoppingMenu), "", inventory),
             "searchingInventoryMenu", UI(prefabs, typeof(SearchingMenu), "", inventory),
             "searchedInventoryMenu", UI(prefabs, typeof(SearchedMenu), "", inventory),
-            "tradeInventoryMenu", UI(prefabs, typeof(TradeMenu), "", inventory),
+            "tradeInventoryMenu", UI(prefabs, typeof(TradeMenu), "Confirm:ConfirmTrade Finalize:FinalizeTrade", inventory),
             "ATMMenu", UI(prefabs, typeof(ATMMenu), "Deposit Withdraw"),
             "playersMenu", UI(prefabs, typeof(PlayersMenu), "Missions:MissionsMenu Info:ServerInfo Admin:AdminMenu", "button", UI(prefabs, typeof(ClPlayerButton), "")),
             "loginMenu", UI(prefabs, typeof(LoginMenu), "Confirm Register Exit", "failMessage", "Wrong username or password"),
@@ -195,6 +201,7 @@ public static class Program
     static void Hud(ShManager manager, ClManager clManager, Transform prefabs)
     {
         clManager.footstepClips = new[] { new AudioClip() };
+        Child(manager.mapIconsT, "Spawn").gameObject.AddComponent<SpriteRenderer>();
         foreach (Transform t in prefabs)
             if (t.GetComponent<HUD>())
             {
@@ -202,6 +209,24 @@ public static class Program
                 for (int i = 0; i < stats.Length; i++) stats[i] = (Text)Part(t, typeof(Text), ((Stat)i).ToString(), "");
                 Set(t.GetComponent<HUD>(), "statTexts", stats);
             }
+    }
+
+    static void Effects(ClManager clManager, Transform prefabs)
+    {
+        GameObject blood = Effect(prefabs, "Blood"), trail = Child(prefabs, "Trail").gameObject;
+        Set(blood.AddComponent<Blood>(), "myTransform", blood.transform, "particles", blood.GetComponent<ParticleSystem>());
+        trail.AddComponent<LineRenderer>();
+        trail.SetActive(false);
+        Set(clManager, "debrisPrefab", Effect(prefabs, "Debris"), "sparksPrefab", Effect(prefabs, "Sparks"), "bloodPrefab", blood, "trailPrefab", trail);
+    }
+
+    static GameObject Effect(Transform prefabs, string name)
+    {
+        GameObject effect = Child(prefabs, name).gameObject;
+        effect.AddComponent<ParticleSystem>();
+        effect.AddComponent<AudioSource>();
+        effect.SetActive(false);
+        return effect;
     }
 
     static void World(ShManager manager, Transform prefabs)
@@ -297,6 +322,483 @@ public static class Program
             manager.skinPrefabs[i] = p.gameObject;
         }
         manager.entityArray = entities.ToArray();
+    }
+
+    // The economy's entities (indices from 300): items, a shopkeeper, a crate, an ATM and a processor around the spawn, a briefcase, effects.
+    static void Economy(ShManager manager, Transform prefabs)
+    {
+        List<ShEntity> entities = new List<ShEntity>(manager.entityArray);
+        ShEntity Entity(string name, Type sh, Type sv, Type cl, float size, float weight, int value)
+        {
+            GameObject obj = new GameObject(name);
+            obj.transform.SetParent(prefabs, false);
+            obj.AddComponent<MeshRenderer>();
+            BoxCollider box = obj.AddComponent<BoxCollider>();
+            box.center = new Vector3(0, size / 2, 0);
+            box.size = new Vector3(Mathf.Min(size, 1), size, Mathf.Min(size, 1));
+            Component[] parts = { Add(obj, sh), Add(obj, sv), Add(obj, cl) };
+            foreach (Component part in parts)
+            {
+                ((Behaviour)part).enabled = false;
+                for (Type t = part.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        foreach (Component other in parts)
+                            if (other != part && !f.IsNotSerialized && f.FieldType.IsInstanceOfType(other)) f.SetValue(part, other);
+            }
+            ShEntity e = (ShEntity)parts[0];
+            e.index = 300 + entities.Count - manager.entityArray.Length;
+            e.value = value;
+            e.svEntity.itemOptions = new ItemOption[0];
+            if (e is ShItem item)
+            {
+                item.itemName = name;
+                item.weight = weight;
+                item.sortIndex = e.index;
+            }
+            if (e is ShUsable) Set(e, "useSound", obj.AddComponent<AudioSource>());
+            if (e is ShPlaceable placeable) placeable.ammoItem = placeable;
+            entities.Add(e);
+            return e;
+        }
+        ItemOption[] Stock(params object[] items)
+        {
+            ItemOption[] options = new ItemOption[items.Length / 2];
+            for (int i = 0; i < options.Length; i++)
+                options[i] = new ItemOption { option = (ShItem)items[2 * i], chance = 1f, minCount = (int)items[2 * i + 1], maxCount = (int)items[2 * i + 1] + 1 };
+            return options;
+        }
+        ShConsumable apple = (ShConsumable)Entity("Apple", typeof(ShConsumable), typeof(SvConsumable), typeof(ClConsumable), 0.5f, 1f, 10);
+        apple.healthBoost = 10f;
+        apple.statBoost = new[] { 0.25f, 0.1f, 0f, 0f };
+        ShConsumable weed = (ShConsumable)Entity("Weed", typeof(ShConsumable), typeof(SvConsumable), typeof(ClConsumable), 0.5f, 0.5f, 60);
+        weed.statBoost = new[] { -0.1f, -0.1f, 0.2f, 0.25f };
+        weed.illegal = true;
+        ShItem leaves = (ShItem)Entity("Leaves", typeof(ShDrugMaterial), typeof(SvDrugMaterial), typeof(ClDrugMaterial), 0.5f, 0.5f, 15);
+        ShSeed seed = (ShSeed)Entity("Seed", typeof(ShSeed), typeof(SvSeed), typeof(ClSeed), 0.5f, 0.5f, 20);
+        seed.placeableEntity = leaves.gameObject;
+        Set(seed, "growTime", 5f);
+        ShPhone phone = (ShPhone)Entity("Phone", typeof(ShPhone), typeof(SvPhone), typeof(ClPhone), 0.5f, 0.5f, 800);
+        Set(phone, "menu", UI(prefabs, typeof(PhoneMenu), "", "button", UI(prefabs, typeof(ClPhoneCallButton), "")));
+        ShEntity processor = Entity("Processor", typeof(ShProcessor), typeof(SvProcessor), typeof(ClProcessor), 2f, 20f, 500);
+        Set(processor, "input", new[] { new InventoryItem(leaves, 2) }, "output", new[] { new InventoryItem(weed, 1) });
+        ShEntity atm = Entity("ATM", typeof(ShATM), typeof(SvATM), typeof(ClATM), 2f, 0f, 0);
+        ShEntity crate = Entity("Crate", typeof(ShEntity), typeof(SvEntity), typeof(ClEntity), 2f, 0f, 0);
+        crate.hasInventory = true;
+        crate.svEntity.itemOptions = Stock(apple, 3, leaves, 2, phone, 1);
+        ShEntity briefcase = Entity("Briefcase", typeof(ShEntity), typeof(SvEntity), typeof(ClEntity), 0.5f, 0f, 0);
+        briefcase.hasInventory = true;
+        briefcase.svEntity.destroyEmpty = true;
+        manager.svManager.briefcasePrefabs = new[] { briefcase.gameObject };
+        foreach (Transform t in prefabs)
+        {
+            if (t.GetComponent<InventoryMenu>() || t.GetComponent<MyInventory>())
+                foreach (Transform k in t)
+                    if (k.name == "contentPanel" || k.name == "myInventoryPanel") k.gameObject.AddComponent<GridLayoutGroup>();
+            if (t.GetComponent<ShoppingMenu>()) Set(t.GetComponent<ShoppingMenu>(), "myButtonType", ButtonType.Sellable);
+            if (t.GetComponent<EquipmentMenu>()) Set(t.GetComponent<EquipmentMenu>(), "myButtonType", ButtonType.Unequipped);
+        }
+        manager.requestableItems = new ShItem[] { apple, phone };
+        Text[] overlays = new Text[2];
+        CameraEffects[] effects = new CameraEffects[2];
+        for (int i = 0; i < 2; i++)
+        {
+            overlays[i] = Child(manager.clManager.UIRect, i == 0 ? "Intoxicated" : "Flashed").gameObject.AddComponent<Text>();
+            overlays[i].text = overlays[i].name;
+            overlays[i].enabled = false;
+            effects[i] = new CameraEffects { behaviors = new Behaviour[] { overlays[i] } };
+        }
+        Set(manager.mainCamera, "effects", effects);
+        foreach (GameObject skin in manager.skinPrefabs)
+        {
+            ShPlayer p = skin.GetComponent<ShPlayer>();
+            p.weightLimit = 50f;
+            p.effects = new[] { new PlayerEffect(20f), new PlayerEffect(5f) };
+        }
+        ShPlayer keeper = UnityEngine.Object.Instantiate(manager.skinPrefabs[0], prefabs).GetComponent<ShPlayer>();
+        keeper.name = "Shopkeeper";
+        keeper.index = 300 + entities.Count - manager.entityArray.Length;
+        keeper.shop = true;
+        keeper.svPlayer.stop = true;
+        keeper.svPlayer.itemOptions = Stock(apple, 10, seed, 10, weed, 5, phone, 3, manager.money, 2000);
+        keeper.GetComponent<BoxCollider>().center = Vector3.up;
+        keeper.GetComponent<BoxCollider>().size = new Vector3(1, 2, 1);
+        entities.Add(keeper);
+        manager.entityArray = entities.ToArray();
+        Transform spawn = manager.spawnT.GetChild(0), outside = manager.places[0].transform;
+        void Put(Component prefab, float yaw, float y, float distance)
+        {
+            Transform t = UnityEngine.Object.Instantiate(prefab.gameObject, outside).transform;
+            t.position = spawn.position + Quaternion.Euler(0, yaw, 0) * new Vector3(0, y, distance);
+            t.rotation = Quaternion.Euler(0, yaw + 180, 0);
+        }
+        Put(apple, 0, 1.4f, 2.5f);
+        Put(keeper, 45, 0, 2.5f);
+        Put(crate, 90, 0, 2.5f);
+        Put(atm, 135, 0, 2.5f);
+        Put(processor, 180, 0, 2.5f);
+        BoxCollider grass = Child(outside, "Grass").gameObject.AddComponent<BoxCollider>();
+        grass.gameObject.tag = ShManager.grassTag;
+        grass.size = new Vector3(3, 0.2f, 3);
+        grass.transform.position = spawn.position + new Vector3(-3.5f, 0, 0);
+    }
+
+    // Territories, a vault, a fire, the bomb and the extinguisher, the death zone (J41-J43, J50).
+    static void Events(ShManager manager, Transform prefabs)
+    {
+        List<ShEntity> entities = new List<ShEntity>(manager.entityArray);
+        Transform outside = manager.places[0].transform, spawn = manager.spawnT.GetChild(0);
+        ShEntity Entity(string name, Type sh, Type sv, Type cl, float size)
+        {
+            GameObject obj = new GameObject(name);
+            obj.transform.SetParent(prefabs, false);
+            if (size > 0) Box(obj.transform, new Vector3(size, size * 2, size));
+            Component[] parts = { Add(obj, sh), Add(obj, sv), Add(obj, cl) };
+            foreach (Component part in parts)
+            {
+                ((Behaviour)part).enabled = false;
+                for (Type t = part.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        foreach (Component other in parts)
+                            if (other != part && !f.IsNotSerialized && f.FieldType.IsInstanceOfType(other)) f.SetValue(part, other);
+            }
+            ShEntity e = (ShEntity)parts[0];
+            e.index = 400 + entities.Count - manager.entityArray.Length;
+            e.svEntity.itemOptions = new ItemOption[0];
+            if (e is ShItem item) item.itemName = name;
+            entities.Add(e);
+            return e;
+        }
+        ShEntity Put(ShEntity prefab, float yaw, float distance)
+        {
+            Transform t = UnityEngine.Object.Instantiate(prefab.gameObject, outside).transform;
+            t.position = spawn.position + Quaternion.Euler(0, yaw, 0) * new Vector3(0, 0, distance);
+            t.rotation = Quaternion.Euler(0, yaw + 180, 0);
+            return t.GetComponent<ShEntity>();
+        }
+        manager.svManager.territorySize = 100f;
+        ShTerritory territory = (ShTerritory)Entity("Territory", typeof(ShTerritory), typeof(SvTerritory), typeof(ClTerritory), 0);
+        Set(territory.clTerritory, "sprite", territory.gameObject.AddComponent<SpriteRenderer>());
+        territory.svTerritory.attackTime = 300f;
+        int[] owners = { JobIndex.GangsterGreen, JobIndex.GangsterRed, JobIndex.GangsterBlue, JobIndex.GangsterRed };
+        for (int i = 0; i < owners.Length; i++)
+        {
+            ShTerritory t = (ShTerritory)Put(territory, 0, 0);
+            t.transform.position = new Vector3(i % 2, 0, i / 2) * 100f;
+            t.ownerIndex = owners[i];
+        }
+        ShVault vault = (ShVault)Entity("Vault", typeof(ShVault), typeof(SvVault), typeof(ClVault), 1.5f);
+        Set(vault, "vaultTransform", Child(vault.transform, "Door"));
+        Set(vault.clVault, "bomb", Child(vault.transform, "Bomb").gameObject.AddComponent<MeshRenderer>(), "alarmSound", vault.gameObject.AddComponent<AudioSource>(),
+            "beepSound", vault.gameObject.AddComponent<AudioSource>(), "bombSound", vault.gameObject.AddComponent<AudioSource>(), "explosionParticles", vault.gameObject.AddComponent<ParticleSystem>());
+        Put(vault, 262.5f, 3f);
+        manager.bomb = (ShItem)Entity("Bomb", typeof(ShEquipable), typeof(SvEquipable), typeof(ClEquipable), 0);
+        manager.bomb.value = 500;
+        ShExtinguisher extinguisher = (ShExtinguisher)Entity("Extinguisher", typeof(ShExtinguisher), typeof(SvExtinguisher), typeof(ClExtinguisher), 0);
+        Set(extinguisher, "effectiveness", 20f, "useSound", extinguisher.gameObject.AddComponent<AudioSource>(), "useDelay", 0.5f);
+        extinguisher.range = 8f;
+        extinguisher.value = 200;
+        manager.extinguisher = extinguisher;
+        manager.jobInfo[JobIndex.Firefighter].rankItems = new[] { new RankItems { items = new[] { new InventoryItem(extinguisher, 1) } } };
+        foreach (Transform t in prefabs)
+            if (t.name == "Shopkeeper")
+            {
+                SvPlayer keeper = t.GetComponent<SvPlayer>();
+                keeper.itemOptions = new List<ItemOption>(keeper.itemOptions) { new ItemOption { option = manager.bomb, chance = 1f, minCount = 3, maxCount = 4 } }.ToArray();
+            }
+        ShEntity fire = Entity("Fire", typeof(ShFire), typeof(SvFire), typeof(ClFire), 1f);
+        fire.gameObject.tag = ShManager.fireTag;
+        fire.gameObject.layer = LayerIndex.onlyRaycastLayer;
+        Set(fire.svEntity, "radius", 4f);
+        manager.firePrefab = fire.gameObject;
+        manager.deathZonePrefab = Entity("DeathZone", typeof(ShDeathZone), typeof(SvDeathZone), typeof(ClDeathZone), 0).gameObject;
+        manager.bounds = new Bounds(Vector3.zero, new Vector3(200, 0, 200));
+        GameObject marker = Child(prefabs, "MapMarker").gameObject;
+        marker.AddComponent<SpriteRenderer>();
+        manager.clManager.mapMarkerPrefab = marker;
+        manager.entityArray = entities.ToArray();
+    }
+
+    // Vehicles and apartments (indices from 600): cars and items around the spawn, a building and an apartment with their interiors, furniture.
+    static void Property(ShManager manager, Transform prefabs)
+    {
+        Set(manager.clManager, "smokePrefab", Effect(prefabs, "Smoke"), "firePrefab", Effect(prefabs, "Flames"), "explosionPrefab", Effect(prefabs, "Explosion"));
+        Transform spawn = manager.spawnT.GetChild(0), outside = manager.places[0].transform, resources = Child(null, "Resources");
+        resources.gameObject.SetActive(false);
+        Box(Child(resources, "Floor"), new Vector3(12, 0.2f, 12)).center = new Vector3(0, -0.1f, 0);
+        manager.prefabArray = new List<string>(manager.prefabArray) { "Floor.prefab" }.ToArray();
+        manager.apartmentLimit = 5;
+        foreach (Transform t in prefabs)
+            if (t.GetComponent<ProgressBar>()) t.GetChild(0).gameObject.AddComponent<Text>();
+        ShEntity Prefab(string name, Vector3 size, params Type[] types)
+        {
+            GameObject obj = new GameObject(name);
+            obj.transform.SetParent(prefabs, false);
+            obj.AddComponent<MeshRenderer>();
+            Box(obj.transform, size);
+            Component[] parts = Array.ConvertAll(types, t => Add(obj, t));
+            foreach (Component part in parts)
+            {
+                ((Behaviour)part).enabled = false;
+                for (Type t = part.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        foreach (Component other in parts)
+                            if (other != part && !f.IsNotSerialized && f.FieldType.IsInstanceOfType(other)) f.SetValue(part, other);
+            }
+            ShEntity e = (ShEntity)parts[0];
+            e.index = 600 + Array.FindAll(manager.entityArray, x => x.index >= 600).Length;
+            e.svEntity.itemOptions = new ItemOption[0];
+            if (e is ShItem item)
+            {
+                item.itemName = name;
+                item.sortIndex = e.index;
+            }
+            manager.entityArray = new List<ShEntity>(manager.entityArray) { e }.ToArray();
+            return e;
+        }
+        ShEntity Put(ShEntity prefab, Transform place, Vector3 position, float yaw)
+        {
+            ShEntity e = UnityEngine.Object.Instantiate(prefab.gameObject, place).GetComponent<ShEntity>();
+            e.transform.position = position;
+            e.transform.rotation = Quaternion.Euler(0, yaw, 0);
+            return e;
+        }
+        Vector3 Around(float yaw, float distance, float y) => spawn.position + Quaternion.Euler(0, yaw, 0) * new Vector3(0, y, distance);
+        AudioSource Sound(Transform parent, string name, int samples)
+        {
+            AudioSource source = Child(parent, name).gameObject.AddComponent<AudioSource>();
+            source.clip = AudioClip.Create(name, samples, 1, 8000, false);
+            return source;
+        }
+        ShVehicle Car(string name, Type sh, Type sv, Type cl, int value, byte state)
+        {
+            ShVehicle car = (ShVehicle)Prefab(name, new Vector3(2, 2, 4.5f), sh, sv, cl);
+            car.gameObject.layer = LayerIndex.physicalLayer;
+            car.positionRB = car.gameObject.AddComponent<Rigidbody>();
+            car.positionRB.mass = 1000;
+            car.maxSpeed = 20;
+            car.maxStat = 100;
+            car.value = value;
+            car.state = state;
+            (car.exitTransform = Child(car.transform, "Exit")).localPosition = new Vector3(-2, 0, 0);
+            car.seats = new[] { Child(car.transform, "Driver"), Child(car.transform, "Passenger") };
+            car.seats[0].localPosition = new Vector3(-0.5f, 0.2f, 0);
+            car.seats[1].localPosition = new Vector3(0.5f, 0.2f, 0);
+            car.wheels = new WheelCollider[4];
+            car.clVehicle.wheelsModels = new Transform[4];
+            for (int i = 0; i < 4; i++)
+            {
+                Transform wheel = Child(car.transform, "WheelCollider" + i);
+                wheel.localPosition = new Vector3(i % 2 == 0 ? -1 : 1, 0.5f, i < 2 ? 1.5f : -1.5f);
+                car.wheels[i] = wheel.gameObject.AddComponent<WheelCollider>();
+                (car.clVehicle.wheelsModels[i] = Child(car.transform, "Wheel" + i)).localPosition = wheel.localPosition;
+            }
+            Set(car, "weapons", new Weapon[0]);
+            car.clVehicle.engineTransform = Child(car.transform, "Engine");
+            car.clVehicle.lightsObject = Child(car.transform, "Lights").gameObject;
+            car.clVehicle.engineSound = Sound(car.transform, "EngineSound", 0);
+            car.clVehicle.skidSound = Sound(car.transform, "SkidSound", 0);
+            Set(car.clVehicle, "horn", Sound(car.transform, "Horn", 800));
+            return car;
+        }
+        ShDoor Door(string name, Type sh, Type sv, Type cl, int value, Transform place, Vector3 position, float yaw)
+        {
+            ShDoor door = (ShDoor)Prefab(name, new Vector3(1.5f, 2.5f, 0.3f), sh, sv, cl);
+            door.value = value;
+            (door.spawnPoint = Child(door.transform, "SpawnPoint")).localPosition = new Vector3(0, 0, 3);
+            door.spawnPoint.localRotation = Quaternion.Euler(0, 180, 0);
+            return (ShDoor)Put(door, place, position, yaw);
+        }
+        void Interior(string name, Vector3 position, Type sh, Type sv, Type cl, int value, float yaw)
+        {
+            Transform t = Child(manager.placesT, name + "Interior");
+            t.position = position;
+            UnityEngine.Object.Instantiate(resources.GetChild(0).gameObject, t).name = "Floor";
+            Place place = new Place { transform = t };
+            manager.places.Add(place);
+            place.mainDoor = (ShExit)Door(name + "Exit", typeof(ShExit), typeof(SvExit), typeof(ClExit), 0, t, position + new Vector3(0, 0, 5), 180);
+            ShDoor entrance = Door(name, sh, sv, cl, value, outside, Around(yaw, 6, 0), yaw + 180);
+            place.mainDoor.svDoor.other = entrance;
+            entrance.svDoor.other = place.mainDoor;
+        }
+        ShItem Item(string name, float yaw)
+        {
+            ShItem item = (ShItem)Prefab(name, new Vector3(0.5f, 0.5f, 0.5f), typeof(ShEquipable), typeof(SvEquipable), typeof(ClEquipable));
+            Put(item, outside, Around(yaw, 3, 1.4f), yaw);
+            return item;
+        }
+        manager.lockpick = Item("Lockpick", 202.5f);
+        manager.toolkit = Item("Toolkit", 232.5f);
+        ShVehicle forSale = Car("Car", typeof(ShVehicle), typeof(SvVehicle), typeof(ClVehicle), 600, 2);
+        Put(forSale, outside, Around(217.5f, 7, 0), 217.5f);
+        Put(forSale, outside, Around(295, 7, 0), 295);
+        ShEmergencyVehicle police = (ShEmergencyVehicle)Car("PoliceCar", typeof(ShEmergencyVehicle), typeof(SvEmergencyVehicle), typeof(ClEmergencyVehicle), 1000, 0);
+        Transform lights = Child(police.transform, "PoliceLights");
+        lights.gameObject.SetActive(false);
+        Set(police.clEmergencyVehicle, "policeLightsObject", lights.gameObject, "policeLightsT", Child(lights, "Beacon"), "sirenSound", Sound(police.transform, "Siren", 1600));
+        Put(police, outside, Around(315, 7, 0), 315);
+        Interior("Building", new Vector3(300, 50, 0), typeof(ShEntrance), typeof(SvEntrance), typeof(ClEntrance), 0, 330);
+        Interior("Apartment", new Vector3(300, 50, 100), typeof(ShApartment), typeof(SvApartment), typeof(ClApartment), 900, 345);
+        ShFurniture chair = (ShFurniture)Prefab("Chair", new Vector3(1, 1, 1), typeof(ShFurniture), typeof(SvFurniture), typeof(ClFurniture));
+        chair.value = 50;
+        chair.ammoItem = chair;
+        Set(chair, "useSound", chair.gameObject.AddComponent<AudioSource>(), "fireAnimation", false);
+    }
+
+    // Movement, equipment and combat (indices from 200): the stances' shape, the ground, weapons, throwables, healers, armour, cuffs and a gun store beside the spawn.
+    static void Combat(ShManager manager, Transform prefabs)
+    {
+        List<ShEntity> entities = new List<ShEntity>(manager.entityArray);
+        ShEntity Entity(string name, Type sh, Type sv, Type cl, int value, params object[] fields)
+        {
+            GameObject obj = new GameObject(name);
+            obj.transform.SetParent(prefabs, false);
+            Component[] parts = { Add(obj, sh), Add(obj, sv), Add(obj, cl) };
+            foreach (Component part in parts)
+            {
+                ((Behaviour)part).enabled = false;
+                for (Type t = part.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        foreach (Component other in parts)
+                            if (other != part && !f.IsNotSerialized && f.FieldType.IsInstanceOfType(other)) f.SetValue(part, other);
+            }
+            ShEntity e = (ShEntity)parts[0];
+            e.index = 200 + entities.Count - manager.entityArray.Length;
+            e.value = value;
+            e.svEntity.itemOptions = new ItemOption[0];
+            if (e is ShItem item)
+            {
+                item.itemName = name;
+                item.sortIndex = e.index;
+                item.weight = 1f;
+            }
+            if (e is ShUsable) Set(e, "useSound", obj.AddComponent<AudioSource>());
+            if (e is ShEquipable equipable && !(e is ShWeapon)) equipable.ammoItem = equipable;
+            if (e is ShPhysical physical)
+            {
+                Box(obj.transform, new Vector3(0.4f, 0.2f, 0.4f));
+                physical.positionRB = obj.AddComponent<Rigidbody>();
+                physical.positionRB.drag = 3f;
+            }
+            Set(e, fields);
+            entities.Add(e);
+            return e;
+        }
+        ShProjectile Throwable(string name, Type sh, Type sv, Type cl, float damage, float range, float fuse)
+        {
+            ShEntity thrown = Entity(name + " (thrown)", sh, sv, cl, 0, "velocity", 6f);
+            Set(thrown.svEntity, "damage", damage, "range", range);
+            thrown.svEntity.destroyAfter = fuse;
+            return (ShProjectile)Entity(name, typeof(ShProjectile), typeof(SvProjectile), typeof(ClProjectile), 40, "thrownEntity", thrown.gameObject);
+        }
+        Set(manager, "capsuleHeight", 3.6f, "headLocalPosition", new Vector3(0, 3.2f, 0));
+        manager.damageTypes = new DamageType[6];
+        for (int i = 0; i < 6; i++)
+            manager.damageTypes[i] = new DamageType { index = (DamageIndex)i, fallChance = i == (int)DamageIndex.Melee || i == (int)DamageIndex.Stun ? 1f : 0f };
+        foreach (GameObject skin in manager.skinPrefabs)
+        {
+            ShPlayer p = skin.GetComponent<ShPlayer>();
+            skin.transform.localScale = Vector3.one * 0.5f;
+            p.switchTime = 0.5f;
+            p.clPlayer.headBone.localPosition = new Vector3(0, 3.4f, 0);
+            p.clPlayer.animator = skin.AddComponent<Animator>();
+            p.clPlayer.voiceSource = skin.AddComponent<AudioSource>();
+        }
+        Transform outside = manager.places[0].transform, spawn = manager.spawnT.GetChild(0);
+        Box(Child(outside, "Terrain"), new Vector3(4000, 1, 4000)).center = new Vector3(0, -0.5f, 0);
+        ShItem ammo = (ShItem)Entity("Pistol Ammo", typeof(ShEquipable), typeof(SvEquipable), typeof(ClEquipable), 1);
+        ammo.weight = 0.01f;
+        AudioSource sound = ammo.gameObject.AddComponent<AudioSource>();
+        ShGun pistol = (ShGun)Entity("Pistol", typeof(ShGun), typeof(SvGun), typeof(ClGun), 200, "ammoItem", ammo, "clipSize", 12, "damage", 25f, "range", 100f, "useDelay", 0.25f,
+            "recoil", 0.1f, "damageIndex", DamageIndex.Gun, "clickSound", sound, "reloadSound", sound);
+        ShWeapon bat = (ShWeapon)Entity("Bat", typeof(ShWeapon), typeof(SvWeapon), typeof(ClWeapon), 40, "damage", 20f, "range", 2f, "useDelay", 0.5f, "damageIndex", DamageIndex.Melee);
+        ShProjectile grenade = Throwable("Grenade", typeof(ShExplosion), typeof(SvExplosion), typeof(ClExplosion), 60f, 6f, 2f);
+        ShProjectile mine = Throwable("Mine", typeof(ShMineAP), typeof(SvMineAP), typeof(ClMineAP), 60f, 4f, 0f);
+        ShProjectile charge = Throwable("Charge", typeof(ShCharge), typeof(SvCharge), typeof(ClCharge), 80f, 5f, 0f);
+        ShEntity detonator = Entity("Detonator", typeof(ShDetonator), typeof(SvDetonator), typeof(ClDetonator), 40, "ammoItem", null);
+        ShEntity medkit = Entity("Medkit", typeof(ShHealer), typeof(SvHealer), typeof(ClHealer), 30, "healAmount", 50f, "range", 3f);
+        manager.defibrillator = (ShItem)Entity("Defibrillator", typeof(ShHealer), typeof(SvHealer), typeof(ClHealer), 80, "healAmount", 10f, "range", 3f, "canRevive", true, "ammoItem", null);
+        ShWearable vest = (ShWearable)Entity("Vest", typeof(ShWearable), typeof(SvWearable), typeof(ClWearable), 100, "type", WearableType.Armor, "protection", 0.5f);
+        manager.handcuffs = (ShRestraint)Entity("Handcuffs", typeof(ShRestraint), typeof(SvRestraint), typeof(ClRestraint), 40, "restrained", manager.handcuffed, "range", 3f);
+        manager.handcuffed.restraint = manager.handcuffs;
+        ShEntity store = Entity("Gun Store", typeof(ShEntity), typeof(SvEntity), typeof(ClEntity), 0);
+        Box(store.transform, new Vector3(1, 1.2f, 0.6f));
+        store.shop = store.hasInventory = true;
+        ShItem[] stock = { pistol, ammo, bat, grenade, mine, charge, (ShItem)detonator, (ShItem)medkit, manager.defibrillator, vest, manager.handcuffs };
+        store.svEntity.itemOptions = Array.ConvertAll(stock, i => new ItemOption { option = i, chance = 1f, minCount = i == ammo ? 500 : 10, maxCount = i == ammo ? 501 : 11 });
+        Transform counter = UnityEngine.Object.Instantiate(store.gameObject, outside).transform;
+        counter.position = spawn.position + Quaternion.Euler(0, 22.5f, 0) * new Vector3(0, 0, 2.5f);
+        counter.rotation = Quaternion.Euler(0, 202.5f, 0);
+        manager.entityArray = entities.ToArray();
+    }
+
+    // Crime and jobs (indices from 700): the jail with its spawn, a safe, an employer for each job that can be taken, the rank items.
+    static void Crime(ShManager manager, Transform prefabs)
+    {
+        List<ShEntity> entities = new List<ShEntity>(manager.entityArray);
+        Transform outside = manager.places[0].transform, spawn = manager.spawnT.GetChild(0);
+        ShEntity Entity(string name, params Type[] types)
+        {
+            GameObject obj = new GameObject(name);
+            obj.transform.SetParent(prefabs, false);
+            Component[] parts = Array.ConvertAll(types, t => Add(obj, t));
+            foreach (Component part in parts)
+            {
+                ((Behaviour)part).enabled = false;
+                for (Type t = part.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        foreach (Component other in parts)
+                            if (other != part && !f.IsNotSerialized && f.FieldType.IsInstanceOfType(other)) f.SetValue(part, other);
+            }
+            ShEntity e = (ShEntity)parts[0];
+            e.index = 700 + entities.Count - manager.entityArray.Length;
+            e.svEntity.itemOptions = new ItemOption[0];
+            entities.Add(e);
+            return e;
+        }
+        ShEntity Put(ShEntity prefab, float yaw, float distance)
+        {
+            Transform t = UnityEngine.Object.Instantiate(prefab.gameObject, outside).transform;
+            t.position = spawn.position + Quaternion.Euler(0, yaw, 0) * new Vector3(0, 0, distance);
+            t.rotation = Quaternion.Euler(0, yaw + 180, 0);
+            return t.GetComponent<ShEntity>();
+        }
+        ShJail jail = (ShJail)Entity("Jail", typeof(ShJail), typeof(SvJail), typeof(ClJail));
+        jail.gameObject.layer = LayerIndex.simpleLayer;
+        Box(jail.transform, new Vector3(6, 3, 6));
+        jail.jailSpawn = Child(jail.transform, "JailSpawn");
+        Set(jail.svJail, "ballthrown", Entity("Ball", typeof(ShThrown), typeof(SvThrown), typeof(ClThrown)));
+        Put(jail, 180, 30);
+        ShEntity safe = Entity("Safe", typeof(ShSafe), typeof(SvSafe), typeof(ClSafe));
+        safe.gameObject.AddComponent<MeshRenderer>();
+        Box(safe.transform, Vector3.one);
+        safe.hasInventory = true;
+        safe.svEntity.itemOptions = new[] { new ItemOption { option = manager.money, chance = 1f, minCount = 500, maxCount = 501 } };
+        Put(safe, 157.5f, 3);
+        ShPlayer employer = UnityEngine.Object.Instantiate(manager.skinPrefabs[1], prefabs).GetComponent<ShPlayer>();
+        employer.name = "Employer";
+        employer.index = 700 + entities.Count - manager.entityArray.Length;
+        employer.svPlayer.stop = true;
+        entities.Add(employer);
+        byte[] jobs = { JobIndex.Police, JobIndex.Criminal, JobIndex.Paramedic, JobIndex.Firefighter, JobIndex.GangsterRed, JobIndex.GangsterGreen,
+            JobIndex.GangsterBlue, JobIndex.Mayor, JobIndex.DeliveryDriver, JobIndex.TaxiDriver, JobIndex.SpecOps };
+        for (int i = 0; i < jobs.Length; i++)
+        {
+            ShPlayer p = (ShPlayer)Put(employer, 67.5f, 3 + 1.5f * i);
+            p.spawnJobIndex = jobs[i];
+            p.username = manager.jobInfo[jobs[i]].jobName;
+        }
+        ShItem pistol = (ShItem)Array.Find(manager.entityArray, e => e.name == "Pistol");
+        manager.jobInfo[JobIndex.Police].rankItems = new[] { new RankItems { items = new[] { new InventoryItem(manager.handcuffs, 3) } }, new RankItems { items = new[] { new InventoryItem(pistol, 1) } } };
+        manager.jobInfo[JobIndex.Paramedic].rankItems = new[] { new RankItems { items = new[] { new InventoryItem(manager.defibrillator, 1) } } };
+        manager.entityArray = entities.ToArray();
+    }
+
+    static BoxCollider Box(Transform parent, Vector3 size)
+    {
+        BoxCollider box = parent.gameObject.AddComponent<BoxCollider>();
+        box.center = new Vector3(0, size.y / 2, 0);
+        box.size = size;
+        return box;
     }
 
     static Transform Child(Transform parent, string name)

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 // One crime on a player's record: the crime, its witness, and when it was committed.
@@ -25,6 +24,9 @@ public class Offense {
     }
 
     public float AdjustedExpiration() {
-        throw new NotImplementedException();
+        float expiration = GetCrime().expiration;
+        if (disguised) expiration *= 0.5f;
+        if (witnessType == WitnessType.Killed) expiration *= 0.5f;
+        return expiration;
     }
 }

@@ -17,6 +17,13 @@ public class ShDestroyable : ShEntity
         health = maxStat;
     }
 
+    public override void Initialize()
+    {
+        if (manager.isServer)
+            RestoreStats();
+        base.Initialize();
+    }
+
     public override bool IsAttackable(ShPlayer attacker)
     {
         return base.IsAttackable(attacker) && !IsDead();

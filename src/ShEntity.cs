@@ -73,7 +73,10 @@ public class ShEntity : MonoBehaviour
     public virtual void Initialize()
     {
         if (manager.isServer)
+        {
+            Spawn(GetPosition(), GetRotation(), GetParent());
             svEntity.Initialize();
+        }
         else
             clEntity.Initialize();
     }

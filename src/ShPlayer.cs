@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.Networking;
 using System;
+using System.Collections;
 using System.Collections.Generic;
 
 public class ShPlayer : ShMovable {
@@ -50,8 +51,8 @@ public class ShPlayer : ShMovable {
             new Gangster(), new Gangster(), new Gangster(), new Mayor(), new Job(), new Job(), new SpecOps() };
         for (byte i = 0; i < jobs.Length; i++)
             jobs[i].Initialize(this, manager.jobInfo[i], i);
-        job = jobs[0];
-        stance = manager.stances[StanceIndex.Stand];
+        job = jobs[spawnJobIndex];
+        SetStance(StanceIndex.Stand);
         curWearables = new ShWearable[manager.nullWearable.Length];
         foreach (ShWearable w in manager.nullWearable)
             SetWearable(w.index);
@@ -68,14 +69,32 @@ public class ShPlayer : ShMovable {
     public override void TransferItem(byte deltaType, int itemIndex, int amount, bool dispatch) {
         int count = MyItemCount(itemIndex);
         base.TransferItem(deltaType, itemIndex, amount, dispatch);
-        if (IsClientMain() && count != MyItemCount(itemIndex)) {
-            manager.clManager.ShowInventoryMessage(manager.GetEntity<ShItem>(itemIndex), MyItemCount(itemIndex) - count);
+        if (deltaType == DeltaInv.AddToOther || deltaType == DeltaInv.RemoveFromOther || deltaType == DeltaInv.OtherToTrade || deltaType == DeltaInv.TradeToOther)
+            otherEntity.TransferItem((byte)(deltaType - 2), itemIndex, amount, false);
+        UpdateWeight();
+        if (curEquipable && curEquipable.ammoItem && curEquipable.ammoItem.index == itemIndex)
+            curEquipable.UpdateInfo(MyItemCount(itemIndex) - count);
+        if (manager.isServer && curEquipable && curEquipable.index == itemIndex && !HasItem(itemIndex))
+            svPlayer.SvSetEquipable(manager.hands.index);
+        if (IsClientMain()) {
+            if (count != MyItemCount(itemIndex))
+                manager.clManager.ShowInventoryMessage(manager.GetEntity<ShItem>(itemIndex), MyItemCount(itemIndex) - count);
             manager.clManager.RefreshListMenu<InventoryMenu>();
         }
     }
 
+    void UpdateWeight() {
+        weight = 0f;
+        foreach (InventoryItem i in myItems.Values)
+            weight += i.count * i.item.weight;
+    }
+
     public override ShPlayer ActiveController() {
         return this;
+    }
+
+    public override ShMovable ActiveMovable() {
+        return curTransport ? curTransport : (ShMovable)this;
     }
 
     public override void ResetInputs() {
@@ -86,7 +105,9 @@ public class ShPlayer : ShMovable {
     protected override void MoveControlled(ShPlayer driver) {
         if (curTransport)
             return;
-        Vector3 velocity = CanMove() ? GetPositionT().TransformDirection(new Vector3(input.z, 0f, input.x)) * GetSpeedLimit() : Vector3.zero;
+        if (CanMove() && input.y != 0f)
+            GetRotationT().localEulerAngles += new Vector3(0f, input.y * 90f * Time.deltaTime, 0f);
+        Vector3 velocity = CanMove() ? GetPositionT().TransformDirection(Quaternion.Euler(0f, GetRotationT().localEulerAngles.y, 0f) * new Vector3(input.z, 0f, input.x)) * GetSpeedLimit() : Vector3.zero;
         velocity.y = positionRB.velocity.y;
         positionRB.velocity = velocity;
     }
@@ -119,13 +140,60 @@ public class ShPlayer : ShMovable {
         return !curTransport;
     }
 
-    public bool CanSeeEntity(ShEntity e) { throw new NotImplementedException(); }
+    public override Vector3 GetOrigin() {
+        return originT.position;
+    }
+
+    public bool CanSeeEntity(ShEntity e) {
+        Vector3 origin = GetOrigin(), d = e.GetOrigin() - origin;
+        RaycastHit hit;
+        return d.magnitude < manager.visibleRange && (!Physics.Raycast(origin, d, out hit, d.magnitude, MaskIndex.hardMask) || hit.collider.GetComponentInParent<ShEntity>() == e);
+    }
 
     public Transform GetRotationT() {
         return rotationT;
     }
 
-    public void TrySetInput(float x, float z) { throw new NotImplementedException(); }
+    public void TrySetInput(float x, float z) {
+        if (CanMove()) {
+            input.x = Mathf.Clamp(x, -1f, 1f);
+            input.z = Mathf.Clamp(z, -1f, 1f);
+        }
+    }
+
+    public void SetStance(int stanceIndex) {
+        stance = manager.stances[stanceIndex];
+        BoxCollider box = mainCollider as BoxCollider;
+        if (box) {
+            box.size = new Vector3(box.size.x, stance.capsuleHeight, box.size.z);
+            box.center = new Vector3(0f, stance.capsuleHeight * 0.5f, 0f);
+        }
+        originT.localPosition = stance.offset;
+    }
+
+    public override int GetStanceIndex() {
+        return stance.index;
+    }
+
+    public bool Jump() {
+        if (!CanMove() || curTransport || !Physics.Raycast(GetPosition() + Vector3.up * 0.1f, Vector3.down, 0.2f, MaskIndex.hardMask))
+            return false;
+        positionRB.velocity += Vector3.up * 5f;
+        return true;
+    }
+
+    public override void Spawn(Vector3 position, Quaternion rotation, Transform placeT) {
+        SetStance(StanceIndex.Stand);
+        base.Spawn(position, rotation, placeT);
+    }
+
+    public override void ShDie() {
+        if (curTransport)
+            ExitTransport();
+        SetStance(StanceIndex.KnockedOut);
+        SetEquipable(manager.hands.index);
+        base.ShDie();
+    }
 
     public void ZeroInputs() {
         input = Vector3.zero;
@@ -155,13 +223,55 @@ public class ShPlayer : ShMovable {
         return ownedPlace != null && GetPlace() == ownedPlace;
     }
 
-    public int ApartmentCount() { throw new NotImplementedException(); }
+    public int ApartmentCount() {
+        int count = 0;
+        if (ownedPlace != null)
+            foreach (Transform t in ownedPlace.transform)
+                if (t.GetComponent<ShFurniture>())
+                    count++;
+        return count;
+    }
+
+    public new void SetParent(Transform placeT) {
+        Transform old = GetParent();
+        placeT.gameObject.SetActive(true);
+        base.SetParent(placeT);
+        if (IsClientMain() && old != placeT)
+            old.gameObject.SetActive(false);
+    }
+
+    public void EnterTransport(ShTransport transport, byte seat) {
+        transport.riders[seat] = this;
+        curTransport = transport;
+        ZeroInputs();
+        StartCoroutine(Ride(transport, seat));
+    }
+
+    IEnumerator Ride(ShTransport transport, byte seat) {
+        while (curTransport == transport && transport.riders[seat] == this) {
+            SetTransform(transport.seats[seat].position, transport.seats[seat].rotation, true);
+            yield return null;
+        }
+    }
+
+    public void ExitTransport() {
+        curTransport.riders[Array.IndexOf(curTransport.riders, this)] = null;
+        curTransport.ResetInputs();
+        curTransport = null;
+    }
 
     public void SetEquipable(int itemIndex) {
         if (curEquipable)
             Destroy(curEquipable.gameObject);
         curEquipable = Instantiate(manager.GetEntity<ShEquipable>(itemIndex), originT, false);
         curEquipable.InitializeOnPlayer(this);
+        StartCoroutine(Switching());
+    }
+
+    IEnumerator Switching() {
+        switching = true;
+        yield return new WaitForSeconds(switchTime);
+        switching = false;
     }
 
     public void SetWearable(int itemIndex) {
@@ -180,12 +290,39 @@ public class ShPlayer : ShMovable {
                 armor += w.protection;
     }
 
-    public void StartEffect(byte effectIndex) { throw new NotImplementedException(); }
-    public void Consume(int itemIndex) { throw new NotImplementedException(); }
-    public void Fire() { throw new NotImplementedException(); }
+    public void StartEffect(byte effectIndex) {
+        PlayerEffect effect = effects[effectIndex];
+        effect.active = true;
+        effect.expire = Time.time + effect.maxTime;
+        currentEffect = effectIndex;
+        if (manager.isServer)
+            svPlayer.Send(SendTo.Self, Channel.Reliable, ClPacket.Effect, effectIndex);
+        else if (clPlayer.isMain)
+            manager.mainCamera.StartCameraEffects(effectIndex);
+        StartCoroutine(EndEffect(effect));
+    }
+
+    IEnumerator EndEffect(PlayerEffect effect) {
+        while (Time.time < effect.expire)
+            yield return null;
+        effect.active = false;
+    }
+
+    public void Consume(int itemIndex) {
+        ShConsumable consumable = manager.GetEntity<ShConsumable>(itemIndex);
+        health = Mathf.Min(health + consumable.healthBoost, maxStat);
+        for (int i = 0; i < stats.Length; i++)
+            stats[i] = Mathf.Clamp01(stats[i] + consumable.statBoost[i]);
+    }
+    public void Fire() {
+        if (curTransport)
+            curTransport.Fire();
+        else
+            curEquipable.Use();
+    }
 
     public void AddCrime(byte crimeIndex, ShPlayer witness) {
-        offenses.Add(new Offense(manager, crimeIndex, witness, false));
+        offenses.Add(new Offense(manager, crimeIndex, witness, curWearables[(int)WearableType.Face].index != manager.nullWearable[(int)WearableType.Face].index));
         UpdateWanted();
     }
 
@@ -195,6 +332,7 @@ public class ShPlayer : ShMovable {
     }
 
     void UpdateWanted() {
+        offenses.RemoveAll(o => Time.time - o.commitTime > o.AdjustedExpiration());
         wantedLevel = Mathf.Min(offenses.Count, 5);
         wantedNormalized = wantedLevel / 5f;
     }
@@ -215,6 +353,7 @@ public class ShPlayer : ShMovable {
         NetworkReader reader = new NetworkReader(data);
         for (int i = 0; i < data.Length / 8; i++)
             AddItem(myItems, reader.ReadInt32(), reader.ReadInt32());
+        UpdateWeight();
         if (IsClientMain())
             manager.clManager.RefreshListMenu<InventoryMenu>();
     }
@@ -225,7 +364,25 @@ public class ShPlayer : ShMovable {
             SetWearable(reader.ReadInt32());
     }
 
-    public void RequestAdd(ShPlayer requester, RequestItem item) { throw new NotImplementedException(); }
-    public void RequestRemove(ShPlayer requester) { throw new NotImplementedException(); }
-    public void RemoveWitness(ShPlayer witness) { throw new NotImplementedException(); }
+    public void RequestAdd(ShPlayer requester, RequestItem item) {
+        requests[requester] = item;
+        if (IsClientMain()) {
+            manager.clManager.ShowGameMessage(requester.username + " requests " + item.item.itemName);
+            manager.clManager.RefreshListMenu<RequestsMenu>();
+        }
+    }
+
+    public void RequestRemove(ShPlayer requester) {
+        requests.Remove(requester);
+        if (IsClientMain())
+            manager.clManager.RefreshListMenu<RequestsMenu>();
+    }
+    public void RemoveWitness(ShPlayer witness) {
+        foreach (Offense o in offenses)
+            if (o.witness == witness) {
+                o.witness = null;
+                o.witnessType = Offense.WitnessType.Killed;
+            }
+        UpdateWanted();
+    }
 }

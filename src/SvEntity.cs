@@ -181,6 +181,18 @@ public class SvEntity : MonoBehaviour
             SetRandomItems();
 
         entity.DestroyExtras();
+
+        if (destroyAfter > 0f)
+            StartCoroutine(DestroyAfter());
+
+        if (randomSpawn)
+            Despawn();
+    }
+
+    IEnumerator DestroyAfter()
+    {
+        yield return new WaitForSeconds(destroyAfter);
+        entity.Destroy();
     }
 
     // Sets the NPC's initial inventory myItems. They spice up society.

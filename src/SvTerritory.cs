@@ -15,11 +15,8 @@ public class SvTerritory : SvEntity
     [System.NonSerialized] public int attackersKilled, defendersKilled;
 	#endregion
 
-    // Overrides the subscribedPlayers so that it's not null (territory avoids being checked for local state managament).
     public override void Initialize()
     {
-        subscribedPlayers = new IDCollection<ShEntity>();
-
         // Set the local actions.
         svManager.SetTerritory(entity.GetPosition(), territory);
         base.Initialize();

@@ -62,7 +62,13 @@ namespace UnityEngine
 
     public static class Resources
     {
-        public static Object Load(string path) => null;
+        // The resources folder is the root object named "Resources": a path names its descendants.
+        public static Object Load(string path)
+        {
+            Transform t = PlayerLoop.all.Find(g => g && g.name == "Resources" && g.transform.parent0 == null)?.transform;
+            foreach (string name in path.Split('/')) t = t?.kids.Find(k => k.name == name);
+            return t?.gameObject;
+        }
     }
 
     public class GUI

@@ -66,6 +66,15 @@ namespace UnityEngine
                     else if (cmd == "hold") Input.Hold(k);
                     else Input.Release(k);
                     break;
+                case "mouse":
+                    var m = arg.Split(' ');
+                    if (m.Length == 2 && float.TryParse(m[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float mx) && float.TryParse(m[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float my))
+                    {
+                        Input.axes["Mouse X"] = mx;
+                        Input.axes["Mouse Y"] = my;
+                    }
+                    else err = "not a mouse move: " + arg;
+                    break;
                 case "wait":
                     if (float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out float w)) until = Time.realtimeSinceStartup + w;
                     else err = "not a number: " + arg;

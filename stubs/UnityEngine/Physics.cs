@@ -97,9 +97,69 @@ namespace UnityEngine
             return false;
         }
 
+        static (Vector3 min, Vector3 max) Aabb(Vector3[] b)
+        {
+            var e = new Vector3(Math.Abs(b[1].x) + Math.Abs(b[2].x) + Math.Abs(b[3].x), Math.Abs(b[1].y) + Math.Abs(b[2].y) + Math.Abs(b[3].y), Math.Abs(b[1].z) + Math.Abs(b[2].z) + Math.Abs(b[3].z));
+            return (b[0] - e, b[0] + e);
+        }
+
+        // Moves each body by its velocity under gravity and drag; a falling body comes to rest on the top of a collider without a body.
+        static void Move(List<BoxCollider> all)
+        {
+            float dt = Time.fixedDeltaTime;
+            var ground = all.FindAll(c => c.GetComponentInParent<Rigidbody>() == null).ConvertAll(c => Aabb(c.Box()));
+            foreach (var rb in Object.FindObjectsOfType<Rigidbody>())
+            {
+                if (rb.isKinematic) continue;
+                var t = rb.transform;
+                Vector3 v = (rb.velocity + gravity * dt) * (1 / (1 + rb.drag * dt)), step = v * dt, min = t.position, max = min;
+                var wheels = rb.GetComponentsInChildren<WheelCollider>();
+                if (wheels.Length > 0) step = (v = Roll(rb, wheels, v, dt)) * dt;
+                foreach (var c in rb.GetComponentsInChildren<BoxCollider>())
+                    if (c.enabled && c.GetComponentInParent<Rigidbody>() == rb)
+                    {
+                        var a = Aabb(c.Box());
+                        min = new Vector3(Math.Min(min.x, a.min.x), Math.Min(min.y, a.min.y), Math.Min(min.z, a.min.z));
+                        max = new Vector3(Math.Max(max.x, a.max.x), Math.Max(max.y, a.max.y), Math.Max(max.z, a.max.z));
+                    }
+                foreach (var g in ground)
+                    if (v.y <= 0 && g.max.y <= min.y + 0.05f && g.max.y > min.y + step.y && g.min.x < max.x && g.max.x > min.x && g.min.z < max.z && g.max.z > min.z)
+                    {
+                        step.y = g.max.y - min.y;
+                        v.y = 0;
+                    }
+                t.position += step;
+                rb.velocity = v;
+                float w = rb.angularVelocity.magnitude;
+                if (w > 0)
+                {
+                    t.rotation = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, rb.angularVelocity * (1 / w)) * t.rotation;
+                    rb.angularVelocity *= 1 / (1 + rb.angularDrag * dt);
+                }
+            }
+        }
+
+        // A body on wheels rolls along its forward axis: the torques over the wheel radius push or brake it, the first wheel's steer angle turns it.
+        static Vector3 Roll(Rigidbody rb, WheelCollider[] wheels, Vector3 v, float dt)
+        {
+            var t = rb.transform;
+            float speed = Vector3.Dot(v, t.forward), force = 0, brake = 0, wheelbase = Math.Max(1, Vector3.Dot(wheels[0].transform.position - wheels[wheels.Length - 1].transform.position, t.forward));
+            foreach (var w in wheels)
+            {
+                force += w.motorTorque / w.radius;
+                brake += w.brakeTorque / w.radius;
+                w.rpm = speed * 60 / (2 * Mathf.PI * w.radius);
+            }
+            speed += force / rb.mass * dt;
+            speed -= Math.Sign(speed) * Math.Min(Math.Abs(speed), brake / rb.mass * dt);
+            t.rotation = Quaternion.AngleAxis(speed * dt * Mathf.Rad2Deg * (float)Math.Tan(wheels[0].steerAngle * Mathf.Deg2Rad) / wheelbase, t.up) * t.rotation;
+            return t.forward * speed + new Vector3(0, v.y, 0);
+        }
+
         internal static void Step()
         {
             var all = Colliders(-1);
+            Move(all);
             var box = all.ConvertAll(c => c.Box());
             var body = all.ConvertAll(Body);
             var now = new HashSet<(BoxCollider a, BoxCollider b)>();
@@ -159,7 +219,7 @@ namespace UnityEngine
         public float brakeTorque { get; set; }
         public float steerAngle { get; set; }
         public float radius { get; set; } = 0.5f;
-        public float rpm => 0;
+        public float rpm { get; internal set; }
 
         public bool GetGroundHit(out WheelHit hit)
         {

@@ -1,0 +1,141 @@
+using System;
+using Xunit;
+
+// J34-J37: buying, driving, lockpicking and repairing cars, the siren and the horn.
+public class VehicleTests
+{
+    // Turns the player by yaw degrees (mouse X; 3 degrees a unit) and opens the action menu of what it looks at, until it shows text.
+    public static string Menu(GameProcess c, float yaw, string text)
+    {
+        if (yaw != 0) c.Run("mouse " + (yaw / 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + " 0");
+        for (int i = 0; ; i++)
+        {
+            c.Run("key Mouse2");
+            string look = c.Run("look");
+            if (look.Contains(text)) return look;
+            Assert.True(i < 20, look);
+            c.Run("key Mouse2");
+            c.Run("wait 0.5");
+        }
+    }
+
+    public static void Click(GameProcess c, string button, string text)
+    {
+        c.Run("click " + button);
+        Assert.Contains(text, Play.Look(c, text));
+    }
+
+    [Fact]
+    public void BuyAskValueLockUnlock()
+    {
+        string dir = GameProcess.TempDir();
+        using (var server = AccountTests.Server(dir))
+        using (var c = Play.Client(dir))
+        {
+            Play.Register(c, "buyer");
+            Menu(c, 217.5f, "\"Get Value\"");
+            Click(c, "Get Value", "Value: $600");
+            Menu(c, 0, "\"Buy\"");
+            Click(c, "Buy", "-600 Money");
+            Menu(c, 0, "\"Unlock\"");
+            c.Run("click Unlock");
+            Menu(c, 0, "\"Lock\"");
+            c.Run("click Lock");
+            Menu(c, 0, "\"Unlock\"");
+            c.Run("key Mouse2");
+            Menu(c, 77.5f, "\"Buy\"");
+            Click(c, "Buy", "Not enough funds");
+        }
+    }
+
+    [Fact]
+    public void DriveRideAlongGetOut()
+    {
+        string dir = GameProcess.TempDir();
+        using (var server = AccountTests.Server(dir))
+        using (var driver = Play.Client(dir))
+        using (var rider = Play.Client(dir))
+        using (var watcher = Play.Client(dir))
+        {
+            Play.Register(driver, "driver");
+            Play.Register(rider, "rider");
+            Play.Register(watcher, "watcher");
+            Menu(driver, 217.5f, "\"Buy\"");
+            driver.Run("click Buy");
+            Menu(driver, 0, "\"Unlock\"");
+            driver.Run("click Unlock");
+            Menu(driver, 0, "\"Drive\"");
+            driver.Run("click Drive");
+            Assert.DoesNotContain("\"Drive\"", Menu(rider, 217.5f, "\"Passenger\""));
+            rider.Run("click Passenger");
+            Menu(rider, 0, "\"Get Out\"");
+            rider.Run("key Mouse2");
+            watcher.Run("mouse 72.5 0");
+            watcher.Run("key Mouse2");
+            Assert.DoesNotContain("Inventory", watcher.Run("look"));
+            watcher.Run("key Mouse2");
+            driver.Run("hold W");
+            driver.Run("wait 3");
+            driver.Run("release W");
+            Menu(watcher, 0, "\"Inventory\"");
+            Menu(driver, 0, "\"Get Out\"");
+            driver.Run("click Get Out");
+            Menu(rider, 0, "\"Get Out\"");
+            rider.Run("click Get Out");
+            Assert.Contains("\"Drive\"", Menu(rider, -127.5f, "\"Passenger\""));
+        }
+    }
+
+    [Fact]
+    public void LockpickAndRepair()
+    {
+        string dir = GameProcess.TempDir();
+        using (var server = AccountTests.Server(dir))
+        using (var c = Play.Client(dir))
+        {
+            Play.Register(c, "thief");
+            Assert.DoesNotContain("Lockpick\"", Menu(c, 295, "\"Buy\""));
+            c.Run("key Mouse2");
+            Menu(c, -92.5f, "\"Collect\"");
+            Click(c, "Collect", "1 Lockpick");
+            Menu(c, 92.5f, "\"Lockpick\"");
+            c.Run("click Lockpick");
+            Assert.Contains("[Text] bar", Play.Look(c, "[Text] bar"));
+            Assert.DoesNotContain("[Text] bar", Menu(c, 0, "\"Drive\""));
+        }
+    }
+
+    // What a client's speaker played (bytes: 4 a sample; the horn's clip has 800 samples, the siren's 1600).
+    static long Heard(string speaker) => System.IO.File.Exists(speaker) ? new System.IO.FileInfo(speaker).Length : 0;
+
+    [Fact]
+    public void SirenAndHornReachOthers()
+    {
+        string dir = GameProcess.TempDir(), speaker = System.IO.Path.Combine(dir, "speaker");
+        using (var server = AccountTests.Server(dir))
+        using (var driver = Play.Client(dir))
+        {
+            Environment.SetEnvironmentVariable("SPEAKER", speaker);
+            var listener = Play.Client(dir);
+            Environment.SetEnvironmentVariable("SPEAKER", null);
+            using (listener)
+            {
+                Play.Register(driver, "officer");
+                Play.Register(listener, "listener");
+                Menu(driver, 315, "\"Drive\"");
+                driver.Run("click Drive");
+                Assert.DoesNotContain("Siren Off", Menu(driver, 0, "\"Siren On\""));
+                driver.Run("click Siren On");
+                Assert.DoesNotContain("Siren On", Menu(driver, 0, "\"Siren Off\""));
+                listener.Run("wait 1");
+                Assert.Equal(6400, Heard(speaker));
+                driver.Run("click Siren Off");
+                Menu(driver, 0, "\"Siren On\"");
+                driver.Run("key Mouse2");
+                driver.Run("key H");
+                listener.Run("wait 1");
+                Assert.Equal(9600, Heard(speaker));
+            }
+        }
+    }
+}

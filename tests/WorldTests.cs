@@ -1,0 +1,119 @@
+using System;
+using System.Text.RegularExpressions;
+using Xunit;
+
+// J9-J12, J16: registered players in the world: loading, HUD, pause, chat and the function keys.
+public class WorldTests
+{
+    static readonly string[] names = { "alice", "bob" };
+
+    static void World(int clients, Action<GameProcess[]> test)
+    {
+        string dir = GameProcess.TempDir();
+        using (var server = Play.Server(dir))
+        {
+            var p = new GameProcess[clients];
+            try
+            {
+                for (int i = 0; i < clients; i++)
+                {
+                    p[i] = Play.Client(GameProcess.TempDir());
+                    Play.Register(p[i], names[i]);
+                }
+                test(p);
+            }
+            finally { foreach (var c in p) c?.Dispose(); }
+        }
+    }
+
+    static int Clock(string look)
+    {
+        Match m = Regex.Match(look, "clockText \"(\\d\\d):(\\d\\d)\"");
+        Assert.True(m.Success);
+        return int.Parse(m.Groups[1].Value) * 60 + int.Parse(m.Groups[2].Value);
+    }
+
+    [Fact]
+    public void WorldLoadsWithPlayersHudAndServerClock()
+    {
+        World(2, p =>
+        {
+            int minutes = Math.Abs(Clock(p[0].Run("look")) - Clock(p[1].Run("look")));
+            Assert.True(Math.Min(minutes, 1440 - minutes) <= 3, "clocks differ by " + minutes + " min");
+            p[1].Run("key Tab");
+            string look = Play.Look(p[1], "alice");
+            Assert.Contains("[Text] nameLabel \"alice\"", look);
+            Assert.Contains("[Text] nameLabel \"bob\"", look);
+            Assert.Contains("[Text] jobLabel \"Citizen\"", look);
+        });
+    }
+
+    [Fact]
+    public void PauseAndDisconnectRemovesTheAvatar()
+    {
+        World(2, p =>
+        {
+            p[0].Run("key Escape");
+            Assert.Contains("[Button] Disconnect", p[0].Run("look"));
+            p[0].Run("key Escape");
+            Assert.DoesNotContain("Disconnect", p[0].Run("look"));
+            p[0].Run("key Escape");
+            p[0].Run("click Disconnect");
+            Assert.Contains("[Button] Multiplayer", Play.Look(p[0], "Multiplayer"));
+            p[1].Run("wait 1");
+            p[1].Run("key Tab");
+            string look = Play.Look(p[1], "nameLabel");
+            Assert.Contains("[Text] nameLabel \"bob\"", look);
+            Assert.DoesNotContain("alice", look);
+        });
+    }
+
+    [Fact]
+    public void HudShowsStatsMessagesAndLegend()
+    {
+        World(1, p =>
+        {
+            string look = Play.Look(p[0], "HP \"100\"");
+            Assert.Contains("[Text] HP \"100\"\n[Text] HGR \"1\"\n[Text] VIT \"1\"\n[Text] SPL \"1\"", look);
+            Assert.Contains("[Text] messageText \"New Role: Citizen\"\n[Text] messageText \"Work as Citizen\"", look);
+            Assert.Contains("[Text] locationText", look);
+        });
+    }
+
+    [Fact]
+    public void ChatReachesOthersAndOverTheHead()
+    {
+        World(2, p =>
+        {
+            p[0].Run("key T");
+            p[0].Run("type inputField hello all");
+            p[0].Run("key Return");
+            Assert.Contains("[Text] messageText \"<color=#FFFFFF>alice</color>: hello all\"", Play.Look(p[1], "hello all"));
+            p[0].Run("key Y");
+            p[0].Run("type inputField near you");
+            p[0].Run("key Return");
+            Assert.Contains("[Text] messageText \"near you\"", Play.Look(p[0], "near you"));
+            Assert.Contains("[Text] alice \"near you\"", Play.Look(p[1], "near you"));
+            p[0].Run("key T");
+            Assert.Contains("[Input] inputField", p[0].Run("look"));
+            p[0].Run("key Return");
+            Assert.DoesNotContain("inputField", p[0].Run("look"));
+            p[1].Run("wait 1");
+            Assert.Single(Regex.Matches(p[1].Run("look"), "alice</color>"));
+        });
+    }
+
+    [Fact]
+    public void FunctionKeysOpenTheServersPanel()
+    {
+        World(1, p =>
+        {
+            p[0].Run("key F1");
+            Assert.Contains("[Text] text \"F1\"", Play.Look(p[0], "\"F1\""));
+            p[0].Run("key F12");
+            string look = Play.Look(p[0], "\"F12\"");
+            Assert.Contains("[Text] text \"F12\"", look);
+            Assert.DoesNotContain("\"F1\"", look);
+        });
+    }
+}
