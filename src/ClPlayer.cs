@@ -109,13 +109,13 @@ public class ClPlayer : ClMovable {
         actions.Add(new Action("Furniture", SelfTest, clManager.ShowFurnitureInventory));
         actions.Add(new Action("Invite", InviteTest, InviteAction));
         actions.Add(new Action("Kick Out", KickOutTest, KickOutAction));
-        actions.Add(new Action("Hands Up", () => OtherTest() && player.CanMove() && !Surrendered(), () => SendID(MessageTypes.HandsUp)));
-        actions.Add(new Action("Search", () => OtherTest() && (Surrendered() || !player.CanMove()), () => SendID(MessageTypes.Search)));
-        actions.Add(new Action("Restrain", () => OtherTest() && Surrendered() && !player.IsRestrained() && clManager.myPlayer.HasItem(player.manager.handcuffs.index), () => SendID(MessageTypes.Restrict)));
+        actions.Add(new Action("Hands Up", () => !isMain && player.CanMove() && !Surrendered(), () => SendID(MessageTypes.HandsUp)));
+        actions.Add(new Action("Search", () => !isMain && (Surrendered() || !player.CanMove()), () => SendID(MessageTypes.Search)));
+        actions.Add(new Action("Restrain", () => !isMain && Surrendered() && !player.IsRestrained() && clManager.myPlayer.HasItem(player.manager.handcuffs.index), () => SendID(MessageTypes.Restrict)));
         actions.Add(new Action("Free", () => !isMain && player.IsRestrained(), () => SendID(Police() ? MessageTypes.Unrestrict : MessageTypes.Free)));
         actions.Add(new Action("Crimes", SelfTest, () => SendID(MessageTypes.ShowCrimes)));
         actions.Add(new Action("Show Crimes", () => !isMain && Police(), () => SendID(MessageTypes.ShowCrimes)));
-        actions.Add(new Action("Drug Test", () => OtherTest() && Police(), () => SendID(MessageTypes.DrugTest)));
+        actions.Add(new Action("Drug Test", () => !isMain && Police(), () => SendID(MessageTypes.DrugTest)));
         actions.Add(new Action("Put In Car", () => !isMain && player.IsRestrained() && !player.curTransport && Car(), () => clManager.SendToServer(Channel.Reliable, MessageTypes.Embark, player.ID, Car().ID)));
         actions.Add(new Action("Jail", () => !isMain && Police() && player.IsRestrained(), () => SendID(MessageTypes.PlaceInJail)));
         actions.Add(new Action("Get Job", () => Employer() && player.job.jobIndex != clManager.myPlayer.job.jobIndex, () => SendID(MessageTypes.GetJob)));
@@ -143,7 +143,7 @@ public class ClPlayer : ClMovable {
         byte seat;
         foreach (ShEntity e in player.manager.entities) {
             ShTransport t = e as ShTransport;
-            if (t && !t.IsDead() && t.EmptyPassenger(out seat) && clManager.myPlayer.Distance(t) < 8f)
+            if (t && (t.state == 0 || t.owner == clManager.myPlayer) && !t.IsDead() && t.EmptyPassenger(out seat) && clManager.myPlayer.Distance(t) < 8f)
                 return t;
         }
         return null;

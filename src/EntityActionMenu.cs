@@ -1,6 +1,7 @@
-// The action menu of the highlighted entity, or of the own player when nothing is highlighted.
+// The action menu of the highlighted entity, followed by the player's own actions.
 public class EntityActionMenu : ActionMenu {
     public void InitializeEntityActionMenu(ShManager manager, ShEntity entity) {
-        FillActions(manager, (entity ? entity : manager.clManager.myPlayer).clEntity);
+        if (entity) FillActions(manager, entity.clEntity);
+        FillActions(manager, manager.clManager.myPlayer.clEntity);
     }
 }

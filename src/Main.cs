@@ -63,6 +63,7 @@ public static class Program
         Property(manager, prefabs);
         Events(manager, prefabs);
         Crime(manager, prefabs);
+        AI(manager, prefabs);
     }
 
     static void Sky(ClManager clManager)
@@ -376,6 +377,7 @@ public static class Program
         ShItem leaves = (ShItem)Entity("Leaves", typeof(ShDrugMaterial), typeof(SvDrugMaterial), typeof(ClDrugMaterial), 0.5f, 0.5f, 15);
         ShSeed seed = (ShSeed)Entity("Seed", typeof(ShSeed), typeof(SvSeed), typeof(ClSeed), 0.5f, 0.5f, 20);
         seed.placeableEntity = leaves.gameObject;
+        leaves.GetComponent<BoxCollider>().center = new Vector3(0, 0.5f, 0);
         Set(seed, "growTime", 5f);
         ShPhone phone = (ShPhone)Entity("Phone", typeof(ShPhone), typeof(SvPhone), typeof(ClPhone), 0.5f, 0.5f, 800);
         Set(phone, "menu", UI(prefabs, typeof(PhoneMenu), "", "button", UI(prefabs, typeof(ClPhoneCallButton), "")));
@@ -420,8 +422,6 @@ public static class Program
         keeper.shop = true;
         keeper.svPlayer.stop = true;
         keeper.svPlayer.itemOptions = Stock(apple, 10, seed, 10, weed, 5, phone, 3, manager.money, 2000);
-        keeper.GetComponent<BoxCollider>().center = Vector3.up;
-        keeper.GetComponent<BoxCollider>().size = new Vector3(1, 2, 1);
         entities.Add(keeper);
         manager.entityArray = entities.ToArray();
         Transform spawn = manager.spawnT.GetChild(0), outside = manager.places[0].transform;
@@ -464,7 +464,12 @@ public static class Program
             ShEntity e = (ShEntity)parts[0];
             e.index = 400 + entities.Count - manager.entityArray.Length;
             e.svEntity.itemOptions = new ItemOption[0];
-            if (e is ShItem item) item.itemName = name;
+            if (e is ShItem item)
+            {
+                item.itemName = name;
+                item.sortIndex = e.index;
+                item.weight = 1f;
+            }
             entities.Add(e);
             return e;
         }
@@ -492,24 +497,26 @@ public static class Program
             "beepSound", vault.gameObject.AddComponent<AudioSource>(), "bombSound", vault.gameObject.AddComponent<AudioSource>(), "explosionParticles", vault.gameObject.AddComponent<ParticleSystem>());
         Put(vault, 262.5f, 3f);
         manager.bomb = (ShItem)Entity("Bomb", typeof(ShEquipable), typeof(SvEquipable), typeof(ClEquipable), 0);
-        manager.bomb.value = 500;
+        manager.bomb.value = 300;
         ShExtinguisher extinguisher = (ShExtinguisher)Entity("Extinguisher", typeof(ShExtinguisher), typeof(SvExtinguisher), typeof(ClExtinguisher), 0);
         Set(extinguisher, "effectiveness", 20f, "useSound", extinguisher.gameObject.AddComponent<AudioSource>(), "useDelay", 0.5f);
         extinguisher.range = 8f;
         extinguisher.value = 200;
         manager.extinguisher = extinguisher;
         manager.jobInfo[JobIndex.Firefighter].rankItems = new[] { new RankItems { items = new[] { new InventoryItem(extinguisher, 1) } } };
-        foreach (Transform t in prefabs)
-            if (t.name == "Shopkeeper")
-            {
-                SvPlayer keeper = t.GetComponent<SvPlayer>();
-                keeper.itemOptions = new List<ItemOption>(keeper.itemOptions) { new ItemOption { option = manager.bomb, chance = 1f, minCount = 3, maxCount = 4 } }.ToArray();
-            }
+        foreach (Transform parent in new[] { prefabs, outside })
+            foreach (Transform t in parent)
+                if (t.name.StartsWith("Shopkeeper"))
+                {
+                    SvPlayer keeper = t.GetComponent<SvPlayer>();
+                    keeper.itemOptions = new List<ItemOption>(keeper.itemOptions) { new ItemOption { option = manager.bomb, chance = 1f, minCount = 3, maxCount = 4 } }.ToArray();
+                }
         ShEntity fire = Entity("Fire", typeof(ShFire), typeof(SvFire), typeof(ClFire), 1f);
         fire.gameObject.tag = ShManager.fireTag;
         fire.gameObject.layer = LayerIndex.onlyRaycastLayer;
         Set(fire.svEntity, "radius", 4f);
         manager.firePrefab = fire.gameObject;
+        Put(fire, 112.5f, 50f);
         manager.deathZonePrefab = Entity("DeathZone", typeof(ShDeathZone), typeof(SvDeathZone), typeof(ClDeathZone), 0).gameObject;
         manager.bounds = new Bounds(Vector3.zero, new Vector3(200, 0, 200));
         GameObject marker = Child(prefabs, "MapMarker").gameObject;
@@ -640,6 +647,7 @@ public static class Program
         Interior("Apartment", new Vector3(300, 50, 100), typeof(ShApartment), typeof(SvApartment), typeof(ClApartment), 900, 345);
         ShFurniture chair = (ShFurniture)Prefab("Chair", new Vector3(1, 1, 1), typeof(ShFurniture), typeof(SvFurniture), typeof(ClFurniture));
         chair.value = 50;
+        chair.GetComponent<BoxCollider>().center = Vector3.up;
         chair.ammoItem = chair;
         Set(chair, "useSound", chair.gameObject.AddComponent<AudioSource>(), "fireAnimation", false);
     }
@@ -705,7 +713,7 @@ public static class Program
         }
         Transform outside = manager.places[0].transform, spawn = manager.spawnT.GetChild(0);
         Box(Child(outside, "Terrain"), new Vector3(4000, 1, 4000)).center = new Vector3(0, -0.5f, 0);
-        ShItem ammo = (ShItem)Entity("Pistol Ammo", typeof(ShEquipable), typeof(SvEquipable), typeof(ClEquipable), 1);
+        ShItem ammo = (ShItem)Entity("Ammo", typeof(ShEquipable), typeof(SvEquipable), typeof(ClEquipable), 1);
         ammo.weight = 0.01f;
         AudioSource sound = ammo.gameObject.AddComponent<AudioSource>();
         ShGun pistol = (ShGun)Entity("Pistol", typeof(ShGun), typeof(SvGun), typeof(ClGun), 200, "ammoItem", ammo, "clipSize", 12, "damage", 25f, "range", 100f, "useDelay", 0.25f,
@@ -770,7 +778,7 @@ public static class Program
         Put(jail, 180, 30);
         ShEntity safe = Entity("Safe", typeof(ShSafe), typeof(SvSafe), typeof(ClSafe));
         safe.gameObject.AddComponent<MeshRenderer>();
-        Box(safe.transform, Vector3.one);
+        Box(safe.transform, new Vector3(1, 2, 1));
         safe.hasInventory = true;
         safe.svEntity.itemOptions = new[] { new ItemOption { option = manager.money, chance = 1f, minCount = 500, maxCount = 501 } };
         Put(safe, 157.5f, 3);
@@ -790,6 +798,120 @@ public static class Program
         ShItem pistol = (ShItem)Array.Find(manager.entityArray, e => e.name == "Pistol");
         manager.jobInfo[JobIndex.Police].rankItems = new[] { new RankItems { items = new[] { new InventoryItem(manager.handcuffs, 3) } }, new RankItems { items = new[] { new InventoryItem(pistol, 1) } } };
         manager.jobInfo[JobIndex.Paramedic].rankItems = new[] { new RankItems { items = new[] { new InventoryItem(manager.defibrillator, 1) } } };
+        manager.entityArray = entities.ToArray();
+    }
+
+    // The NPC district 600 m east of the spawn (J56-J60, indices from 800): walkways, two one-way ring roads crossing at two lights, the NPC
+    // pools in RandomIndex order with their cars, a police, medic and fire post, a parked police car, a fire and the SpecOps goal marker.
+    static void AI(ShManager manager, Transform prefabs)
+    {
+        List<ShEntity> entities = new List<ShEntity>(manager.entityArray);
+        Place outside = manager.places[0];
+        Vector3 c = new Vector3(600, 0, 0);
+        void Link(WaypointNode a, WaypointNode b) => a.neighbors = new List<WaypointNode>(a.neighbors) { b }.ToArray();
+        // A walkway ring runs both ways; a road ring runs one way, its corners cut 8 m back so that cars turn 45 degrees at a time.
+        WaypointNode[] Ring(Transform parent, bool twoWay, params float[] xz)
+        {
+            int n = xz.Length / 2;
+            Vector3 At(int i) => c + new Vector3(xz[2 * (i % n)], 0, xz[2 * (i % n) + 1]);
+            List<Vector3> points = new List<Vector3>();
+            for (int i = n; i < 2 * n; i++)
+                if (twoWay)
+                    points.Add(At(i));
+                else
+                {
+                    points.Add(At(i) + (At(i - 1) - At(i)).normalized * 8);
+                    points.Add(At(i) + (At(i + 1) - At(i)).normalized * 8);
+                }
+            WaypointNode[] ring = new WaypointNode[points.Count];
+            for (int i = 0; i < ring.Length; i++)
+            {
+                Transform t = Child(parent, "Node");
+                t.position = points[i];
+                (ring[i] = t.gameObject.AddComponent<WaypointNode>()).neighbors = new WaypointNode[0];
+            }
+            for (int i = 0; i < ring.Length; i++)
+            {
+                Link(ring[i], ring[(i + 1) % ring.Length]);
+                if (twoWay) Link(ring[(i + 1) % ring.Length], ring[i]);
+            }
+            return ring;
+        }
+        WaypointNode[] inner = Ring(outside.playerWaypoints, true, -15, -15, 15, -15, 15, 15, -15, 15), outer = Ring(outside.playerWaypoints, true, -45, -45, 45, -45, 45, 45, -45, 45);
+        for (int i = 0; i < 4; i++)
+        {
+            Link(inner[i], outer[i]);
+            Link(outer[i], inner[i]);
+        }
+        Ring(outside.vehicleWaypoints, false, -60, 100, 20, 100, 20, 20, -60, 20);
+        Ring(outside.vehicleWaypoints, false, -20, 140, 60, 140, 60, 60, -20, 60);
+        foreach (Vector3 p in new[] { new Vector3(20, 0, 60), new Vector3(-20, 0, 100) })
+        {
+            Transform lights = Child(outside.transform, "Intersection");
+            lights.position = c + p;
+            lights.gameObject.layer = LayerIndex.junctionLayer;
+            lights.gameObject.tag = "Intersection";
+            Box(lights, new Vector3(8, 4, 8));
+        }
+        ShEntity Find(string name) => Array.Find(manager.entityArray, e => e.name == name);
+        ShTransport Vehicle(string from, string name)
+        {
+            ShTransport v = UnityEngine.Object.Instantiate(Find(from).gameObject, prefabs).GetComponent<ShTransport>();
+            v.name = name;
+            v.index = 800 + entities.Count - manager.entityArray.Length;
+            v.state = 0;
+            BoxCollider box = v.GetComponent<BoxCollider>();
+            box.center = new Vector3(0, 1.25f, 0);
+            box.size = new Vector3(2, 2.5f, 4.5f);
+            (v.svTransport.meshFilter = v.gameObject.AddComponent<MeshFilter>()).mesh = new Mesh { bounds = new Bounds(box.center, box.size) };
+            entities.Add(v);
+            return v;
+        }
+        GameObject[] cars = { Vehicle("Car", "Sedan").gameObject }, police = { Vehicle("PoliceCar", "Cruiser").gameObject };
+        byte[] jobs = { JobIndex.Citizen, JobIndex.Criminal, JobIndex.Police, JobIndex.Paramedic, JobIndex.Firefighter, JobIndex.GangsterRed, JobIndex.GangsterGreen, JobIndex.GangsterBlue, JobIndex.SpecOps };
+        int[] pools = { 4, 3, 2, 1, 1, 1, 1, 1, 1 };
+        manager.randomInfo = new RandomInfo[jobs.Length];
+        for (int i = 0; i < jobs.Length; i++)
+            manager.randomInfo[i] = new RandomInfo { jobIndex = jobs[i], poolSize = pools[i], vehicles = i == RandomIndex.Police ? police : cars };
+        foreach (WaypointGroup group in new WaypointGroup[] { manager.svManager.playerWorldWaypoints, manager.svManager.vehicleWorldWaypoints })
+        {
+            group.spawnRate = 0.25f;
+            group.loopLimit = 20;
+        }
+        manager.jobInfo[JobIndex.Criminal].rankItems = new[] { new RankItems { items = new[] { new InventoryItem((ShItem)Find("Bat"), 1) } } };
+        foreach (Transform parent in new[] { prefabs, outside.transform })
+            foreach (Transform t in parent)
+                if (t.GetComponent<SvPlayer>())
+                {
+                    t.GetComponent<SvPlayer>().waypointRange = 1.5f;
+                    t.GetComponent<SvPlayer>().pathfindRange = 6f;
+                }
+        foreach (GameObject skin in manager.skinPrefabs)
+            skin.GetComponent<SvPlayer>().itemOptions = new[] { new ItemOption { option = manager.money, chance = 1f, minCount = 20, maxCount = 200 } };
+        void Post(string name, byte job, float x, string item)
+        {
+            ShPlayer p = UnityEngine.Object.Instantiate(manager.skinPrefabs[0], outside.transform).GetComponent<ShPlayer>();
+            p.transform.position = c + new Vector3(x, 0, -30);
+            p.username = name;
+            p.spawnJobIndex = job;
+            p.svPlayer.stop = true;
+            p.svPlayer.itemOptions = new[] { new ItemOption { option = (ShItem)Find(item), chance = 1f, minCount = 3, maxCount = 4 } };
+        }
+        Post("Officer", JobIndex.Police, -10, "Handcuffs");
+        Post("Medic", JobIndex.Paramedic, 0, "Defibrillator");
+        Post("Fireman", JobIndex.Firefighter, 10, "Extinguisher");
+        UnityEngine.Object.Instantiate(police[0], outside.transform).transform.position = c + new Vector3(-20, 0, -1.5f);
+        UnityEngine.Object.Instantiate(manager.firePrefab, outside.transform).transform.position = c + new Vector3(30, 0, -30);
+        GameObject marker = Child(prefabs, "GoalMarker").gameObject;
+        marker.AddComponent<SpriteRenderer>();
+        ShEntity goal = marker.AddComponent<ShEntity>();
+        goal.index = 800 + entities.Count - manager.entityArray.Length;
+        Set(goal, "svEntity", marker.AddComponent<SvEntity>(), "clEntity", marker.AddComponent<ClEntity>());
+        Set(goal.svEntity, "entity", goal, "itemOptions", new ItemOption[0]);
+        Set(goal.clEntity, "entity", goal);
+        goal.enabled = goal.svEntity.enabled = goal.clEntity.enabled = false;
+        entities.Add(goal);
+        manager.svManager.markerGoalPrefab = marker;
         manager.entityArray = entities.ToArray();
     }
 

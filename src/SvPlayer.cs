@@ -183,16 +183,19 @@ public class SvPlayer : SvMovable {
     }
 
     IEnumerator AI() {
-        WaitForSeconds delay = new WaitForSeconds(0.1f);
+        float nextJobTime = 0f;
         bool moving = false;
         while (true) {
-            yield return delay;
+            yield return null;
             if (currentState != null && !player.IsDead())
                 currentState.UpdateState();
-            player.job.ServerCoroutine();
-            if (IsServerside() && player.IsDriving() && moving != player.curTransport.positionRB.velocity.sqrMagnitude > 1f) {
+            if (Time.time >= nextJobTime) {
+                nextJobTime = Time.time + 0.1f;
+                player.job.ServerCoroutine();
+            }
+            if (IsServerside() && player.IsDriving() && (moving ? player.curTransport.positionRB.velocity.magnitude < 0.5f : player.curTransport.positionRB.velocity.magnitude > 2f)) {
                 moving = !moving;
-                Debug.Log(player.username + (moving ? " drives on from " : " halts at ") + player.GetPosition());
+                Debug.Log(player.username + " (" + player.job.info.jobName + ")" + (moving ? " drives on from " : " halts at ") + player.GetPosition());
             }
         }
     }
@@ -204,7 +207,7 @@ public class SvPlayer : SvMovable {
         if (currentState != null)
             currentState.ExitState();
         currentState = states[index];
-        Debug.Log(player.username + ": " + currentState.GetType().Name);
+        Debug.Log(player.username + " (" + player.job.info.jobName + "): " + currentState.GetType().Name);
         currentState.EnterState();
         return true;
     }
@@ -262,8 +265,8 @@ public class SvPlayer : SvMovable {
     public int GetBestWeapon() {
         ShManager manager = player.manager;
         ShPlayer target = targetEntity as ShPlayer;
-        if (target && player.HasItem(manager.handcuffs.index) && player.job.info.groupIndex == GroupIndex.LawEnforcement &&
-            (!target.stance.functional || target.curEquipable.index == manager.surrender.index))
+        ShWeapon armed = target ? target.curEquipable as ShWeapon : null;
+        if (target && player.HasItem(manager.handcuffs.index) && player.job.info.groupIndex == GroupIndex.LawEnforcement && (!target.stance.functional || !armed || armed.damage <= 0f))
             return manager.handcuffs.index;
         ShWeapon best = manager.hands;
         foreach (InventoryItem i in player.myItems.Values) {
@@ -381,6 +384,8 @@ public class SvPlayer : SvMovable {
         if (player.IsDriving())
             SvExitTransport();
         SvSetEquipable(restrained.index);
+        if (IsServerside())
+            SetState(StateIndex.Restrained);
     }
 
     public override void Damage(DamageIndex type, float amount, ShPlayer attacker, Collider collider) {
@@ -436,7 +441,7 @@ public class SvPlayer : SvMovable {
     public void ApplyPrePlayerData() {
         player.username = playerData.username;
         passhash = playerData.passhash;
-        player.SetParent(player.GetParent().parent.GetChild(playerData.placeIndex));
+        player.GetPositionT().SetParent(player.GetParent().parent.GetChild(playerData.placeIndex));
         player.SetTransform(playerData.position, playerData.rotation, true);
     }
 
@@ -461,6 +466,8 @@ public class SvPlayer : SvMovable {
         SendStats();
         if (playerData.ownedApartment)
             RestoreApartment(playerData.apartmentEntities);
+        if (!player.IsOutside())
+            Send(SendTo.Self, Channel.Reliable, ClPacket.SetParent, player.GetPlace().GetIndex());
     }
 
     public void Save() {
@@ -487,6 +494,7 @@ public class SvPlayer : SvMovable {
         if (!player.manager.fixedPlaces.Contains(player.GetParent())) {
             ShDoor door = GetDoor().svDoor.other;
             data.position = door.spawnPoint.position;
+            data.rotation = door.spawnPoint.rotation;
             data.placeIndex = door.GetPlace().GetIndex();
         }
         string path = svManager.GetSavePath(player.username);
@@ -641,7 +649,7 @@ public class SvPlayer : SvMovable {
     public void SvEmbark(int targetID, int transportID) {
         ShPlayer target = Near(targetID);
         ShTransport transport = player.manager.FindByID<ShTransport>(transportID);
-        if (target && target.IsRestrained() && transport && player.Distance(transport) < 8f)
+        if (target && target.IsRestrained() && transport && (transport.state == 0 || transport.owner == player) && player.Distance(transport) < 8f)
             target.svPlayer.SvPassenger(transportID, false);
     }
 
@@ -978,6 +986,8 @@ public class SvPlayer : SvMovable {
         ShPlayer target = Near(targetID);
         if (target && target.CanMove() && !target.IsRestrained()) {
             target.svPlayer.Send(SendTo.Self, Channel.Reliable, ClPacket.HandsUp);
+            if (target.svPlayer.IsServerside())
+                target.svPlayer.SetState(StateIndex.Freeze);
             if (!LawEnforcement())
                 SvAddCrime(CrimeIndex.Intimidation, target);
         }
@@ -994,7 +1004,13 @@ public class SvPlayer : SvMovable {
     public void SvFree(int targetID) {
         ShPlayer target = targetID == player.ID ? player : Near(targetID);
         if (target && target.IsRestrained())
-            target.svPlayer.SvSetEquipable(player.manager.hands.index);
+            Uncuff(target);
+    }
+
+    void Uncuff(ShPlayer target) {
+        target.svPlayer.SvSetEquipable(player.manager.hands.index);
+        if (target.svPlayer.IsServerside())
+            target.svPlayer.ResetAI();
     }
 
     ShPlayer AdminTarget(int targetID) {
@@ -1021,7 +1037,7 @@ public class SvPlayer : SvMovable {
     public void SvUnrestrict(int targetID) {
         ShPlayer target = Near(targetID);
         if (target && target.IsRestrained() && LawEnforcement()) {
-            target.svPlayer.SvSetEquipable(player.manager.hands.index);
+            Uncuff(target);
             player.TransferItem(DeltaInv.AddToMe, player.manager.handcuffs.index, 1, true);
         }
     }

@@ -58,4 +58,48 @@ public class ApartmentTests
             Menu(guest, 0, "\"Preview\"");
         }
     }
+
+    [Fact]
+    public void FurnitureKeptOverLogOut()
+    {
+        string dir = GameProcess.TempDir();
+        using (var server = AccountTests.Server(dir))
+        {
+            using (var c = Play.Client(dir))
+            {
+                Play.Register(c, "decorator");
+                Menu(c, 345, "\"Buy\"");
+                c.Run("click Buy");
+                c.Run("mouse 0 25");
+                Menu(c, 0, "\"Furniture\"");
+                c.Run("click Furniture");
+                Assert.Contains("\"Furniture (0/5)\"", Play.Look(c, "$50"));
+                c.Run("click $50");
+                Click(c, "Buy & Equip", "1 Chair");
+                c.Run("mouse 0 -25");
+                Menu(c, 0, "\"Enter\"");
+                c.Run("click Enter");
+                c.Run("wait 1");
+                c.Run("mouse 5 -15");
+                c.Run("wait 0.5");
+                c.Run("key Mouse0");
+                Assert.Contains("-1 Chair", Play.Look(c, "-1 Chair"));
+            }
+            System.Threading.Thread.Sleep(1000);
+            using (var c = Play.Client(dir))
+            {
+                c.Run("click Confirm");
+                Play.Look(c, "clockText");
+                Menu(c, 0, "\"Enter\"");
+                c.Run("click Enter");
+                c.Run("mouse 0 -10");
+                Menu(c, 0, "\"Sell\"");
+                Click(c, "Sell", "50 Money");
+                c.Run("mouse 0 20");
+                Menu(c, 0, "\"Furniture\"");
+                c.Run("click Furniture");
+                Play.Look(c, "\"Furniture (0/5)\"");
+            }
+        }
+    }
 }

@@ -22,12 +22,12 @@ static class Play
     public static GameProcess Client(string dir)
     {
         var client = new GameProcess(dir, "Game");
-        for (int i = 0; i < 10; i++)
+        for (int i = 0; i < 120; i++, client.Run("wait 0.25"))
         {
-            Look(client, "Multiplayer");
-            client.Run("click Multiplayer");
-            client.Run("click Localhost");
-            if (Look(client, "Register").Contains("[Button] registerButton")) return client;
+            string look = client.Run("look");
+            if (look.Contains("[Button] registerButton")) return client;
+            if (look.Contains("[Button] Multiplayer")) client.Run("click Multiplayer");
+            if (look.Contains("[Button] Localhost")) client.Run("click Localhost");
         }
         throw new TimeoutException("no login menu");
     }

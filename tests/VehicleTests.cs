@@ -10,11 +10,15 @@ public class VehicleTests
         if (yaw != 0) c.Run("mouse " + (yaw / 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + " 0");
         for (int i = 0; ; i++)
         {
-            c.Run("key Mouse2");
             string look = c.Run("look");
+            if (!look.Contains("ActionButton"))
+            {
+                c.Run("key Mouse2");
+                look = c.Run("look");
+            }
             if (look.Contains(text)) return look;
             Assert.True(i < 20, look);
-            c.Run("key Mouse2");
+            if (look.Contains("ActionButton")) c.Run("key Mouse2");
             c.Run("wait 0.5");
         }
     }

@@ -21,6 +21,11 @@ namespace UnityEngine
         public static void SetInt(string key, int value) => Set(key, "i" + value.ToString(inv));
         public static void SetFloat(string key, float value) => Set(key, "f" + value.ToString("R", inv));
         public static void SetString(string key, string value) => Set(key, "s" + value);
-        public static void Save() => File.WriteAllText(file, JsonSerializer.Serialize(prefs));
+        public static void Save()
+        {
+            string tmp = file + "." + System.Environment.ProcessId;
+            File.WriteAllText(tmp, JsonSerializer.Serialize(prefs));
+            File.Move(tmp, file, true);
+        }
     }
 }
