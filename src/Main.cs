@@ -439,7 +439,7 @@ public static class Program
         BoxCollider grass = Child(outside, "Grass").gameObject.AddComponent<BoxCollider>();
         grass.gameObject.tag = ShManager.grassTag;
         grass.size = new Vector3(3, 0.2f, 3);
-        grass.transform.position = spawn.position + new Vector3(-3.5f, 0, 0);
+        grass.transform.position = spawn.position + new Vector3(0, 0, 3.5f);
     }
 
     // Territories, a vault, a fire, the bomb and the extinguisher, the death zone (J41-J43, J50).
@@ -707,10 +707,14 @@ public static class Program
             ShPlayer p = skin.GetComponent<ShPlayer>();
             skin.transform.localScale = Vector3.one * 0.5f;
             p.switchTime = 0.5f;
+            p.positionRB.mass = 80f;
+            p.originT.localPosition = Vector3.zero;
             p.clPlayer.headBone.localPosition = new Vector3(0, 3.4f, 0);
             p.clPlayer.animator = skin.AddComponent<Animator>();
             p.clPlayer.voiceSource = skin.AddComponent<AudioSource>();
         }
+        foreach (ShUsable usable in new ShUsable[] { manager.hands, manager.handcuffed })
+            Set(usable, "useSound", usable.gameObject.AddComponent<AudioSource>());
         Transform outside = manager.places[0].transform, spawn = manager.spawnT.GetChild(0);
         Box(Child(outside, "Terrain"), new Vector3(4000, 1, 4000)).center = new Vector3(0, -0.5f, 0);
         ShItem ammo = (ShItem)Entity("Ammo", typeof(ShEquipable), typeof(SvEquipable), typeof(ClEquipable), 1);

@@ -147,7 +147,7 @@ public class ShPlayer : ShMovable {
     public bool CanSeeEntity(ShEntity e) {
         Vector3 origin = GetOrigin(), d = e.GetOrigin() - origin;
         RaycastHit hit;
-        return d.magnitude < manager.visibleRange && (!Physics.Raycast(origin, d, out hit, d.magnitude, MaskIndex.hardMask) || hit.collider.GetComponentInParent<ShEntity>() == e);
+        return d.magnitude < manager.visibleRange && (!Physics.Raycast(origin, d, out hit, d.magnitude - 0.1f, MaskIndex.hardMask) || hit.collider.GetComponentInParent<ShEntity>() == e);
     }
 
     public Transform GetRotationT() {
@@ -168,7 +168,7 @@ public class ShPlayer : ShMovable {
             box.size = new Vector3(box.size.x, stance.capsuleHeight, box.size.z);
             box.center = new Vector3(0f, stance.capsuleHeight * 0.5f, 0f);
         }
-        originT.localPosition = stance.offset;
+        GetRotationT().localPosition = stance.offset;
     }
 
     public override int GetStanceIndex() {

@@ -62,8 +62,11 @@ public class SvPlayer : SvMovable {
         Buffers.WriteObject(ClPacket.LoadingMenu, new object[] { player.manager.entities.Count });
         svManager.SendToConnection(connection, Channel.Reliable);
         foreach (ShEntity e in player.manager.entities)
-            if (e != player && e.svEntity.subscribedPlayers == null)
+            if (e != player && e.svEntity.subscribedPlayers == null) {
                 SendEntity(e.svEntity, false);
+                if (!e.gameObject.activeSelf)
+                    e.svEntity.SendDeactivateToOther(player);
+            }
         SendEntity(this, true);
         holdPackets = false;
         foreach (Packet p in packetQueue)
@@ -376,8 +379,8 @@ public class SvPlayer : SvMovable {
 
     IEnumerator DelayPlaceInJail(ShPlayer officer) {
         yield return new WaitForSeconds(3f);
-        if (officer && player.IsRestrained())
-            officer.svPlayer.SvPlaceInJail(player.ID);
+        if (officer && player.IsRestrained() && player.offenses.Count > 0)
+            officer.svPlayer.PlaceInJail(player);
     }
 
     public void Restrain(ShRestrained restrained) {
@@ -394,6 +397,7 @@ public class SvPlayer : SvMovable {
         base.Damage(type, amount * Mathf.Clamp01(1f - player.armor), attacker, collider);
         GangWar(attacker);
         if (player.IsDead()) {
+            WitnessKilled();
             if (attacker && attacker != player)
                 Send(SendTo.All, Channel.Reliable, ClPacket.Murder, attacker.ID, player.ID);
         }
@@ -542,8 +546,8 @@ public class SvPlayer : SvMovable {
                 Send(SendTo.LocalOthers, Channel.Reliable, ClPacket.Fire, player.ID);
         }
         else if (player.CanMove() && player.curEquipable.CanUse()) {
-            player.curEquipable.Use();
             Send(SendTo.LocalOthers, Channel.Reliable, ClPacket.Fire, player.ID);
+            player.curEquipable.Use();
         }
     }
 
@@ -708,10 +712,10 @@ public class SvPlayer : SvMovable {
             if (t.GetComponent<ShEntity>())
                 inside.Add(t.GetComponent<ShEntity>());
         foreach (ShEntity e in inside)
-            if (!(e is ShPlayer))
+            if (!(e is ShPlayer p))
                 e.Destroy();
-            else if (e != player)
-                ((ShPlayer)e).svPlayer.GoThrough(player.ownedApartment);
+            else if (p != player)
+                p.svPlayer.GoThrough(player.ownedApartment);
         apartment.clones.Remove(ownedOffset);
         apartment.availableOffsets.Enqueue(ownedOffset);
         Send(SendTo.All, Channel.Reliable, ClPacket.DestroyApartment, place.GetIndex());
@@ -791,6 +795,7 @@ public class SvPlayer : SvMovable {
         if (target && player.ownedPlace != null && target.GetPlace() == player.ownedPlace)
             target.svPlayer.GoThrough(player.ownedApartment);
     }
+
     public void SvView(int entityID) {
         ShEntity e = player.manager.FindByID(entityID);
         if (e && e.hasInventory && !e.shop) {
@@ -987,7 +992,7 @@ public class SvPlayer : SvMovable {
         if (target && target.CanMove() && !target.IsRestrained()) {
             target.svPlayer.Send(SendTo.Self, Channel.Reliable, ClPacket.HandsUp);
             if (target.svPlayer.IsServerside())
-                target.svPlayer.SetState(StateIndex.Freeze);
+                target.svPlayer.SetState(UnityEngine.Random.value < 0.5f ? StateIndex.Freeze : StateIndex.Protecting);
             if (!LawEnforcement())
                 SvAddCrime(CrimeIndex.Intimidation, target);
         }
@@ -1061,8 +1066,11 @@ public class SvPlayer : SvMovable {
     public void SvPlaceInJail(int targetID) {
         ShPlayer target = Near(targetID);
         ShJail jail = player.manager.jail;
-        if (!target || !jail || !LawEnforcement() || !target.IsRestrained() || target.offenses.Count == 0 || target.Distance(jail) > player.manager.jailDistance)
-            return;
+        if (target && jail && LawEnforcement() && target.IsRestrained() && target.offenses.Count > 0 && target.Distance(jail) < player.manager.jailDistance)
+            PlaceInJail(target);
+    }
+
+    public void PlaceInJail(ShPlayer target) {
         float jailtime = 0f;
         int fines = 0, experience = 0;
         foreach (Offense o in target.offenses) {

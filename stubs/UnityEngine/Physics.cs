@@ -103,15 +103,18 @@ namespace UnityEngine
             return (b[0] - e, b[0] + e);
         }
 
-        // Moves each body by its velocity under gravity and drag; a falling body comes to rest on the top of a collider without a body.
+        // Moves each body by its velocity under gravity and drag; a falling body comes to rest on the top of a collider without a body,
+        // where friction slows it unless wheels carry it.
         static void Move(List<BoxCollider> all)
         {
             float dt = Time.fixedDeltaTime;
             var ground = all.FindAll(c => c.GetComponentInParent<Rigidbody>() == null).ConvertAll(c => Aabb(c.Box()));
             foreach (var rb in Object.FindObjectsOfType<Rigidbody>())
             {
+                rb.still = rb.velocity.sqrMagnitude + rb.angularVelocity.sqrMagnitude < 0.01f ? rb.still + dt : 0;
                 if (rb.isKinematic) continue;
                 var t = rb.transform;
+                bool grounded = false;
                 Vector3 v = (rb.velocity + gravity * dt) * (1 / (1 + rb.drag * dt)), step = v * dt, min = t.position, max = min;
                 var wheels = rb.GetComponentsInChildren<WheelCollider>();
                 if (wheels.Length > 0) step = (v = Roll(rb, wheels, v, dt)) * dt;
@@ -127,8 +130,12 @@ namespace UnityEngine
                     {
                         step.y = g.max.y - min.y;
                         v.y = 0;
+                        grounded = true;
                     }
                 t.position += step;
+                float speed = new Vector3(v.x, 0, v.z).magnitude;
+                if (grounded && speed > 0 && wheels.Length == 0)
+                    v = new Vector3(v.x, 0, v.z) * (Math.Max(0, speed - 6 * dt) / speed);
                 rb.velocity = v;
                 float w = rb.angularVelocity.magnitude;
                 if (w > 0)
@@ -251,7 +258,9 @@ namespace UnityEngine
         public float angularDrag { get; set; } = 0.05f;
         public RigidbodyInterpolation interpolation { get; set; }
 
-        public bool IsSleeping() => velocity.sqrMagnitude + angularVelocity.sqrMagnitude < 0.01f;
+        internal float still;
+        // As in the engine, a body falls asleep once it has been nearly still for 0.4 s.
+        public bool IsSleeping() => still >= 0.4f;
 
         Vector3 Change(Vector3 f, ForceMode m) => isKinematic ? Vector3.zero : m switch
         {
