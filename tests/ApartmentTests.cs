@@ -1,4 +1,3 @@
-using System;
 using Xunit;
 using static VehicleTests;
 
@@ -31,7 +30,7 @@ public class ApartmentTests
         string dir = GameProcess.TempDir();
         using (var server = AccountTests.Server(dir))
         using (var owner = Play.Client(dir))
-        using (var guest = Play.Client(dir))
+        using (var guest = Play.Client(GameProcess.TempDir()))
         {
             Play.Register(owner, "host");
             Play.Register(guest, "guest");
@@ -98,7 +97,7 @@ public class ApartmentTests
                 c.Run("mouse 0 20");
                 Menu(c, 0, "\"Furniture\"");
                 c.Run("click Furniture");
-                Play.Look(c, "\"Furniture (0/5)\"");
+                Assert.Contains("\"Furniture (0/5)\"", Play.Look(c, "Furniture ("));
             }
         }
     }

@@ -5,7 +5,7 @@ using Xunit;
 public class VehicleTests
 {
     // Turns the player by yaw degrees (mouse X; 3 degrees a unit) and opens the action menu of what it looks at, until it shows text.
-    public static string Menu(GameProcess c, float yaw, string text)
+    internal static string Menu(GameProcess c, float yaw, string text)
     {
         if (yaw != 0) c.Run("mouse " + (yaw / 3).ToString(System.Globalization.CultureInfo.InvariantCulture) + " 0");
         for (int i = 0; ; i++)
@@ -23,7 +23,7 @@ public class VehicleTests
         }
     }
 
-    public static void Click(GameProcess c, string button, string text)
+    internal static void Click(GameProcess c, string button, string text)
     {
         c.Run("click " + button);
         Assert.Contains(text, Play.Look(c, text));
@@ -58,8 +58,8 @@ public class VehicleTests
         string dir = GameProcess.TempDir();
         using (var server = AccountTests.Server(dir))
         using (var driver = Play.Client(dir))
-        using (var rider = Play.Client(dir))
-        using (var watcher = Play.Client(dir))
+        using (var rider = Play.Client(GameProcess.TempDir()))
+        using (var watcher = Play.Client(GameProcess.TempDir()))
         {
             Play.Register(driver, "driver");
             Play.Register(rider, "rider");
@@ -68,25 +68,23 @@ public class VehicleTests
             driver.Run("click Buy");
             Menu(driver, 0, "\"Unlock\"");
             driver.Run("click Unlock");
+            Assert.Contains("\"Passenger\"", Menu(watcher, 217.5f, "\"Drive\""));
+            watcher.Run("key Mouse2");
             Menu(driver, 0, "\"Drive\"");
             driver.Run("click Drive");
             Assert.DoesNotContain("\"Drive\"", Menu(rider, 217.5f, "\"Passenger\""));
             rider.Run("click Passenger");
             Menu(rider, 0, "\"Get Out\"");
             rider.Run("key Mouse2");
-            watcher.Run("mouse 72.5 0");
-            watcher.Run("key Mouse2");
-            Assert.DoesNotContain("Inventory", watcher.Run("look"));
-            watcher.Run("key Mouse2");
             driver.Run("hold W");
             driver.Run("wait 3");
             driver.Run("release W");
-            Menu(watcher, 0, "\"Inventory\"");
             Menu(driver, 0, "\"Get Out\"");
             driver.Run("click Get Out");
             Menu(rider, 0, "\"Get Out\"");
             rider.Run("click Get Out");
             Assert.Contains("\"Drive\"", Menu(rider, -127.5f, "\"Passenger\""));
+            Assert.DoesNotContain("\"Drive\"", Menu(watcher, 0, "\"Inventory\""));
         }
     }
 
@@ -106,6 +104,40 @@ public class VehicleTests
             c.Run("click Lockpick");
             Assert.Contains("[Text] bar", Play.Look(c, "[Text] bar"));
             Assert.DoesNotContain("[Text] bar", Menu(c, 0, "\"Drive\""));
+            c.Run("key Mouse2");
+            Menu(c, -62.5f, "\"Collect\"");
+            Click(c, "Collect", "1 Toolkit");
+            c.Run("mouse 50 0");
+            c.Run("hold LeftControl");
+            Menu(c, 0, "\"Shop\"");
+            c.Run("click Shop");
+            foreach (string row in new[] { "201", "200" })
+            {
+                Play.Look(c, "[Button] " + row + " ");
+                Click(c, row, "\"Buy One\"");
+                c.Run("click Buy One");
+            }
+            Play.Look(c, "1 Ammo");
+            c.Run("key Escape");
+            c.Run("release LeftControl");
+            Menu(c, 0, "\"Inventory\"");
+            c.Run("click Inventory");
+            Play.Look(c, "[Button] 201 ");
+            Click(c, "201", "\"Bind Key\"");
+            c.Run("click Bind Key");
+            c.Run("key Escape");
+            c.Run("key Alpha1");
+            c.Run("mouse 65 0");
+            Play.Look(c, "ammoText \"1/");
+            c.Run("wait 1");
+            c.Run("key Mouse0");
+            Menu(c, 0, "\"Repair\"");
+            c.Run("click Repair");
+            Assert.Contains("[Text] bar", Play.Look(c, "[Text] bar"));
+            c.Run("wait 3.5");
+            string look = Menu(c, 0, "\"Buy\"");
+            Assert.DoesNotContain("Repair", look);
+            Assert.DoesNotContain("[Text] bar", look);
         }
     }
 
@@ -120,7 +152,7 @@ public class VehicleTests
         using (var driver = Play.Client(dir))
         {
             Environment.SetEnvironmentVariable("SPEAKER", speaker);
-            var listener = Play.Client(dir);
+            var listener = Play.Client(GameProcess.TempDir());
             Environment.SetEnvironmentVariable("SPEAKER", null);
             using (listener)
             {
