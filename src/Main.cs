@@ -173,6 +173,23 @@ public static class Program
         return (Component)typeof(GameObject).GetMethod("AddComponent").MakeGenericMethod(type).Invoke(obj, null);
     }
 
+    // A disabled prefab of the given parts under prefabs, each part's fields pointing at the other parts.
+    static ShEntity Parts(Transform prefabs, string name, params Type[] types)
+    {
+        GameObject obj = new GameObject(name);
+        obj.transform.SetParent(prefabs, false);
+        Component[] parts = Array.ConvertAll(types, t => Add(obj, t));
+        foreach (Component part in parts)
+        {
+            ((Behaviour)part).enabled = false;
+            for (Type t = part.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    foreach (Component other in parts)
+                        if (other != part && !f.IsNotSerialized && f.FieldType.IsInstanceOfType(other)) f.SetValue(part, other);
+        }
+        return (ShEntity)parts[0];
+    }
+
     static MainCamera Camera()
     {
         GameObject rig = new GameObject("MainCamera");
@@ -257,18 +274,7 @@ public static class Program
         List<ShEntity> entities = new List<ShEntity>(manager.entityArray);
         ShEntity Entity(string name, Type sh, Type sv, Type cl)
         {
-            GameObject obj = new GameObject(name);
-            obj.transform.SetParent(prefabs, false);
-            Component[] parts = { Add(obj, sh), Add(obj, sv), Add(obj, cl) };
-            foreach (Component part in parts)
-            {
-                ((Behaviour)part).enabled = false;
-                for (Type t = part.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        foreach (Component other in parts)
-                            if (other != part && !f.IsNotSerialized && f.FieldType.IsInstanceOfType(other)) f.SetValue(part, other);
-            }
-            ShEntity e = (ShEntity)parts[0];
+            ShEntity e = Parts(prefabs, name, sh, sv, cl);
             e.index = 100 + entities.Count - manager.entityArray.Length;
             entities.Add(e);
             return e;
@@ -331,22 +337,12 @@ public static class Program
         List<ShEntity> entities = new List<ShEntity>(manager.entityArray);
         ShEntity Entity(string name, Type sh, Type sv, Type cl, float size, float weight, int value)
         {
-            GameObject obj = new GameObject(name);
-            obj.transform.SetParent(prefabs, false);
+            ShEntity e = Parts(prefabs, name, sh, sv, cl);
+            GameObject obj = e.gameObject;
             obj.AddComponent<MeshRenderer>();
             BoxCollider box = obj.AddComponent<BoxCollider>();
             box.center = new Vector3(0, size / 2, 0);
             box.size = new Vector3(Mathf.Min(size, 1), size, Mathf.Min(size, 1));
-            Component[] parts = { Add(obj, sh), Add(obj, sv), Add(obj, cl) };
-            foreach (Component part in parts)
-            {
-                ((Behaviour)part).enabled = false;
-                for (Type t = part.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        foreach (Component other in parts)
-                            if (other != part && !f.IsNotSerialized && f.FieldType.IsInstanceOfType(other)) f.SetValue(part, other);
-            }
-            ShEntity e = (ShEntity)parts[0];
             e.index = 300 + entities.Count - manager.entityArray.Length;
             e.value = value;
             e.svEntity.itemOptions = new ItemOption[0];
@@ -449,19 +445,8 @@ public static class Program
         Transform outside = manager.places[0].transform, spawn = manager.spawnT.GetChild(0);
         ShEntity Entity(string name, Type sh, Type sv, Type cl, float size)
         {
-            GameObject obj = new GameObject(name);
-            obj.transform.SetParent(prefabs, false);
-            if (size > 0) Box(obj.transform, new Vector3(size, size * 2, size));
-            Component[] parts = { Add(obj, sh), Add(obj, sv), Add(obj, cl) };
-            foreach (Component part in parts)
-            {
-                ((Behaviour)part).enabled = false;
-                for (Type t = part.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        foreach (Component other in parts)
-                            if (other != part && !f.IsNotSerialized && f.FieldType.IsInstanceOfType(other)) f.SetValue(part, other);
-            }
-            ShEntity e = (ShEntity)parts[0];
+            ShEntity e = Parts(prefabs, name, sh, sv, cl);
+            if (size > 0) Box(e.transform, new Vector3(size, size * 2, size));
             e.index = 400 + entities.Count - manager.entityArray.Length;
             e.svEntity.itemOptions = new ItemOption[0];
             if (e is ShItem item)
@@ -495,7 +480,7 @@ public static class Program
         Set(vault, "vaultTransform", Child(vault.transform, "Door"));
         Set(vault.clVault, "bomb", Child(vault.transform, "Bomb").gameObject.AddComponent<MeshRenderer>(), "alarmSound", vault.gameObject.AddComponent<AudioSource>(),
             "beepSound", vault.gameObject.AddComponent<AudioSource>(), "bombSound", vault.gameObject.AddComponent<AudioSource>(), "explosionParticles", vault.gameObject.AddComponent<ParticleSystem>());
-        Put(vault, 262.5f, 3f);
+        Put(vault, 90f, 14f);
         manager.bomb = (ShItem)Entity("Bomb", typeof(ShEquipable), typeof(SvEquipable), typeof(ClEquipable), 0);
         manager.bomb.value = 300;
         ShExtinguisher extinguisher = (ShExtinguisher)Entity("Extinguisher", typeof(ShExtinguisher), typeof(SvExtinguisher), typeof(ClExtinguisher), 0);
@@ -538,20 +523,9 @@ public static class Program
             if (t.GetComponent<ProgressBar>()) t.GetChild(0).gameObject.AddComponent<Text>();
         ShEntity Prefab(string name, Vector3 size, params Type[] types)
         {
-            GameObject obj = new GameObject(name);
-            obj.transform.SetParent(prefabs, false);
-            obj.AddComponent<MeshRenderer>();
-            Box(obj.transform, size);
-            Component[] parts = Array.ConvertAll(types, t => Add(obj, t));
-            foreach (Component part in parts)
-            {
-                ((Behaviour)part).enabled = false;
-                for (Type t = part.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        foreach (Component other in parts)
-                            if (other != part && !f.IsNotSerialized && f.FieldType.IsInstanceOfType(other)) f.SetValue(part, other);
-            }
-            ShEntity e = (ShEntity)parts[0];
+            ShEntity e = Parts(prefabs, name, types);
+            e.gameObject.AddComponent<MeshRenderer>();
+            Box(e.transform, size);
             e.index = 600 + Array.FindAll(manager.entityArray, x => x.index >= 600).Length;
             e.svEntity.itemOptions = new ItemOption[0];
             if (e is ShItem item)
@@ -658,18 +632,8 @@ public static class Program
         List<ShEntity> entities = new List<ShEntity>(manager.entityArray);
         ShEntity Entity(string name, Type sh, Type sv, Type cl, int value, params object[] fields)
         {
-            GameObject obj = new GameObject(name);
-            obj.transform.SetParent(prefabs, false);
-            Component[] parts = { Add(obj, sh), Add(obj, sv), Add(obj, cl) };
-            foreach (Component part in parts)
-            {
-                ((Behaviour)part).enabled = false;
-                for (Type t = part.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        foreach (Component other in parts)
-                            if (other != part && !f.IsNotSerialized && f.FieldType.IsInstanceOfType(other)) f.SetValue(part, other);
-            }
-            ShEntity e = (ShEntity)parts[0];
+            ShEntity e = Parts(prefabs, name, sh, sv, cl);
+            GameObject obj = e.gameObject;
             e.index = 200 + entities.Count - manager.entityArray.Length;
             e.value = value;
             e.svEntity.itemOptions = new ItemOption[0];
@@ -750,18 +714,7 @@ public static class Program
         Transform outside = manager.places[0].transform, spawn = manager.spawnT.GetChild(0);
         ShEntity Entity(string name, params Type[] types)
         {
-            GameObject obj = new GameObject(name);
-            obj.transform.SetParent(prefabs, false);
-            Component[] parts = Array.ConvertAll(types, t => Add(obj, t));
-            foreach (Component part in parts)
-            {
-                ((Behaviour)part).enabled = false;
-                for (Type t = part.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        foreach (Component other in parts)
-                            if (other != part && !f.IsNotSerialized && f.FieldType.IsInstanceOfType(other)) f.SetValue(part, other);
-            }
-            ShEntity e = (ShEntity)parts[0];
+            ShEntity e = Parts(prefabs, name, types);
             e.index = 700 + entities.Count - manager.entityArray.Length;
             e.svEntity.itemOptions = new ItemOption[0];
             entities.Add(e);

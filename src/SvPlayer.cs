@@ -889,9 +889,10 @@ public class SvPlayer : SvMovable {
         ShPlayer partner = TradePartner();
         foreach (ShPlayer p in new[] { player, partner }) {
             foreach (InventoryItem i in new List<InventoryItem>(p.tradeItems.Values)) {
-                p.TransferItem(DeltaInv.TradeToMe, i.item.index, i.count, true);
+                int count = i.count;
+                p.TransferItem(DeltaInv.TradeToMe, i.item.index, count, true);
                 if (success)
-                    Move(p, p == player ? partner : player, i.item.index, i.count);
+                    Move(p, p == player ? partner : player, i.item.index, count);
             }
         }
         foreach (ShPlayer p in new[] { player, partner }) {

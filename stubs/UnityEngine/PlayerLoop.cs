@@ -25,7 +25,7 @@ namespace UnityEngine
             scene = scene0;
             Load();
             TextConsole.Start();
-            for (;;) { TextConsole.Before(); RunFrame(); TextConsole.After(); }
+            for (;;) { RunFrame(); TextConsole.After(); TextConsole.Before(); }
         }
 
         static void Load()
