@@ -36,10 +36,14 @@ public class CombatTests
     {
         for (int i = 0; ; i++)
         {
-            p.Run("key Mouse2");
             string look = p.Run("look");
+            if (!look.Contains("ActionButton"))
+            {
+                p.Run("key Mouse2");
+                look = p.Run("look");
+            }
             if (look.Contains("\"" + action + "\"") || i == 20) return look;
-            p.Run("key Mouse2");
+            if (look.Contains("ActionButton")) p.Run("key Mouse2");
             p.Run("wait 0.3");
         }
     }

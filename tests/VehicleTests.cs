@@ -23,6 +23,20 @@ public class VehicleTests
         }
     }
 
+    // Turns the player 15 degrees at a time until the action menu of what it looks at shows text.
+    static string Seek(GameProcess c, string text)
+    {
+        string look = "";
+        for (int i = 0; i < 24 && !look.Contains(text); i++)
+        {
+            c.Run("mouse 5 0");
+            c.Run("key Mouse2");
+            look = c.Run("look");
+            if (!look.Contains(text) && look.Contains("ActionButton")) c.Run("key Mouse2");
+        }
+        return look;
+    }
+
     internal static void Click(GameProcess c, string button, string text)
     {
         c.Run("click " + button);
@@ -83,7 +97,7 @@ public class VehicleTests
             driver.Run("click Get Out");
             Menu(rider, 0, "\"Get Out\"");
             rider.Run("click Get Out");
-            Assert.Contains("\"Drive\"", Menu(rider, -127.5f, "\"Passenger\""));
+            Assert.Contains("\"Drive\"", Seek(rider, "\"Passenger\""));
             Assert.DoesNotContain("\"Drive\"", Menu(watcher, 0, "\"Inventory\""));
         }
     }

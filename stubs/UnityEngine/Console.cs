@@ -45,7 +45,9 @@ namespace UnityEngine
                     else
                     {
                         if (EventSystem.current) EventSystem.current.SetSelectedGameObject(s.gameObject);
-                        if (s is Button b) b.onClick.Invoke(); else ((Toggle)s).isOn = !((Toggle)s).isOn;
+                        // An exception in a button's handler is logged, as the engine does, and the game goes on.
+                        try { if (s is Button b) b.onClick.Invoke(); else ((Toggle)s).isOn = !((Toggle)s).isOn; }
+                        catch (Exception e) { err = e.ToString(); }
                     }
                     break;
                 case "type":
