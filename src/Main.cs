@@ -421,17 +421,11 @@ public static class Program
         entities.Add(keeper);
         manager.entityArray = entities.ToArray();
         Transform spawn = manager.spawnT.GetChild(0), outside = manager.places[0].transform;
-        void Put(Component prefab, float yaw, float y, float distance)
-        {
-            Transform t = UnityEngine.Object.Instantiate(prefab.gameObject, outside).transform;
-            t.position = spawn.position + Quaternion.Euler(0, yaw, 0) * new Vector3(0, y, distance);
-            t.rotation = Quaternion.Euler(0, yaw + 180, 0);
-        }
-        Put(apple, 0, 1.4f, 2.5f);
-        Put(keeper, 45, 0, 2.5f);
-        Put(crate, 90, 0, 2.5f);
-        Put(atm, 135, 0, 2.5f);
-        Put(processor, 180, 0, 2.5f);
+        Put(manager, apple, 0, 1.4f, 2.5f);
+        Put(manager, keeper, 45, 0, 2.5f);
+        Put(manager, crate, 90, 0, 2.5f);
+        Put(manager, atm, 135, 0, 2.5f);
+        Put(manager, processor, 180, 0, 2.5f);
         BoxCollider grass = Child(outside, "Grass").gameObject.AddComponent<BoxCollider>();
         grass.gameObject.tag = ShManager.grassTag;
         grass.size = new Vector3(3, 0.2f, 3);
@@ -442,7 +436,7 @@ public static class Program
     static void Events(ShManager manager, Transform prefabs)
     {
         List<ShEntity> entities = new List<ShEntity>(manager.entityArray);
-        Transform outside = manager.places[0].transform, spawn = manager.spawnT.GetChild(0);
+        Transform outside = manager.places[0].transform;
         ShEntity Entity(string name, Type sh, Type sv, Type cl, float size)
         {
             ShEntity e = Parts(prefabs, name, sh, sv, cl);
@@ -458,13 +452,6 @@ public static class Program
             entities.Add(e);
             return e;
         }
-        ShEntity Put(ShEntity prefab, float yaw, float distance)
-        {
-            Transform t = UnityEngine.Object.Instantiate(prefab.gameObject, outside).transform;
-            t.position = spawn.position + Quaternion.Euler(0, yaw, 0) * new Vector3(0, 0, distance);
-            t.rotation = Quaternion.Euler(0, yaw + 180, 0);
-            return t.GetComponent<ShEntity>();
-        }
         manager.svManager.territorySize = 100f;
         ShTerritory territory = (ShTerritory)Entity("Territory", typeof(ShTerritory), typeof(SvTerritory), typeof(ClTerritory), 0);
         Set(territory.clTerritory, "sprite", territory.gameObject.AddComponent<SpriteRenderer>());
@@ -472,7 +459,7 @@ public static class Program
         int[] owners = { JobIndex.GangsterGreen, JobIndex.GangsterRed, JobIndex.GangsterBlue, JobIndex.GangsterRed };
         for (int i = 0; i < owners.Length; i++)
         {
-            ShTerritory t = (ShTerritory)Put(territory, 0, 0);
+            ShTerritory t = (ShTerritory)Put(manager, territory, 0, 0, 0);
             t.transform.position = new Vector3(i % 2, 0, i / 2) * 100f;
             t.ownerIndex = owners[i];
         }
@@ -480,7 +467,7 @@ public static class Program
         Set(vault, "vaultTransform", Child(vault.transform, "Door"));
         Set(vault.clVault, "bomb", Child(vault.transform, "Bomb").gameObject.AddComponent<MeshRenderer>(), "alarmSound", vault.gameObject.AddComponent<AudioSource>(),
             "beepSound", vault.gameObject.AddComponent<AudioSource>(), "bombSound", vault.gameObject.AddComponent<AudioSource>(), "explosionParticles", vault.gameObject.AddComponent<ParticleSystem>());
-        Put(vault, 90f, 14f);
+        Put(manager, vault, 90f, 0, 14f);
         manager.bomb = (ShItem)Entity("Bomb", typeof(ShEquipable), typeof(SvEquipable), typeof(ClEquipable), 0);
         manager.bomb.value = 300;
         ShExtinguisher extinguisher = (ShExtinguisher)Entity("Extinguisher", typeof(ShExtinguisher), typeof(SvExtinguisher), typeof(ClExtinguisher), 0);
@@ -501,7 +488,7 @@ public static class Program
         fire.gameObject.layer = LayerIndex.onlyRaycastLayer;
         Set(fire.svEntity, "radius", 4f);
         manager.firePrefab = fire.gameObject;
-        Put(fire, 112.5f, 50f);
+        Put(manager, fire, 112.5f, 0, 50f);
         manager.deathZonePrefab = Entity("DeathZone", typeof(ShDeathZone), typeof(SvDeathZone), typeof(ClDeathZone), 0).gameObject;
         manager.bounds = new Bounds(Vector3.zero, new Vector3(200, 0, 200));
         GameObject marker = Child(prefabs, "MapMarker").gameObject;
@@ -711,7 +698,6 @@ public static class Program
     static void Crime(ShManager manager, Transform prefabs)
     {
         List<ShEntity> entities = new List<ShEntity>(manager.entityArray);
-        Transform outside = manager.places[0].transform, spawn = manager.spawnT.GetChild(0);
         ShEntity Entity(string name, params Type[] types)
         {
             ShEntity e = Parts(prefabs, name, types);
@@ -720,25 +706,18 @@ public static class Program
             entities.Add(e);
             return e;
         }
-        ShEntity Put(ShEntity prefab, float yaw, float distance)
-        {
-            Transform t = UnityEngine.Object.Instantiate(prefab.gameObject, outside).transform;
-            t.position = spawn.position + Quaternion.Euler(0, yaw, 0) * new Vector3(0, 0, distance);
-            t.rotation = Quaternion.Euler(0, yaw + 180, 0);
-            return t.GetComponent<ShEntity>();
-        }
         ShJail jail = (ShJail)Entity("Jail", typeof(ShJail), typeof(SvJail), typeof(ClJail));
         jail.gameObject.layer = LayerIndex.simpleLayer;
         Box(jail.transform, new Vector3(6, 3, 6));
         jail.jailSpawn = Child(jail.transform, "JailSpawn");
         Set(jail.svJail, "ballthrown", Entity("Ball", typeof(ShThrown), typeof(SvThrown), typeof(ClThrown)));
-        Put(jail, 180, 30);
+        Put(manager, jail, 180, 0, 30);
         ShEntity safe = Entity("Safe", typeof(ShSafe), typeof(SvSafe), typeof(ClSafe));
         safe.gameObject.AddComponent<MeshRenderer>();
         Box(safe.transform, new Vector3(1, 2, 1));
         safe.hasInventory = true;
         safe.svEntity.itemOptions = new[] { new ItemOption { option = manager.money, chance = 1f, minCount = 500, maxCount = 501 } };
-        Put(safe, 157.5f, 3);
+        Put(manager, safe, 157.5f, 0, 3);
         ShPlayer employer = UnityEngine.Object.Instantiate(manager.skinPrefabs[1], prefabs).GetComponent<ShPlayer>();
         employer.name = "Employer";
         employer.index = 700 + entities.Count - manager.entityArray.Length;
@@ -748,7 +727,7 @@ public static class Program
             JobIndex.GangsterBlue, JobIndex.Mayor, JobIndex.DeliveryDriver, JobIndex.TaxiDriver, JobIndex.SpecOps };
         for (int i = 0; i < jobs.Length; i++)
         {
-            ShPlayer p = (ShPlayer)Put(employer, 67.5f, 3 + 1.5f * i);
+            ShPlayer p = (ShPlayer)Put(manager, employer, 67.5f, 0, 3 + 1.5f * i);
             p.spawnJobIndex = jobs[i];
             p.username = manager.jobInfo[jobs[i]].jobName;
         }
@@ -870,6 +849,15 @@ public static class Program
         entities.Add(goal);
         manager.svManager.markerGoalPrefab = marker;
         manager.entityArray = entities.ToArray();
+    }
+
+    // Places a copy of prefab outside, distance metres from the spawn at yaw degrees and y high, facing the spawn.
+    static ShEntity Put(ShManager manager, Component prefab, float yaw, float y, float distance)
+    {
+        Transform t = UnityEngine.Object.Instantiate(prefab.gameObject, manager.places[0].transform).transform;
+        t.position = manager.spawnT.GetChild(0).position + Quaternion.Euler(0, yaw, 0) * new Vector3(0, y, distance);
+        t.rotation = Quaternion.Euler(0, yaw + 180, 0);
+        return t.GetComponent<ShEntity>();
     }
 
     static BoxCollider Box(Transform parent, Vector3 size)
