@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Play;
 
 // J13, J15, J18, J19, J44-J48 between two clients: the gun store stands beside the spawn (22.5 degrees
 // right, below eye height); rows are sort indices: 200 ammo, 201 pistol, 202 bat, 204 grenade, 206 mine,
@@ -54,30 +55,11 @@ public class CombatTests
         p.Run("click " + action);
     }
 
-    static void Item(GameProcess p, string row, string action)
-    {
-        Play.Look(p, "[Button] " + row + " ");
-        p.Run("click " + row);
-        Play.Look(p, "\"" + action + "\"");
-        p.Run("click " + action);
-    }
-
     static string Wait(GameProcess p, string text)
     {
         string look = Play.Look(p, text);
         Assert.True(look.Contains(text), text + " not in:" + look);
         return look;
-    }
-
-    // Buys "row count name" items at the gun store and binds rows to the keys 1-4 in order.
-    static float Hp(GameProcess p, Func<float, bool> until)
-    {
-        for (int i = 0; ; i++)
-        {
-            float hp = float.Parse(Regex.Match(p.Run("look"), "HP \"(-?[0-9.]+)\"").Groups[1].Value, CultureInfo.InvariantCulture);
-            if (until(hp) || i == 30) return hp;
-            p.Run("wait 0.5");
-        }
     }
 
     static void Rows(GameProcess p, string row, int count)
@@ -91,6 +73,7 @@ public class CombatTests
         }
     }
 
+    // Buys "row count name" items at the gun store and binds rows to the keys 1-4 in order.
     static void Arm(GameProcess p, string[] buy, params string[] bind)
     {
         p.Run("mouse 7.5 0");
@@ -111,17 +94,6 @@ public class CombatTests
             Item(p, row, "Bind Key");
         p.Run("key Escape");
         p.Run("mouse -7.5 0");
-    }
-
-    // Walks slowly forwards from the spawn, to about a metre in front of B.
-    static void Ahead(GameProcess p)
-    {
-        p.Run("hold LeftAlt");
-        p.Run("hold W");
-        p.Run("wait 0.3");
-        p.Run("release W");
-        p.Run("release LeftAlt");
-        p.Run("wait 0.5");
     }
 
     [Fact]

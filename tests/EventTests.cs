@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Play;
 using static VehicleTests;
 
 // J41-J43, J49, J50: gang wars, the vault, fires, votes and Battle Royale.
@@ -53,24 +54,6 @@ public class EventTests
         Match m = Regex.Match(Play.Look(c, name), "ClPlayerButton\\(Clone\\) \"(\\d+)\"\n\\[Text\\] nameLabel \"" + name);
         c.Run("click " + m.Groups[1].Value);
         c.Run("click " + action);
-    }
-
-    static void Item(GameProcess p, string row, string action)
-    {
-        Play.Look(p, "[Button] " + row + " ");
-        p.Run("click " + row);
-        Play.Look(p, "\"" + action + "\"");
-        p.Run("click " + action);
-    }
-
-    static float Hp(GameProcess p, Func<float, bool> until)
-    {
-        for (int i = 0; ; i++)
-        {
-            float hp = float.Parse(Regex.Match(p.Run("look"), "HP \"(-?[0-9.]+)\"").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
-            if (until(hp) || i == 30) return hp;
-            p.Run("wait 0.5");
-        }
     }
 
     // bob (Red Gangster) stands behind alice on Green turf and punches her; alice buys a pistol and shoots him.

@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.Text.RegularExpressions;
 using Xunit;
 
 // Starts a server and clients on this machine and takes a client into the game, as a user does.
@@ -43,5 +45,36 @@ static class Play
         string look = Look(client, "clockText");
         Assert.Contains("clockText", look);
         return look;
+    }
+
+    // Clicks an item row by its name (the item's sort index) and then one of its actions.
+    public static void Item(GameProcess p, string row, string action)
+    {
+        Play.Look(p, char.IsDigit(row[0]) ? "[Button] " + row + " " : "\"" + row + "\"");
+        p.Run("click " + row);
+        Play.Look(p, "\"" + action + "\"");
+        p.Run("click " + action);
+    }
+
+    // Walks slowly forwards from the spawn, to about a metre in front of the other player.
+    public static void Ahead(GameProcess p)
+    {
+        p.Run("hold LeftAlt");
+        p.Run("hold W");
+        p.Run("wait 0.3");
+        p.Run("release W");
+        p.Run("release LeftAlt");
+        p.Run("wait 0.5");
+    }
+
+    // Reads the HUD's health about twice a second until it passes the test (at most 30 times); returns the last one.
+    public static float Hp(GameProcess p, Func<float, bool> until)
+    {
+        for (int i = 0; ; i++)
+        {
+            float hp = float.Parse(Regex.Match(p.Run("look"), "HP \"(-?[0-9.]+)\"").Groups[1].Value, CultureInfo.InvariantCulture);
+            if (until(hp) || i == 30) return hp;
+            p.Run("wait 0.5");
+        }
     }
 }
