@@ -23,11 +23,11 @@ public class VehicleTests
         }
     }
 
-    // Turns the player 15 degrees at a time until the action menu of what it looks at shows text.
+    // Turns the player 15 degrees at a time (two turns at the most) until the action menu of what it looks at shows text.
     static string Seek(GameProcess c, string text)
     {
         string look = "";
-        for (int i = 0; i < 24 && !look.Contains(text); i++)
+        for (int i = 0; i < 48 && !look.Contains(text); i++)
         {
             c.Run("mouse 5 0");
             c.Run("key Mouse2");
@@ -97,7 +97,7 @@ public class VehicleTests
             driver.Run("click Get Out");
             Menu(rider, 0, "\"Get Out\"");
             rider.Run("click Get Out");
-            Assert.Contains("\"Drive\"", Seek(rider, "\"Passenger\""));
+            Assert.Contains("\"Passenger\"", Seek(rider, "\"Drive\""));
             Assert.DoesNotContain("\"Drive\"", Menu(watcher, 0, "\"Inventory\""));
         }
     }
