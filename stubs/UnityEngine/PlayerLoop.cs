@@ -62,8 +62,7 @@ namespace UnityEngine
             Each("LateUpdate");
             Each("OnGUI");
             Resume(2);
-            for (int i = 0; i < doomed.Count; i++)
-                if (doomed[i].t <= Time.time) { var o = doomed[i].o; doomed.RemoveAt(i--); Kill(o); }
+            Destroys();
             Input.EndFrame();
             all.RemoveAll(g => g.dead);
             mbs.RemoveAll(m => m.dead);
@@ -93,6 +92,14 @@ namespace UnityEngine
                     m.started = true;
                     if (Send(m, "Start") is IEnumerator e) Start(m, e);
                 }
+            Destroys();
+        }
+
+        // As the engine's delayed calls: what Start destroyed is gone before the fixed steps and coroutines.
+        static void Destroys()
+        {
+            for (int i = 0; i < doomed.Count; i++)
+                if (doomed[i].t <= Time.time) { var o = doomed[i].o; doomed.RemoveAt(i--); Kill(o); }
         }
 
         static void Each(string msg)
