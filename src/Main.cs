@@ -531,9 +531,10 @@ public static class Program
             return e;
         }
         Vector3 Around(float yaw, float distance, float y) => spawn.position + Quaternion.Euler(0, yaw, 0) * new Vector3(0, y, distance);
-        AudioSource Sound(Transform parent, string name, int samples)
+        AudioSource Sound(Transform parent, string name, int samples, bool loop = true)
         {
             AudioSource source = Child(parent, name).gameObject.AddComponent<AudioSource>();
+            source.loop = loop;
             source.clip = AudioClip.Create(name, samples, 1, 8000, false);
             return source;
         }
@@ -565,7 +566,7 @@ public static class Program
             car.clVehicle.lightsObject = Child(car.transform, "Lights").gameObject;
             car.clVehicle.engineSound = Sound(car.transform, "EngineSound", 0);
             car.clVehicle.skidSound = Sound(car.transform, "SkidSound", 0);
-            Set(car.clVehicle, "horn", Sound(car.transform, "Horn", 800));
+            Set(car.clVehicle, "horn", Sound(car.transform, "Horn", 800, false));
             return car;
         }
         ShDoor Door(string name, Type sh, Type sv, Type cl, int value, Transform place, Vector3 position, float yaw)

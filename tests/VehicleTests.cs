@@ -185,6 +185,10 @@ public class VehicleTests
                 driver.Run("key H");
                 listener.Run("wait 1");
                 Assert.Equal(9600, Heard(speaker));
+                // The horn's clip has played through: it sounds again.
+                driver.Run("key H");
+                listener.Run("wait 1");
+                Assert.Equal(12800, Heard(speaker));
             }
         }
     }

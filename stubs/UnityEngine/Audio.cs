@@ -10,20 +10,25 @@ namespace UnityEngine
     public sealed class AudioSource : AudioBehaviour
     {
         public AudioClip clip { get; set; }
-        public bool isPlaying { get; private set; }
+        bool playing;
+        float end;
+        // A clip stops once it has played through, unless the source loops.
+        public bool isPlaying => playing && (loop || Time.realtimeSinceStartup < end);
+        public bool loop { get; set; }
         public bool mute { get; set; }
         public float pitch { get; set; } = 1;
         public float volume { get; set; } = 1;
         public void Play()
         {
-            isPlaying = true;
+            playing = true;
+            end = Time.realtimeSinceStartup + (clip && clip.frequency > 0 ? clip.samples / (float)clip.frequency / Math.Abs(pitch) : 0);
             // The speaker device: clips with samples are appended to the file that SPEAKER names, as 32-bit floats.
             string speaker = Environment.GetEnvironmentVariable("SPEAKER");
             if (speaker != null && clip && clip.samples > 0)
                 using (var f = new FileStream(speaker, FileMode.Append))
                     foreach (float x in clip.data) f.Write(BitConverter.GetBytes(x), 0, 4);
         }
-        public void Stop() => isPlaying = false;
+        public void Stop() => playing = false;
     }
 
     public sealed class AudioClip : Object
