@@ -147,6 +147,28 @@ public class ServerTests
         finally { Directory.Delete(dir, true); }
     }
 
+    [Fact]
+    public void FullServerRefusesPlayers()
+    {
+        string dir = Build("Data/settings.txt", Settings("1"));
+        try
+        {
+            using (var server = Play.Server(dir))
+            using (var first = Play.Client(GameProcess.TempDir()))
+            using (var second = new GameProcess(GameProcess.TempDir(), "Game"))
+            {
+                Play.Look(second, "Multiplayer");
+                second.Run("click Multiplayer");
+                second.Send("click Localhost");
+                second.WaitFor("Exception: Connection Error");
+                string look = Play.Look(second, "Singleplayer");
+                Assert.Contains("[Button] Multiplayer", look);
+                Assert.DoesNotContain("registerButton", look);
+            }
+        }
+        finally { Directory.Delete(dir, true); }
+    }
+
     static void Refused(Link link, params object[] login)
     {
         link.Send(login);

@@ -14,7 +14,7 @@ namespace UnityEngine.Networking
 		class Host
 		{
 			public Socket l;
-			public int n;
+			public int n, max;
 			public ConcurrentDictionary<int, (Socket s, IPEndPoint e)> c = new();
 			public ConcurrentQueue<(NetworkEventType t, int c, int ch, byte[] d, byte e)> q = new();
 		}
@@ -55,7 +55,7 @@ namespace UnityEngine.Networking
 
 		public static int AddHost(HostTopology topology, int port, string ip)
 		{
-			var h = new Host();
+			var h = new Host { max = topology.max };
 			if (port != 0)
 				try
 				{
@@ -63,7 +63,8 @@ namespace UnityEngine.Networking
 					h.l = a.Equals(IPAddress.IPv6Any) ? new Socket(SocketType.Stream, ProtocolType.Tcp) : new Socket(a.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
 					h.l.Bind(new IPEndPoint(a, port));
 					h.l.Listen();
-					Run(() => { try { while (true) { var s = h.l.Accept(); Open(h, Interlocked.Increment(ref h.n), s); } } catch { } });
+					// A connection past the topology's limit is refused; an admitted one is told so by one byte.
+					Run(() => { try { while (true) { var s = h.l.Accept(); if (h.c.Count < h.max && s.Send(new byte[1], 0, 1, 0, out _) == 1) Open(h, Interlocked.Increment(ref h.n), s); else s.Dispose(); } } catch { } });
 				}
 				catch { return -1; }
 			hosts.Add(h);
@@ -78,7 +79,7 @@ namespace UnityEngine.Networking
 			Run(() =>
 			{
 				var s = new Socket(SocketType.Stream, ProtocolType.Tcp);
-				try { s.Connect(address, port); }
+				try { s.Connect(address, port); Fill(s, new byte[1]); }
 				catch
 				{
 					s.Dispose();

@@ -56,9 +56,11 @@ namespace UnityEngine.Networking
 
 	public class HostTopology
 	{
+		internal int max;
 		public HostTopology(ConnectionConfig defaultConfig, int maxDefaultConnections)
 		{
 			if (maxDefaultConnections <= 0) throw new ArgumentOutOfRangeException("maxDefaultConnections", "Number of connections should be > 0");
+			max = maxDefaultConnections;
 		}
 		public float MessagePoolSizeGrowthFactor { get; set; }
 		public ushort ReceivedMessagePoolSize { get; set; }
