@@ -21,9 +21,11 @@ namespace UnityEngine
 
     public sealed class Screen
     {
-        public static int width { get; private set; } = 1280;
-        public static int height { get; private set; } = 720;
-        public static bool fullScreen { get; set; }
+        // The engine keeps the chosen mode in the player's preferences for the next start.
+        const string W = "Screenmanager Resolution Width", H = "Screenmanager Resolution Height", F = "Screenmanager Is Fullscreen mode";
+        public static int width { get; private set; } = PlayerPrefs.HasKey(W) ? PlayerPrefs.GetInt(W) : 1280;
+        public static int height { get; private set; } = PlayerPrefs.HasKey(H) ? PlayerPrefs.GetInt(H) : 720;
+        public static bool fullScreen { get; set; } = PlayerPrefs.GetInt(F) == 1;
         public static Resolution currentResolution => new() { width = width, height = height, refreshRate = 60 };
         public static Resolution[] resolutions => new Resolution[] { new() { width = 1280, height = 720, refreshRate = 60 }, new() { width = 1920, height = 1080, refreshRate = 60 } };
 
@@ -32,6 +34,9 @@ namespace UnityEngine
             Screen.width = width;
             Screen.height = height;
             fullScreen = fullscreen;
+            PlayerPrefs.SetInt(W, width);
+            PlayerPrefs.SetInt(H, height);
+            PlayerPrefs.SetInt(F, fullscreen ? 1 : 0);
         }
     }
 
