@@ -66,12 +66,17 @@ public class SettingsMenu : ListMenu {
 	}
 
 	public void Confirm() {
-		// Each value is written to PlayerPrefs only when its text parses as a float.
-		if (float.TryParse(hSensitivityField.text, out manager.hSensitivity)) {
+		float sensitivity;
+
+		// Each value is parsed into a local first, and set and written to PlayerPrefs only when its
+		// text parses as a float.
+		if (float.TryParse(hSensitivityField.text, out sensitivity)) {
+			manager.hSensitivity = sensitivity;
 			PlayerPrefs.SetFloat(manager.hSensitivityKey, manager.hSensitivity);
 		}
 	
-		if (float.TryParse(vSensitivityField.text, out manager.vSensitivity)) {
+		if (float.TryParse(vSensitivityField.text, out sensitivity)) {
+			manager.vSensitivity = sensitivity;
 			PlayerPrefs.SetFloat(manager.vSensitivityKey, manager.vSensitivity);
 		}
 		

@@ -90,6 +90,23 @@ public class TitleTests
         }
     }
 
+    [Fact]
+    public void UnparsableSensitivityKeepsTheSensitivity()
+    {
+        using (var game = new GameProcess(GameProcess.TempDir(), "Game"))
+        {
+            game.Run("click Settings");
+            Look(game, "Confirm");
+            game.Run("type hSensitivityField 4x");
+            game.Run("type vSensitivityField y");
+            game.Run("click Confirm");
+            game.Run("click Settings");
+            string look = Look(game, "Confirm");
+            Assert.Contains("hSensitivityField \"3\"", look);
+            Assert.Contains("vSensitivityField \"-3\"", look);
+        }
+    }
+
     static string Remap(GameProcess game, string key)
     {
         game.Run("click Jump");
