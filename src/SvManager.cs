@@ -1033,6 +1033,7 @@ public class SvManager : MonoBehaviour
                 case NetworkEventType.ConnectEvent:
                     object[] args = new object[] { manager.version, serverName, maxPlayers, whitelist };
                     SendToMaster(0, args);
+                    playerCount = -1; // a new master connection is sent the count again
                     break;
                 case NetworkEventType.DisconnectEvent:
                     Debug.Log("Exception: Disconnected from master");
