@@ -480,7 +480,7 @@ public class SvPlayer : SvMovable {
         data.passhash = passhash;
         data.skinEntityIndex = player.index;
         data.position = player.GetPosition();
-        data.rotation = player.GetRotation();
+        data.rotation = player.GetRotation() * Quaternion.Euler(0f, player.GetRotationT().localEulerAngles.y, 0f);
         data.placeIndex = player.GetPlace().GetIndex();
         data.jobIndex = player.job.jobIndex;
         data.rank = rank;
