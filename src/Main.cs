@@ -107,7 +107,7 @@ public static class Program
             "ATMMenu", UI(prefabs, typeof(ATMMenu), "Deposit Withdraw"),
             "playersMenu", UI(prefabs, typeof(PlayersMenu), "Missions:MissionsMenu Info:ServerInfo Admin:AdminMenu", "button", UI(prefabs, typeof(ClPlayerButton), "")),
             "loginMenu", UI(prefabs, typeof(LoginMenu), "Confirm Register Exit", "failMessage", "Wrong username or password"),
-            "registerMenu", UI(prefabs, typeof(RegisterMenu), "Confirm Exit Skin:NextSkin Slot:NextSlot Wearable:NextWearable", "failMessage", "Username taken"),
+            "registerMenu", UI(prefabs, typeof(RegisterMenu), "Confirm Exit Skin:NextSkin Slot:NextSlot Wearable:NextWearable", "failMessage", "Name taken or invalid, not whitelisted or wrong version"),
             "loadingMenu", UI(prefabs, typeof(LoadingMenu), ""),
             "chatMenu", UI(prefabs, typeof(ChatMenu), ""),
             "pauseMenu", UI(prefabs, typeof(PauseMenu), "Disconnect Suicide Controls Settings", "controlsMenu", controlsMenu, "settingsMenu", settingsMenu),
