@@ -284,7 +284,19 @@ public class ClPlayer : ClMovable {
     public void SendWearable(int itemIndex) {
         clManager.SendToServer(Channel.Reliable, MessageTypes.SetWearable, itemIndex);
     }
-    public IEnumerator UpdateInjured() { throw new NotImplementedException(); }
+    public IEnumerator UpdateInjured() {
+        WaitForSeconds delay = new WaitForSeconds(1f);
+        while (player.job is Paramedic) {
+            foreach (ShEntity e in player.manager.entities) {
+                ShPlayer p = e as ShPlayer;
+                if (p && p.GetStanceIndex() == StanceIndex.KnockedOut && !p.IsDead()) p.clEntity.StartMapMarker(Color.red);
+                else if (p && p.clEntity.mapMarkerSprite) p.clEntity.DestroyMapMarker();
+            }
+            yield return delay;
+        }
+        foreach (ShEntity e in player.manager.entities)
+            if (e is ShPlayer && e.clEntity.mapMarkerSprite) e.clEntity.DestroyMapMarker();
+    }
     public IEnumerator UpdateFires() {
         WaitForSeconds delay = new WaitForSeconds(1f);
         while (player.job is Firefighter) {
