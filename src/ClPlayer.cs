@@ -194,7 +194,11 @@ public class ClPlayer : ClMovable {
         if (player.curEquipable) player.curEquipable.clItem.SetLayer(layer);
     }
 
-    public void AssignToActor(SkinnedMeshRenderer wearableMesh) { throw new NotImplementedException(); }
+    // The mesh leaves the wearable's model for the wearable itself, which sits on the player.
+    public void AssignToActor(SkinnedMeshRenderer wearableMesh) {
+        wearableMesh.transform.SetParent(wearableMesh.GetComponentInParent<ShWearable>().GetPositionT(), false);
+    }
+
     float Axis(Key plus, Key minus) {
         return (clManager.GetKeyDown(plus) ? 1f : 0f) - (clManager.GetKeyDown(minus) ? 1f : 0f);
     }

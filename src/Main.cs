@@ -301,6 +301,9 @@ public static class Program
         options[(int)WearableType.Body].options = new[] { Wearable("Shirt", WearableType.Body), Wearable("Jacket", WearableType.Body) };
         options[(int)WearableType.Legs].options = new[] { Wearable("Jeans", WearableType.Legs) };
         options[(int)WearableType.Feet].options = new[] { Wearable("Shoes", WearableType.Feet) };
+        foreach (WearableOptions o in options)
+            foreach (ShWearable w in o.options)
+                w.skinnedMesh = Child(Child(w.transform, "Model"), "Mesh").gameObject.AddComponent<SkinnedMeshRenderer>();
         string[] jobs = { "Citizen", "Criminal", "Prisoner", "Police", "Paramedic", "Firefighter", "Red Gangster", "Green Gangster", "Blue Gangster", "Mayor", "Delivery Driver", "Taxi Driver", "SpecOps" };
         manager.jobInfo = new JobInfo[jobs.Length];
         for (int i = 0; i < jobs.Length; i++)
