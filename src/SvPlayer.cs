@@ -1392,6 +1392,10 @@ public class SvPlayer : SvMovable {
     }
 
     public void SvFunctionKey(byte key) {
-        Send(SendTo.Self, Channel.Reliable, ClPacket.ShowFunctionMenu, "F" + key);
+        string file = svManager.AbsolutePath(Path.Combine(Path.GetDirectoryName(svManager.serverInfoFile), "F" + key + ".txt"));
+        if (File.Exists(file))
+            Send(SendTo.Self, Channel.Fragmented, ClPacket.ShowFunctionMenu, File.ReadAllText(file));
+        else
+            Send(SendTo.Self, Channel.Reliable, ClPacket.CloseFunctionMenu);
     }
 }

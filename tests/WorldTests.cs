@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -7,7 +8,7 @@ public class WorldTests
 {
     static readonly string[] names = { "alice", "bob" };
 
-    static void World(int clients, Action<GameProcess[]> test)
+    static void World(int clients, Action<GameProcess[], string> test)
     {
         string dir = GameProcess.TempDir();
         using (var server = Play.Server(dir))
@@ -20,7 +21,7 @@ public class WorldTests
                     p[i] = Play.Client(GameProcess.TempDir());
                     Play.Register(p[i], names[i]);
                 }
-                test(p);
+                test(p, dir);
             }
             finally { foreach (var c in p) c?.Dispose(); }
         }
@@ -36,7 +37,7 @@ public class WorldTests
     [Fact]
     public void WorldLoadsWithPlayersHudAndServerClock()
     {
-        World(2, p =>
+        World(2, (p, dir) =>
         {
             int minutes = Math.Abs(Clock(p[0].Run("look")) - Clock(p[1].Run("look")));
             Assert.True(Math.Min(minutes, 1440 - minutes) <= 3, "clocks differ by " + minutes + " min");
@@ -51,7 +52,7 @@ public class WorldTests
     [Fact]
     public void PauseAndDisconnectRemovesTheAvatar()
     {
-        World(2, p =>
+        World(2, (p, dir) =>
         {
             p[0].Run("key Escape");
             Assert.Contains("[Button] Disconnect", p[0].Run("look"));
@@ -71,7 +72,7 @@ public class WorldTests
     [Fact]
     public void HudShowsStatsMessagesAndLegend()
     {
-        World(1, p =>
+        World(1, (p, dir) =>
         {
             string look = Play.Look(p[0], "HP \"100\"");
             Assert.Contains("[Text] HP \"100\"\n[Text] HGR \"1\"\n[Text] VIT \"1\"\n[Text] SPL \"1\"", look);
@@ -83,7 +84,7 @@ public class WorldTests
     [Fact]
     public void ChatReachesOthersAndOverTheHead()
     {
-        World(2, p =>
+        World(2, (p, dir) =>
         {
             p[0].Run("key T");
             p[0].Run("type inputField hello all");
@@ -106,14 +107,14 @@ public class WorldTests
     [Fact]
     public void FunctionKeysOpenTheServersPanel()
     {
-        World(1, p =>
+        World(1, (p, dir) =>
         {
+            File.WriteAllText(Path.Combine(dir, "Data", "F1.txt"), "Rules: be kind");
             p[0].Run("key F1");
-            Assert.Contains("[Text] text \"F1\"", Play.Look(p[0], "\"F1\""));
+            Assert.Contains("[Text] text \"Rules: be kind\"", Play.Look(p[0], "Rules"));
             p[0].Run("key F12");
-            string look = Play.Look(p[0], "\"F12\"");
-            Assert.Contains("[Text] text \"F12\"", look);
-            Assert.DoesNotContain("\"F1\"", look);
+            p[0].Run("wait 1");
+            Assert.DoesNotContain("Rules", p[0].Run("look"));
         });
     }
 }
