@@ -84,6 +84,7 @@ public class ClPlayer : ClMovable {
                 else if (clManager.GetKeyDown(Key.LocalChat)) clManager.ShowChatMenu(TypingState.Local);
                 else if (clManager.GetKeyDown(Key.MissonMenu)) clManager.ShowPlayersMenu();
                 else if (clManager.GetKeyDown(Key.CycleCamera)) mainCamera.CycleCamera();
+                else if (clManager.GetKeyDown(Key.Map)) clManager.legendT.gameObject.SetActive(!clManager.legendT.gameObject.activeSelf);
                 else if (clManager.GetKeyDown(Key.Horn)) player.ActiveMovable().clMovable.PlayHorn();
                 else if (clManager.GetKeyDown(Key.Use)) {
                     if (clManager.currentActionMenu) clManager.DestroyActionMenu();

@@ -83,6 +83,7 @@ public static class Program
         clManager.gameMessageBox = Child(ui.transform, "GameMessages");
         clManager.inventoryMessageBox = Child(ui.transform, "InventoryMessages");
         clManager.legendT = Child(ui.transform, "Legend");
+        clManager.legendT.gameObject.SetActive(false);
         GameObject actionButton = Part(prefabs, typeof(Button), "ActionButton", "").gameObject;
         GameObject remapPanel = UI(prefabs, typeof(RemapPanel), "Cancel");
         ((Text)Part(remapPanel.transform, typeof(Text), "Prompt", "")).text = "Press a key";

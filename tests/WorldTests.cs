@@ -77,7 +77,9 @@ public class WorldTests
             string look = Play.Look(p[0], "HP \"100\"");
             Assert.Contains("[Text] HP \"100\"\n[Text] HGR \"1\"\n[Text] VIT \"1\"\n[Text] SPL \"1\"", look);
             Assert.Contains("[Text] messageText \"New Role: Citizen\"\n[Text] messageText \"Work as Citizen\"", look);
-            Assert.Contains("[Text] locationText", look);
+            Assert.DoesNotContain("locationText", look);
+            p[0].Run("key M");
+            Assert.Contains("[Text] locationText", Play.Look(p[0], "locationText"));
         });
     }
 
