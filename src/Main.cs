@@ -174,7 +174,7 @@ public static class Program
         return (Component)typeof(GameObject).GetMethod("AddComponent").MakeGenericMethod(type).Invoke(obj, null);
     }
 
-    // A disabled prefab of the given parts under prefabs, each part's fields pointing at the other parts.
+    // A disabled prefab of the given parts under prefabs, each part's fields pointing at the other parts; guns zoom, other equipables do not.
     static ShEntity Parts(Transform prefabs, string name, params Type[] types)
     {
         GameObject obj = new GameObject(name);
@@ -183,6 +183,7 @@ public static class Program
         foreach (Component part in parts)
         {
             ((Behaviour)part).enabled = false;
+            if (part is ClEquipable equipable) equipable.zoomFactor = part is ClGun ? 2f : 1f;
             for (Type t = part.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     foreach (Component other in parts)

@@ -173,6 +173,20 @@ public class CombatTests
     }
 
     [Fact]
+    public void ZoomInAndOutKeepsTheAim()
+    {
+        Game((a, b, dir) =>
+        {
+            Ahead(a);
+            b.Run("hold Mouse1");
+            b.Run("wait 1");
+            b.Run("release Mouse1");
+            b.Run("wait 1");
+            Assert.Contains("\"Trade\"", Menu(b, "Trade"));
+        });
+    }
+
+    [Fact]
     public void ShotLowersTheOthersHealth()
     {
         Game((a, b, dir) =>
