@@ -1379,14 +1379,13 @@ public class SvPlayer : SvMovable {
         ShPlayer unit = null;
         foreach (ShEntity e in player.manager.entities) {
             ShPlayer p = e as ShPlayer;
-            if (p && p != player && p.job.jobIndex == jobIndex && (!unit || p.Distance(player) < unit.Distance(player)))
+            if (p && p != player && !p.svPlayer.IsServerside() && p.job.jobIndex == jobIndex && (!unit || p.Distance(player) < unit.Distance(player)))
                 unit = p;
         }
         if (!unit) {
             Message("No " + jobName + " available");
             return;
         }
-        unit.svPlayer.targetEntity = player;
         unit.svPlayer.Message(player.username + " called for a " + jobName);
         Message(jobName + " dispatched");
     }
