@@ -84,6 +84,7 @@ public class ClPlayer : ClMovable {
                 else if (clManager.GetKeyDown(Key.LocalChat)) clManager.ShowChatMenu(TypingState.Local);
                 else if (clManager.GetKeyDown(Key.MissonMenu)) clManager.ShowPlayersMenu();
                 else if (clManager.GetKeyDown(Key.CycleCamera)) mainCamera.CycleCamera();
+                else if (clManager.GetKeyDown(Key.Map)) clManager.legendT.gameObject.SetActive(!clManager.legendT.gameObject.activeSelf);
                 else if (clManager.GetKeyDown(Key.Horn)) player.ActiveMovable().clMovable.PlayHorn();
                 else if (clManager.GetKeyDown(Key.Use)) {
                     if (clManager.currentActionMenu) clManager.DestroyActionMenu();
@@ -194,7 +195,11 @@ public class ClPlayer : ClMovable {
         if (player.curEquipable) player.curEquipable.clItem.SetLayer(layer);
     }
 
-    public void AssignToActor(SkinnedMeshRenderer wearableMesh) { throw new NotImplementedException(); }
+    // The mesh leaves the wearable's model for the wearable itself, which sits on the player.
+    public void AssignToActor(SkinnedMeshRenderer wearableMesh) {
+        wearableMesh.transform.SetParent(wearableMesh.GetComponentInParent<ShWearable>().GetPositionT(), false);
+    }
+
     float Axis(Key plus, Key minus) {
         return (clManager.GetKeyDown(plus) ? 1f : 0f) - (clManager.GetKeyDown(minus) ? 1f : 0f);
     }
@@ -284,7 +289,19 @@ public class ClPlayer : ClMovable {
     public void SendWearable(int itemIndex) {
         clManager.SendToServer(Channel.Reliable, MessageTypes.SetWearable, itemIndex);
     }
-    public IEnumerator UpdateInjured() { throw new NotImplementedException(); }
+    public IEnumerator UpdateInjured() {
+        WaitForSeconds delay = new WaitForSeconds(1f);
+        while (player.job is Paramedic) {
+            foreach (ShEntity e in player.manager.entities) {
+                ShPlayer p = e as ShPlayer;
+                if (p && p.GetStanceIndex() == StanceIndex.KnockedOut && !p.IsDead()) p.clEntity.StartMapMarker(Color.red);
+                else if (p && p.clEntity.mapMarkerSprite) p.clEntity.DestroyMapMarker();
+            }
+            yield return delay;
+        }
+        foreach (ShEntity e in player.manager.entities)
+            if (e is ShPlayer && e.clEntity.mapMarkerSprite) e.clEntity.DestroyMapMarker();
+    }
     public IEnumerator UpdateFires() {
         WaitForSeconds delay = new WaitForSeconds(1f);
         while (player.job is Firefighter) {

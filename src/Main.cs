@@ -83,6 +83,7 @@ public static class Program
         clManager.gameMessageBox = Child(ui.transform, "GameMessages");
         clManager.inventoryMessageBox = Child(ui.transform, "InventoryMessages");
         clManager.legendT = Child(ui.transform, "Legend");
+        clManager.legendT.gameObject.SetActive(false);
         GameObject actionButton = Part(prefabs, typeof(Button), "ActionButton", "").gameObject;
         GameObject remapPanel = UI(prefabs, typeof(RemapPanel), "Cancel");
         ((Text)Part(remapPanel.transform, typeof(Text), "Prompt", "")).text = "Press a key";
@@ -173,7 +174,7 @@ public static class Program
         return (Component)typeof(GameObject).GetMethod("AddComponent").MakeGenericMethod(type).Invoke(obj, null);
     }
 
-    // A disabled prefab of the given parts under prefabs, each part's fields pointing at the other parts.
+    // A disabled prefab of the given parts under prefabs, each part's fields pointing at the other parts; guns zoom, other equipables do not.
     static ShEntity Parts(Transform prefabs, string name, params Type[] types)
     {
         GameObject obj = new GameObject(name);
@@ -182,6 +183,7 @@ public static class Program
         foreach (Component part in parts)
         {
             ((Behaviour)part).enabled = false;
+            if (part is ClEquipable equipable) equipable.zoomFactor = part is ClGun ? 2f : 1f;
             for (Type t = part.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     foreach (Component other in parts)
@@ -301,6 +303,9 @@ public static class Program
         options[(int)WearableType.Body].options = new[] { Wearable("Shirt", WearableType.Body), Wearable("Jacket", WearableType.Body) };
         options[(int)WearableType.Legs].options = new[] { Wearable("Jeans", WearableType.Legs) };
         options[(int)WearableType.Feet].options = new[] { Wearable("Shoes", WearableType.Feet) };
+        foreach (WearableOptions o in options)
+            foreach (ShWearable w in o.options)
+                w.skinnedMesh = Child(Child(w.transform, "Model"), "Mesh").gameObject.AddComponent<SkinnedMeshRenderer>();
         string[] jobs = { "Citizen", "Criminal", "Prisoner", "Police", "Paramedic", "Firefighter", "Red Gangster", "Green Gangster", "Blue Gangster", "Mayor", "Delivery Driver", "Taxi Driver", "SpecOps" };
         manager.jobInfo = new JobInfo[jobs.Length];
         for (int i = 0; i < jobs.Length; i++)

@@ -1379,19 +1379,22 @@ public class SvPlayer : SvMovable {
         ShPlayer unit = null;
         foreach (ShEntity e in player.manager.entities) {
             ShPlayer p = e as ShPlayer;
-            if (p && p != player && p.job.jobIndex == jobIndex && (!unit || p.Distance(player) < unit.Distance(player)))
+            if (p && p != player && !p.svPlayer.IsServerside() && p.job.jobIndex == jobIndex && (!unit || p.Distance(player) < unit.Distance(player)))
                 unit = p;
         }
         if (!unit) {
             Message("No " + jobName + " available");
             return;
         }
-        unit.svPlayer.targetEntity = player;
         unit.svPlayer.Message(player.username + " called for a " + jobName);
         Message(jobName + " dispatched");
     }
 
     public void SvFunctionKey(byte key) {
-        Send(SendTo.Self, Channel.Reliable, ClPacket.ShowFunctionMenu, "F" + key);
+        string file = svManager.AbsolutePath(Path.Combine(Path.GetDirectoryName(svManager.serverInfoFile), "F" + key + ".txt"));
+        if (File.Exists(file))
+            Send(SendTo.Self, Channel.Fragmented, ClPacket.ShowFunctionMenu, File.ReadAllText(file));
+        else
+            Send(SendTo.Self, Channel.Reliable, ClPacket.CloseFunctionMenu);
     }
 }
