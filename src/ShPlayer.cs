@@ -340,8 +340,9 @@ public class ShPlayer : ShMovable {
     public void DeserializeOffenses(byte[] data) {
         offenses.Clear();
         NetworkReader reader = new NetworkReader(data);
-        for (int i = 0; i < data.Length / 10; i++) {
+        for (int i = 0; i < data.Length / 11; i++) {
             Offense offense = new Offense(manager, reader.ReadByte(), manager.FindByID<ShPlayer>(reader.ReadInt32()), reader.ReadBoolean());
+            offense.witnessType = (Offense.WitnessType)reader.ReadByte();
             offense.commitTime -= reader.ReadSingle();
             offenses.Add(offense);
         }

@@ -166,6 +166,7 @@ public class SvPlayer : SvMovable {
             writer.Write(o.crimeIndex);
             writer.Write(withWitness && o.witness ? o.witness.ID : 0);
             writer.Write(o.disguised);
+            writer.Write((byte)o.witnessType);
             writer.Write(Time.time - o.commitTime);
         }
         return Written();
