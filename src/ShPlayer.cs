@@ -107,7 +107,7 @@ public class ShPlayer : ShMovable {
             return;
         if (CanMove() && input.y != 0f)
             GetRotationT().localEulerAngles += new Vector3(0f, input.y * 90f * Time.deltaTime, 0f);
-        Vector3 velocity = CanMove() ? GetPositionT().TransformDirection(Quaternion.Euler(0f, GetRotationT().localEulerAngles.y, 0f) * new Vector3(input.z, 0f, input.x)) * GetSpeedLimit() : Vector3.zero;
+        Vector3 velocity = CanMove() && !IsRestrained() ? GetPositionT().TransformDirection(Quaternion.Euler(0f, GetRotationT().localEulerAngles.y, 0f) * new Vector3(input.z, 0f, input.x)) * GetSpeedLimit() : Vector3.zero;
         velocity.y = positionRB.velocity.y;
         positionRB.velocity = velocity;
     }

@@ -528,7 +528,7 @@ public class SvPlayer : SvMovable {
     }
 
     public void SvUpdatePlayer(Vector3 position, Quaternion rotation) {
-        if (!player.curTransport)
+        if (!player.curTransport && !player.IsRestrained())
             SvUpdateMovable(position, rotation);
     }
 
