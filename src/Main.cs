@@ -686,7 +686,8 @@ public static class Program
         ShEntity store = Entity("Gun Store", typeof(ShEntity), typeof(SvEntity), typeof(ClEntity), 0);
         Box(store.transform, new Vector3(1, 1.2f, 0.6f));
         store.shop = store.hasInventory = true;
-        ShItem[] stock = { pistol, ammo, bat, grenade, mine, charge, (ShItem)detonator, (ShItem)medkit, manager.defibrillator, vest, manager.handcuffs };
+        pistol.license = (ShItem)Entity("Gun License", typeof(ShEquipable), typeof(SvEquipable), typeof(ClEquipable), 100);
+        ShItem[] stock = { pistol, ammo, bat, grenade, mine, charge, (ShItem)detonator, (ShItem)medkit, manager.defibrillator, vest, manager.handcuffs, pistol.license };
         store.svEntity.itemOptions = Array.ConvertAll(stock, i => new ItemOption { option = i, chance = 1f, minCount = i == ammo ? 500 : 10, maxCount = i == ammo ? 501 : 11 });
         Transform counter = UnityEngine.Object.Instantiate(store.gameObject, outside).transform;
         counter.position = spawn.position + Quaternion.Euler(0, 22.5f, 0) * new Vector3(0, 0, 2.5f);
@@ -732,7 +733,7 @@ public static class Program
             p.username = manager.jobInfo[jobs[i]].jobName;
         }
         ShItem pistol = (ShItem)Array.Find(manager.entityArray, e => e.name == "Pistol");
-        manager.jobInfo[JobIndex.Police].rankItems = new[] { new RankItems { items = new[] { new InventoryItem(manager.handcuffs, 3) } }, new RankItems { items = new[] { new InventoryItem(pistol, 1) } } };
+        manager.jobInfo[JobIndex.Police].rankItems = new[] { new RankItems { items = new[] { new InventoryItem(manager.handcuffs, 3) } }, new RankItems { items = new[] { new InventoryItem(pistol, 1), new InventoryItem(pistol.license, 1) } } };
         manager.jobInfo[JobIndex.Paramedic].rankItems = new[] { new RankItems { items = new[] { new InventoryItem(manager.defibrillator, 1) } } };
         manager.entityArray = entities.ToArray();
     }

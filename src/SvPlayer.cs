@@ -397,6 +397,8 @@ public class SvPlayer : SvMovable {
             return;
         base.Damage(type, amount * Mathf.Clamp01(1f - player.armor), attacker, collider);
         GangWar(attacker);
+        if (attacker && attacker != player && !(attacker.svPlayer.LawEnforcement() && player.wantedLevel > 0))
+            attacker.svPlayer.SvAddCrime(player.IsDead() ? CrimeIndex.Murder : type == DamageIndex.Melee || type == DamageIndex.Null ? CrimeIndex.Assault : CrimeIndex.ArmedAssault, player);
         if (player.IsDead()) {
             WitnessKilled();
             if (attacker && attacker != player)
@@ -547,6 +549,8 @@ public class SvPlayer : SvMovable {
                 Send(SendTo.LocalOthers, Channel.Reliable, ClPacket.Fire, player.ID);
         }
         else if (player.CanMove() && player.curEquipable.CanUse()) {
+            if (player.curEquipable.license && !player.HasItem(player.curEquipable.license.index))
+                SvAddCrime(CrimeIndex.NoLicense, null);
             Send(SendTo.LocalOthers, Channel.Reliable, ClPacket.Fire, player.ID);
             player.curEquipable.Use();
         }
@@ -640,8 +644,15 @@ public class SvPlayer : SvMovable {
 
     public void SvDrive(int transportID) {
         ShTransport transport = player.manager.FindByID<ShTransport>(transportID);
-        if (CanEnter(transport, true) && !transport.ActiveController())
+        if (CanEnter(transport, true) && !transport.ActiveController()) {
             SvEnterTransport(transport, 0);
+            if (transport.owner && transport.owner != player)
+                SvAddCrime(CrimeIndex.AutoTheft, null);
+            if (player.effects[EffectIndex.Intoxicated].active)
+                SvAddCrime(CrimeIndex.DUI, null);
+            if (transport.svTransport.license && !player.HasItem(transport.svTransport.license.index))
+                SvAddCrime(CrimeIndex.NoLicense, null);
+        }
     }
 
     public void SvPassenger(int transportID, bool checkAccess) {
@@ -1125,6 +1136,8 @@ public class SvPlayer : SvMovable {
             return;
         player.AddCrime(crimeIndex, witness);
         Send(SendTo.Self, Channel.Reliable, ClPacket.AddCrime, crimeIndex, witness ? witness.ID : 0);
+        if (!player.IsOutside())
+            svManager.playerWorldWaypoints.SpawnAttack(player);
     }
 
     public void WitnessKilled() {
@@ -1238,6 +1251,7 @@ public class SvPlayer : SvMovable {
         if (vault && vault.vaultState == ShVault.Open && player.HasItem(player.manager.bomb.index)) {
             player.TransferItem(DeltaInv.RemoveFromMe, player.manager.bomb.index, 1, true);
             vault.svVault.SvSetVault(ShVault.Bombed);
+            SvAddCrime(CrimeIndex.Bombing, null);
         }
     }
 
@@ -1255,8 +1269,10 @@ public class SvPlayer : SvMovable {
 
     void Lockpick(int transportID) {
         ShTransport transport = player.manager.FindByID<ShTransport>(transportID);
-        if (transport && transport.state != 0 && transport.owner != player && !transport.ActiveController() && !player.IsRestrained() && player.HasItem(player.manager.lockpick.index))
+        if (transport && transport.state != 0 && transport.owner != player && !transport.ActiveController() && !player.IsRestrained() && player.HasItem(player.manager.lockpick.index)) {
             SetTransportState(transport, 0);
+            SvAddCrime(CrimeIndex.AutoTheft, null);
+        }
     }
 
     public void SvConsume(int itemIndex) {
