@@ -20,6 +20,7 @@ public class ClPhysical : ClDestroyable
 	public override void Initialize()
 	{
 		base.Initialize();
+		this.latestState = this.lastState = new NetState(Time.time, this.physical);
 		this.physical.positionRB.interpolation = RigidbodyInterpolation.Interpolate;
 		this.RealPhysicsActive(false);
 	}

@@ -48,6 +48,21 @@ public class WorldTests
         });
     }
 
+    // alice steps ahead and turns round: bob, who has not moved since he arrived, stands on the spawn for her too, also
+    // after the 5 s in which her client resets what it has no news of (the NPCs 600 m away, once, to the world's origin).
+    [Fact]
+    public void PlayersWhoHaveNotMovedStandWhereTheServerHasThem()
+    {
+        World(2, p =>
+        {
+            Play.Ahead(p[0]);
+            p[0].Run("mouse 60 0");
+            p[0].Run("wait 5");
+            p[0].Run("key Mouse2");
+            Assert.Contains("\"Trade\"", Play.Look(p[0], "\"Trade\""));
+        });
+    }
+
     [Fact]
     public void PauseAndDisconnectRemovesTheAvatar()
     {
