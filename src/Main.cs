@@ -373,7 +373,10 @@ public static class Program
         ShItem leaves = (ShItem)Entity("Leaves", typeof(ShDrugMaterial), typeof(SvDrugMaterial), typeof(ClDrugMaterial), 0.5f, 0.5f, 15);
         ShSeed seed = (ShSeed)Entity("Seed", typeof(ShSeed), typeof(SvSeed), typeof(ClSeed), 0.5f, 0.5f, 20);
         seed.placeableEntity = leaves.gameObject;
-        leaves.GetComponent<BoxCollider>().center = new Vector3(0, 0.5f, 0);
+        // What is placed from the hand has its box a half-size up: the check (ShPlaceable.CanPlace) turns the box's offset through the
+        // player, whom the start scales by half so that the stances' shape (ShManager.Awake) stays a person's.
+        foreach (ShItem placed in new[] { apple, weed, leaves })
+            placed.GetComponent<BoxCollider>().center = new Vector3(0, 0.5f, 0);
         Set(seed, "growTime", 5f);
         ShPhone phone = (ShPhone)Entity("Phone", typeof(ShPhone), typeof(SvPhone), typeof(ClPhone), 0.5f, 0.5f, 800);
         Set(phone, "menu", UI(prefabs, typeof(PhoneMenu), "", "button", UI(prefabs, typeof(ClPhoneCallButton), "")));
@@ -421,7 +424,7 @@ public static class Program
         entities.Add(keeper);
         manager.entityArray = entities.ToArray();
         Transform spawn = manager.spawnT.GetChild(0), outside = manager.places[0].transform;
-        Put(manager, apple, 0, 1.4f, 2.5f);
+        Put(manager, apple, 0, 1.15f, 2.5f);
         Put(manager, keeper, 45, 0, 2.5f);
         Put(manager, crate, 90, 0, 2.5f);
         Put(manager, atm, 135, 0, 2.5f);
