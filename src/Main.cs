@@ -500,7 +500,7 @@ public static class Program
         manager.entityArray = entities.ToArray();
     }
 
-    // Vehicles and apartments (indices from 600): cars and items around the spawn, a building and an apartment with their interiors, furniture.
+    // Vehicles and apartments (indices from 600): items around the spawn, cars 25 m out and 25 m apart (out of reach of a wreck's 20 m blast), a building and an apartment with their interiors, furniture.
     static void Property(ShManager manager, Transform prefabs)
     {
         Set(manager.clManager, "smokePrefab", Effect(prefabs, "Smoke"), "firePrefab", Effect(prefabs, "Flames"), "explosionPrefab", Effect(prefabs, "Explosion"));
@@ -597,16 +597,16 @@ public static class Program
             Put(item, outside, Around(yaw, 3, 1.4f), yaw);
             return item;
         }
-        manager.lockpick = Item("Lockpick", 202.5f);
-        manager.toolkit = Item("Toolkit", 232.5f);
+        manager.lockpick = Item("Lockpick", 225);
+        manager.toolkit = Item("Toolkit", 255);
         ShVehicle forSale = Car("Car", typeof(ShVehicle), typeof(SvVehicle), typeof(ClVehicle), 600, 2);
-        Put(forSale, outside, Around(217.5f, 7, 0), 217.5f);
-        Put(forSale, outside, Around(295, 7, 0), 295);
+        Put(forSale, outside, Around(285, 25, 0), 285);
+        Put(forSale, outside, Around(225, 25, 0), 225);
         ShEmergencyVehicle police = (ShEmergencyVehicle)Car("PoliceCar", typeof(ShEmergencyVehicle), typeof(SvEmergencyVehicle), typeof(ClEmergencyVehicle), 1000, 0);
         Transform lights = Child(police.transform, "PoliceLights");
         lights.gameObject.SetActive(false);
         Set(police.clEmergencyVehicle, "policeLightsObject", lights.gameObject, "policeLightsT", Child(lights, "Beacon"), "sirenSound", Sound(police.transform, "Siren", 1600));
-        Put(police, outside, Around(315, 7, 0), 315);
+        Put(police, outside, Around(0, 25, 0), 0);
         Interior("Building", new Vector3(300, 50, 0), typeof(ShEntrance), typeof(SvEntrance), typeof(ClEntrance), 0, 330);
         Interior("Apartment", new Vector3(300, 50, 100), typeof(ShApartment), typeof(SvApartment), typeof(ClApartment), 900, 345);
         ShFurniture chair = (ShFurniture)Prefab("Chair", new Vector3(1, 1, 1), typeof(ShFurniture), typeof(SvFurniture), typeof(ClFurniture));

@@ -95,13 +95,6 @@ public class EventTests
         }, "bob", 6, "{\"x\":0,\"y\":0,\"z\":-1.5}");
     }
 
-    static void Walk(GameProcess p)
-    {
-        p.Run("hold W");
-        p.Run("wait 1.4");
-        p.Run("release W");
-    }
-
     // The vault stands 14 m out at 90 degrees; after the blast and the respawn it offers no bomb to a player who has one.
     [Fact]
     public void BombedVaultBlowsUpAndStaysOpen()
@@ -117,13 +110,13 @@ public class EventTests
             Play.Look(a, "2 Bomb");
             a.Run("key Escape");
             a.Run("mouse 15 0");
-            Walk(a);
+            Walk(a, 1.4f);
             Menu(a, 0, "\"Bomb\"");
             a.Run("click Bomb");
             Assert.Contains("-1 Bomb", Play.Look(a, "-1 Bomb"));
             Assert.Equal(0, Hp(a, h => h <= 0));
             Assert.Equal(100, Hp(a, h => h >= 100));
-            Walk(a);
+            Walk(a, 1.4f);
             for (int i = 0; i < 3; i++)
             {
                 a.Run("wait 0.5");

@@ -67,6 +67,14 @@ static class Play
         p.Run("wait 0.5");
     }
 
+    // Walks straight ahead for the given seconds (5 m a second, and a few tenths of a metre).
+    public static void Walk(GameProcess p, float seconds)
+    {
+        p.Run("hold W");
+        p.Run("wait " + seconds.ToString(CultureInfo.InvariantCulture));
+        p.Run("release W");
+    }
+
     // Reads the HUD's health about twice a second until it passes the test (at most 30 times); returns the last one.
     public static float Hp(GameProcess p, Func<float, bool> until)
     {

@@ -1,9 +1,13 @@
 using System;
 using Xunit;
 
-// J34-J37: buying, driving, lockpicking and repairing cars, the siren and the horn.
+// J34-J37: buying, driving, lockpicking and repairing cars, the siren, the horn and the police car's gun. The cars stand 25 m
+// from the spawn: A at 285 degrees, B at 225 (the lockpick lies 3 m out on the way, the toolkit at 255), the police car at 0
+// (the way a new player faces); a 3.4 s walk (Out) takes a player from the spawn to about 5 m short of a car, or back.
 public class VehicleTests
 {
+    internal static void Out(GameProcess c) => Play.Walk(c, 3.4f);
+
     // Turns the player by yaw degrees (mouse X; 3 degrees a unit) and opens the action menu of what it looks at, until it shows text.
     internal static string Menu(GameProcess c, float yaw, string text)
     {
@@ -51,7 +55,9 @@ public class VehicleTests
         using (var c = Play.Client(dir))
         {
             Play.Register(c, "buyer");
-            Menu(c, 217.5f, "\"Get Value\"");
+            c.Run("mouse 95 0");
+            Out(c);
+            Menu(c, 0, "\"Get Value\"");
             Click(c, "Get Value", "Value: $600");
             Menu(c, 0, "\"Buy\"");
             Click(c, "Buy", "-600 Money");
@@ -61,7 +67,11 @@ public class VehicleTests
             c.Run("click Lock");
             Menu(c, 0, "\"Unlock\"");
             c.Run("key Mouse2");
-            Menu(c, 77.5f, "\"Buy\"");
+            c.Run("mouse 60 0");
+            Out(c);
+            c.Run("mouse 40 0");
+            Out(c);
+            Seek(c, "\"Buy\"");
             Click(c, "Buy", "Not enough funds");
         }
     }
@@ -78,15 +88,21 @@ public class VehicleTests
             Play.Register(driver, "driver");
             Play.Register(rider, "rider");
             Play.Register(watcher, "watcher");
-            Menu(driver, 217.5f, "\"Buy\"");
+            foreach (var p in new[] { driver, rider, watcher }) p.Run("mouse 95 0");
+            Out(driver);
+            Menu(driver, 0, "\"Buy\"");
             driver.Run("click Buy");
             Menu(driver, 0, "\"Unlock\"");
             driver.Run("click Unlock");
-            Assert.Contains("\"Passenger\"", Menu(watcher, 217.5f, "\"Drive\""));
+            // The watcher looks at car A from the side, 22.4 m out at 300 degrees, away from the others' way to it.
+            watcher.Run("mouse 5 0");
+            Play.Walk(watcher, 4.4f);
+            Assert.Contains("\"Passenger\"", Menu(watcher, -75, "\"Drive\""));
             watcher.Run("key Mouse2");
             Menu(driver, 0, "\"Drive\"");
             driver.Run("click Drive");
-            Assert.DoesNotContain("\"Drive\"", Menu(rider, 217.5f, "\"Passenger\""));
+            Out(rider);
+            Assert.DoesNotContain("\"Drive\"", Menu(rider, 0, "\"Passenger\""));
             rider.Run("click Passenger");
             Menu(rider, 0, "\"Get Out\"");
             rider.Run("key Mouse2");
@@ -110,18 +126,9 @@ public class VehicleTests
         using (var c = Play.Client(dir))
         {
             Play.Register(c, "thief");
-            Assert.DoesNotContain("Lockpick\"", Menu(c, 295, "\"Buy\""));
-            c.Run("key Mouse2");
-            Menu(c, -92.5f, "\"Collect\"");
-            Click(c, "Collect", "1 Lockpick");
-            Menu(c, 92.5f, "\"Lockpick\"");
-            c.Run("click Lockpick");
-            Assert.Contains("[Text] bar", Play.Look(c, "[Text] bar"));
-            Assert.DoesNotContain("[Text] bar", Menu(c, 0, "\"Drive\""));
-            c.Run("key Mouse2");
-            Menu(c, -62.5f, "\"Collect\"");
+            Menu(c, 255, "\"Collect\"");
             Click(c, "Collect", "1 Toolkit");
-            c.Run("mouse 50 0");
+            c.Run("mouse 42.5 0");
             c.Run("hold LeftControl");
             Menu(c, 0, "\"Shop\"");
             c.Run("click Shop");
@@ -141,7 +148,11 @@ public class VehicleTests
             c.Run("click Bind Key");
             c.Run("key Escape");
             c.Run("key Alpha1");
-            c.Run("mouse 65 0");
+            // Car B, past the lockpick 3 m out on the way to it.
+            c.Run("mouse 67.5 0");
+            Out(c);
+            Assert.DoesNotContain("Lockpick\"", Menu(c, 0, "\"Buy\""));
+            c.Run("key Mouse2");
             Play.Look(c, "ammoText \"1/");
             c.Run("wait 1");
             c.Run("key Mouse0");
@@ -152,6 +163,17 @@ public class VehicleTests
             string look = Menu(c, 0, "\"Buy\"");
             Assert.DoesNotContain("Repair", look);
             Assert.DoesNotContain("[Text] bar", look);
+            c.Run("key Mouse2");
+            c.Run("mouse 60 0");
+            Out(c);
+            c.Run("mouse 60 0");
+            Menu(c, 0, "\"Collect\"");
+            Click(c, "Collect", "1 Lockpick");
+            Out(c);
+            Menu(c, 0, "\"Lockpick\"");
+            c.Run("click Lockpick");
+            Assert.Contains("[Text] bar", Play.Look(c, "[Text] bar"));
+            Assert.DoesNotContain("[Text] bar", Menu(c, 0, "\"Drive\""));
         }
     }
 
@@ -172,7 +194,8 @@ public class VehicleTests
             {
                 Play.Register(driver, "officer");
                 Play.Register(listener, "listener");
-                Menu(driver, 315, "\"Drive\"");
+                Out(driver);
+                Menu(driver, 0, "\"Drive\"");
                 driver.Run("click Drive");
                 Assert.DoesNotContain("Siren Off", Menu(driver, 0, "\"Siren On\""));
                 driver.Run("click Siren On");
