@@ -233,9 +233,9 @@ public class ClPlayer : ClMovable {
                 ShGun gun = player.curEquipable as ShGun;
                 if (clManager.GetKeyDown(Key.Reload) && gun && gun.CanReload())
                     clManager.SendToServer(Channel.Reliable, MessageTypes.Reload);
-                if (clManager.GetKeyDown(Key.Fire) && !player.curTransport && player.curEquipable.CanUse()) {
+                if (clManager.GetKeyDown(Key.Fire) && (player.curTransport ? player.IsDriving() && player.curTransport.HasWeapons() : player.curEquipable.CanUse())) {
                     clManager.SendToServer(Channel.Reliable, MessageTypes.Fire);
-                    player.curEquipable.Use();
+                    player.Fire();
                 }
                 if (clManager.GetKeyDown(Key.Zoom) != zoom) {
                     zoom = !zoom;

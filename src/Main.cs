@@ -259,6 +259,15 @@ public static class Program
         GameObject serverObjects = new GameObject("ServerObjects");
         serverObjects.SetActive(false);
         Set(manager, "serverObjects", serverObjects);
+        // The police car's range 15 m ahead of it (Property), on the server only: a target that pays the thrower, in an area closed to all but the police.
+        Transform target = Child(serverObjects.transform, "Target"), area = Child(serverObjects.transform, "RestrictedArea");
+        target.position = new Vector3(0, 0, 40);
+        area.position = new Vector3(0, 0, 37);
+        Box(target, new Vector3(6, 3, 6));
+        Box(area, new Vector3(8, 4, 16));
+        target.gameObject.layer = area.gameObject.layer = LayerIndex.simpleLayer;
+        Set(target.gameObject.AddComponent<Target>(), "positionT", target);
+        area.gameObject.AddComponent<RestrictedArea>();
         manager.randomInfo = new RandomInfo[0];
         svManager.playerWorldWaypoints = new WaypointGroup { waypointT = people };
         svManager.vehicleWorldWaypoints = new VehicleWaypointGroup { waypointT = cars };
@@ -606,6 +615,10 @@ public static class Program
         Transform lights = Child(police.transform, "PoliceLights");
         lights.gameObject.SetActive(false);
         Set(police.clEmergencyVehicle, "policeLightsObject", lights.gameObject, "policeLightsT", Child(lights, "Beacon"), "sirenSound", Sound(police.transform, "Siren", 1600));
+        Transform gun = Child(police.transform, "Gun");
+        gun.localPosition = new Vector3(0, 1, 3);
+        Set(police, "weapons", new[] { new Weapon { weaponPrefab = Array.Find(manager.entityArray, e => e.name == "Shell").gameObject, transform = gun, particles = gun.gameObject.AddComponent<ParticleSystem>() } },
+            "fireDelay", 1f, "fireSound", Sound(police.transform, "GunSound", 400));
         Put(police, outside, Around(0, 25, 0), 0);
         Interior("Building", new Vector3(300, 50, 0), typeof(ShEntrance), typeof(SvEntrance), typeof(ClEntrance), 0, 330);
         Interior("Apartment", new Vector3(300, 50, 100), typeof(ShApartment), typeof(SvApartment), typeof(ClApartment), 900, 345);
@@ -616,7 +629,7 @@ public static class Program
         Set(chair, "useSound", chair.gameObject.AddComponent<AudioSource>(), "fireAnimation", false);
     }
 
-    // Movement, equipment and combat (indices from 200): the stances' shape, the ground, weapons, throwables, healers, armour, cuffs and a gun store beside the spawn.
+    // Movement, equipment and combat (indices from 200): the stances' shape, the ground, weapons, throwables, healers, armour, cuffs, a gun store beside the spawn and the police car's shell.
     static void Combat(ShManager manager, Transform prefabs)
     {
         List<ShEntity> entities = new List<ShEntity>(manager.entityArray);
@@ -694,6 +707,9 @@ public static class Program
         Transform counter = UnityEngine.Object.Instantiate(store.gameObject, outside).transform;
         counter.position = spawn.position + Quaternion.Euler(0, 22.5f, 0) * new Vector3(0, 0, 2.5f);
         counter.rotation = Quaternion.Euler(0, 202.5f, 0);
+        ShEntity shell = Entity("Shell", typeof(ShExplosion), typeof(SvExplosion), typeof(ClExplosion), 0, "velocity", 40f);
+        Set(shell.svEntity, "damage", 60f, "range", 6f);
+        shell.svEntity.destroyAfter = 1.5f;
         manager.entityArray = entities.ToArray();
     }
 

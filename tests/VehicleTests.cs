@@ -177,6 +177,26 @@ public class VehicleTests
         }
     }
 
+    // The police car's driver fires its gun with the Fire key; the shell lands on the target 15 m ahead, which pays the thrower
+    // round(distance^1.5): 58 from the driver's seat.
+    [Fact]
+    public void PoliceCarGunHitsTheTargetAndPays()
+    {
+        string dir = GameProcess.TempDir();
+        using (var server = AccountTests.Server(dir))
+        using (var c = Play.Client(dir))
+        {
+            Play.Register(c, "gunner");
+            Out(c);
+            Menu(c, 0, "\"Drive\"");
+            c.Run("click Drive");
+            Menu(c, 0, "\"Get Out\"");
+            c.Run("key Mouse2");
+            c.Run("key Mouse0");
+            Assert.Contains("\"58 Money\"", Play.Look(c, "\"58 Money\""));
+        }
+    }
+
     // What a client's speaker played (bytes: 4 a sample; the horn's clip has 800 samples, the siren's 1600).
     static long Heard(string speaker) => System.IO.File.Exists(speaker) ? new System.IO.FileInfo(speaker).Length : 0;
 
