@@ -261,6 +261,15 @@ public static class Program
         GameObject serverObjects = new GameObject("ServerObjects");
         serverObjects.SetActive(false);
         Set(manager, "serverObjects", serverObjects);
+        // The police car's range 15 m ahead of it (Property), on the server only: a target that pays the thrower, in an area closed to all but the police.
+        Transform target = Child(serverObjects.transform, "Target"), area = Child(serverObjects.transform, "RestrictedArea");
+        target.position = new Vector3(0, 0, 40);
+        area.position = new Vector3(0, 0, 37);
+        Box(target, new Vector3(6, 3, 6));
+        Box(area, new Vector3(8, 4, 16));
+        target.gameObject.layer = area.gameObject.layer = LayerIndex.simpleLayer;
+        Set(target.gameObject.AddComponent<Target>(), "positionT", target);
+        area.gameObject.AddComponent<RestrictedArea>();
         manager.randomInfo = new RandomInfo[0];
         svManager.playerWorldWaypoints = new WaypointGroup { waypointT = people };
         svManager.vehicleWorldWaypoints = new VehicleWaypointGroup { waypointT = cars };
@@ -378,7 +387,10 @@ public static class Program
         ShItem leaves = (ShItem)Entity("Leaves", typeof(ShDrugMaterial), typeof(SvDrugMaterial), typeof(ClDrugMaterial), 0.5f, 0.5f, 15);
         ShSeed seed = (ShSeed)Entity("Seed", typeof(ShSeed), typeof(SvSeed), typeof(ClSeed), 0.5f, 0.5f, 20);
         seed.placeableEntity = leaves.gameObject;
-        leaves.GetComponent<BoxCollider>().center = new Vector3(0, 0.5f, 0);
+        // What is placed from the hand has its box a half-size up: the check (ShPlaceable.CanPlace) turns the box's offset through the
+        // player, whom the start scales by half so that the stances' shape (ShManager.Awake) stays a person's.
+        foreach (ShItem placed in new[] { apple, weed, leaves })
+            placed.GetComponent<BoxCollider>().center = new Vector3(0, 0.5f, 0);
         Set(seed, "growTime", 5f);
         ShPhone phone = (ShPhone)Entity("Phone", typeof(ShPhone), typeof(SvPhone), typeof(ClPhone), 0.5f, 0.5f, 800);
         Set(phone, "menu", UI(prefabs, typeof(PhoneMenu), "", "button", UI(prefabs, typeof(ClPhoneCallButton), "")));
@@ -426,7 +438,7 @@ public static class Program
         entities.Add(keeper);
         manager.entityArray = entities.ToArray();
         Transform spawn = manager.spawnT.GetChild(0), outside = manager.places[0].transform;
-        Put(manager, apple, 0, 1.4f, 2.5f);
+        Put(manager, apple, 0, 1.15f, 2.5f);
         Put(manager, keeper, 45, 0, 2.5f);
         Put(manager, crate, 90, 0, 2.5f);
         Put(manager, atm, 135, 0, 2.5f);
@@ -502,7 +514,7 @@ public static class Program
         manager.entityArray = entities.ToArray();
     }
 
-    // Vehicles and apartments (indices from 600): cars and items around the spawn, a building and an apartment with their interiors, furniture.
+    // Vehicles and apartments (indices from 600): items around the spawn, cars 25 m out and 25 m apart (out of reach of a wreck's 20 m blast), a building and an apartment with their interiors, furniture.
     static void Property(ShManager manager, Transform prefabs)
     {
         Set(manager.clManager, "smokePrefab", Effect(prefabs, "Smoke"), "firePrefab", Effect(prefabs, "Flames"), "explosionPrefab", Effect(prefabs, "Explosion"));
@@ -600,16 +612,20 @@ public static class Program
             Put(item, outside, Around(yaw, 3, 1.4f), yaw);
             return item;
         }
-        manager.lockpick = Item("Lockpick", 202.5f);
-        manager.toolkit = Item("Toolkit", 232.5f);
+        manager.lockpick = Item("Lockpick", 225);
+        manager.toolkit = Item("Toolkit", 255);
         ShVehicle forSale = Car("Car", typeof(ShVehicle), typeof(SvVehicle), typeof(ClVehicle), 600, 2);
-        Put(forSale, outside, Around(217.5f, 7, 0), 217.5f);
-        Put(forSale, outside, Around(295, 7, 0), 295);
+        Put(forSale, outside, Around(285, 25, 0), 285);
+        Put(forSale, outside, Around(225, 25, 0), 225);
         ShEmergencyVehicle police = (ShEmergencyVehicle)Car("PoliceCar", typeof(ShEmergencyVehicle), typeof(SvEmergencyVehicle), typeof(ClEmergencyVehicle), 1000, 0);
         Transform lights = Child(police.transform, "PoliceLights");
         lights.gameObject.SetActive(false);
         Set(police.clEmergencyVehicle, "policeLightsObject", lights.gameObject, "policeLightsT", Child(lights, "Beacon"), "sirenSound", Sound(police.transform, "Siren", 1600));
-        Put(police, outside, Around(315, 7, 0), 315);
+        Transform gun = Child(police.transform, "Gun");
+        gun.localPosition = new Vector3(0, 1, 3);
+        Set(police, "weapons", new[] { new Weapon { weaponPrefab = Array.Find(manager.entityArray, e => e.name == "Shell").gameObject, transform = gun, particles = gun.gameObject.AddComponent<ParticleSystem>() } },
+            "fireDelay", 1f, "fireSound", Sound(police.transform, "GunSound", 400));
+        Put(police, outside, Around(0, 25, 0), 0);
         Interior("Building", new Vector3(300, 50, 0), typeof(ShEntrance), typeof(SvEntrance), typeof(ClEntrance), 0, 330);
         Interior("Apartment", new Vector3(300, 50, 100), typeof(ShApartment), typeof(SvApartment), typeof(ClApartment), 900, 345);
         ShFurniture chair = (ShFurniture)Prefab("Chair", new Vector3(1, 1, 1), typeof(ShFurniture), typeof(SvFurniture), typeof(ClFurniture));
@@ -619,7 +635,7 @@ public static class Program
         Set(chair, "useSound", chair.gameObject.AddComponent<AudioSource>(), "fireAnimation", false);
     }
 
-    // Movement, equipment and combat (indices from 200): the stances' shape, the ground, weapons, throwables, healers, armour, cuffs and a gun store beside the spawn.
+    // Movement, equipment and combat (indices from 200): the stances' shape, the ground, weapons, throwables, healers, armour, cuffs, a gun store beside the spawn and the police car's shell.
     static void Combat(ShManager manager, Transform prefabs)
     {
         List<ShEntity> entities = new List<ShEntity>(manager.entityArray);
@@ -698,6 +714,9 @@ public static class Program
         Transform counter = UnityEngine.Object.Instantiate(store.gameObject, outside).transform;
         counter.position = spawn.position + Quaternion.Euler(0, 22.5f, 0) * new Vector3(0, 0, 2.5f);
         counter.rotation = Quaternion.Euler(0, 202.5f, 0);
+        ShEntity shell = Entity("Shell", typeof(ShExplosion), typeof(SvExplosion), typeof(ClExplosion), 0, "velocity", 40f);
+        Set(shell.svEntity, "damage", 60f, "range", 6f);
+        shell.svEntity.destroyAfter = 1.5f;
         manager.entityArray = entities.ToArray();
     }
 
