@@ -624,7 +624,7 @@ public static class Program
         Transform gun = Child(police.transform, "Gun");
         gun.localPosition = new Vector3(0, 1, 3);
         Set(police, "weapons", new[] { new Weapon { weaponPrefab = Array.Find(manager.entityArray, e => e.name == "Shell").gameObject, transform = gun, particles = gun.gameObject.AddComponent<ParticleSystem>() } },
-            "fireDelay", 1f, "fireSound", Sound(police.transform, "GunSound", 400));
+            "fireDelay", 1f, "fireSound", Sound(police.transform, "GunSound", 400, false));
         Put(police, outside, Around(0, 25, 0), 0);
         Interior("Building", new Vector3(300, 50, 0), typeof(ShEntrance), typeof(SvEntrance), typeof(ClEntrance), 0, 330);
         Interior("Apartment", new Vector3(300, 50, 100), typeof(ShApartment), typeof(SvApartment), typeof(ClApartment), 900, 345);
