@@ -54,7 +54,7 @@ public class WorldTests
     [Fact]
     public void PlayersWhoHaveNotMovedStandWhereTheServerHasThem()
     {
-        World(2, p =>
+        World(2, (p, dir) =>
         {
             Play.Ahead(p[0]);
             p[0].Run("mouse 60 0");
