@@ -47,6 +47,12 @@ public class ClPlayer : ClMovable {
             clManager.HUD.UpdateStat((int)Stat.HP, player.health);
     }
 
+    public override void ClActivateEntity(NetworkReader reader) {
+        base.ClActivateEntity(reader);
+        player.DeserializeWearables(reader.ReadBytesAndSize());
+        ClSetEquipable(reader.ReadInt32());
+    }
+
     public override void ClEntityData(NetworkReader reader) {
         base.ClEntityData(reader);
         isMain = reader.ReadBoolean();

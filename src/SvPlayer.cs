@@ -97,6 +97,14 @@ public class SvPlayer : SvMovable {
         initializeArgs[7] = IsServerside();
     }
 
+    protected override void ActivateParameters() {
+        if (activateArgs == null)
+            activateArgs = new object[9];
+        activateArgs[7] = SerializeWearables();
+        activateArgs[8] = player.curEquipable.index;
+        base.ActivateParameters();
+    }
+
     protected override void SendToSelf(int channel) {
         SendToPlayer(player, channel);
     }
@@ -645,13 +653,13 @@ public class SvPlayer : SvMovable {
     public void SvDrive(int transportID) {
         ShTransport transport = player.manager.FindByID<ShTransport>(transportID);
         if (CanEnter(transport, true) && !transport.ActiveController()) {
-            SvEnterTransport(transport, 0);
             if (transport.owner && transport.owner != player)
                 SvAddCrime(CrimeIndex.AutoTheft, null);
             if (player.effects[EffectIndex.Intoxicated].active)
                 SvAddCrime(CrimeIndex.DUI, null);
             if (transport.svTransport.license && !player.HasItem(transport.svTransport.license.index))
                 SvAddCrime(CrimeIndex.NoLicense, null);
+            SvEnterTransport(transport, 0);
         }
     }
 

@@ -154,6 +154,25 @@ public class CombatTests
         });
     }
 
+    // bob holds up his hands before alice comes in: she sees him as the server has him from the start.
+    [Fact]
+    public void LaterPlayerSeesWhatOthersHold()
+    {
+        string dir = GameProcess.TempDir();
+        using (var server = Play.Server(dir))
+        using (var b = Play.Client(dir))
+        {
+            Play.Register(b, "bob");
+            Ahead(b);
+            b.Run("key Alpha6");
+            using (var a = Play.Client(dir))
+            {
+                Play.Register(a, "alice");
+                Assert.Contains("\"Search\"", Menu(a, "Search"));
+            }
+        }
+    }
+
     [Fact]
     public void CameraModesAndScreenshots()
     {
@@ -175,14 +194,18 @@ public class CombatTests
     [Fact]
     public void ZoomInAndOutKeepsTheAim()
     {
+        // b aims at the gun store's shopkeeper (which stands still), crouched, before and after the zoom.
         Game((a, b, dir) =>
         {
-            Ahead(a);
+            b.Run("mouse 7.5 0");
+            b.Run("hold LeftControl");
+            Act(b, "Shop");
+            b.Run("key Escape");
             b.Run("hold Mouse1");
             b.Run("wait 1");
             b.Run("release Mouse1");
             b.Run("wait 1");
-            Assert.Contains("\"Trade\"", Menu(b, "Trade"));
+            Assert.Contains("\"Shop\"", Menu(b, "Shop"));
         });
     }
 
@@ -239,9 +262,7 @@ public class CombatTests
             b.Run("wait 1");
             b.Run("key Mouse0");
             b.Run("wait 3");
-            a.Run("hold W");
-            a.Run("wait 1");
-            a.Run("release W");
+            Walk(a, 1f);
             Assert.True(Hp(a, h => h < hp) < hp - 20, "the mine did not hurt");
         });
     }
