@@ -47,12 +47,13 @@ public class AdminTests
         return int.Parse(m.Groups[1].Value) * 60 + int.Parse(m.Groups[2].Value);
     }
 
-    // Minutes the client's clock runs in 2 s.
-    static int Minutes(GameProcess c)
+    // Minutes the client's clock runs in a second of this test's own time, over a 2 s wait.
+    static double Minutes(GameProcess c)
     {
+        var watch = System.Diagnostics.Stopwatch.StartNew();
         int start = Clock(c);
         c.Run("wait 2");
-        return (Clock(c) - start + 1440) % 1440;
+        return (Clock(c) - start + 1440) % 1440 / watch.Elapsed.TotalSeconds;
     }
 
     // A non-admin player that speaks the protocol and asks for every admin action.
@@ -95,7 +96,7 @@ public class AdminTests
         Admin(2, (dir, p) =>
         {
             NonAdmin();
-            Assert.InRange(Minutes(p[1]), 1, 4);
+            Assert.InRange(Minutes(p[1]), 0.3, 2);
             p[1].Run("key Tab");
             Assert.Contains("[Button] adminButton \"Admin\" (disabled)", Play.Look(p[1], "adminButton"));
             p[0].Run("key Tab");
@@ -104,8 +105,8 @@ public class AdminTests
             p[0].Run("type inputField 10");
             p[0].Run("click Set");
             p[1].Run("wait 1");
-            Assert.InRange(Minutes(p[1]), 15, 25);
-            Assert.InRange(Minutes(p[0]), 15, 25);
+            Assert.InRange(Minutes(p[1]), 5, 12);
+            Assert.InRange(Minutes(p[0]), 5, 12);
         });
     }
 

@@ -144,14 +144,10 @@ public class EventTests
             b.Run("key Escape");
             b.Run("key Alpha1");
             b.Run("mouse 37.5 -20");
-            b.Run("hold W");
-            b.Run("wait 0.6");
-            b.Run("release W");
+            Walk(b, 0.6f);
             for (int i = 0; i < 12 && Hp(b, h => true) == 100; i++)
             {
-                b.Run("hold W");
-                b.Run("wait 0.1");
-                b.Run("release W");
+                Walk(b, 0.1f);
                 b.Run("wait 1.1");
             }
             Assert.True(Hp(b, h => true) < 100, "the fire did not hurt");

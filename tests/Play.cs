@@ -60,18 +60,17 @@ static class Play
     public static void Ahead(GameProcess p)
     {
         p.Run("hold LeftAlt");
-        p.Run("hold W");
-        p.Run("wait 0.3");
-        p.Run("release W");
+        Walk(p, 0.3f);
         p.Run("release LeftAlt");
         p.Run("wait 0.5");
     }
 
-    // Walks straight ahead for the given seconds (5 m a second, and a few tenths of a metre).
+    // Walks straight ahead for the given seconds (5 m a second, and a few tenths of a metre). The three lines go at once, so
+    // the walk's length does not hang on how soon the test answers the game's echoes.
     public static void Walk(GameProcess p, float seconds)
     {
-        p.Run("hold W");
-        p.Run("wait " + seconds.ToString(CultureInfo.InvariantCulture));
+        p.Send("hold W");
+        p.Send("wait " + seconds.ToString(CultureInfo.InvariantCulture));
         p.Run("release W");
     }
 

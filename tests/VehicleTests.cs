@@ -27,13 +27,15 @@ public class VehicleTests
         }
     }
 
-    // Turns the player 15 degrees at a time (two turns at the most) until the action menu of what it looks at shows text.
-    static string Seek(GameProcess c, string text)
+    // Turns the player 15 degrees at a time (two turns at the most), or walks ahead the given seconds at a time, until the action
+    // menu of what it looks at shows text.
+    static string Seek(GameProcess c, string text, float walk = 0)
     {
         string look = "";
         for (int i = 0; i < 48 && !look.Contains(text); i++)
         {
-            c.Run("mouse 5 0");
+            if (walk > 0) Play.Walk(c, walk);
+            else c.Run("mouse 5 0");
             c.Run("key Mouse2");
             look = c.Run("look");
             if (!look.Contains(text) && look.Contains("ActionButton")) c.Run("key Mouse2");
@@ -106,9 +108,7 @@ public class VehicleTests
             rider.Run("click Passenger");
             Menu(rider, 0, "\"Get Out\"");
             rider.Run("key Mouse2");
-            driver.Run("hold W");
-            driver.Run("wait 3");
-            driver.Run("release W");
+            Play.Walk(driver, 3f);
             Menu(driver, 0, "\"Get Out\"");
             driver.Run("click Get Out");
             Menu(rider, 0, "\"Get Out\"");
@@ -163,14 +163,13 @@ public class VehicleTests
             string look = Menu(c, 0, "\"Buy\"");
             Assert.DoesNotContain("Repair", look);
             Assert.DoesNotContain("[Text] bar", look);
+            // Back towards the spawn a step at a time until the lockpick is ahead, then back to car B the same way.
             c.Run("key Mouse2");
             c.Run("mouse 60 0");
-            Out(c);
-            c.Run("mouse 60 0");
-            Menu(c, 0, "\"Collect\"");
+            Seek(c, "\"Collect\"", 0.3f);
             Click(c, "Collect", "1 Lockpick");
-            Out(c);
-            Menu(c, 0, "\"Lockpick\"");
+            c.Run("mouse 60 0");
+            Seek(c, "\"Lockpick\"", 0.3f);
             c.Run("click Lockpick");
             Assert.Contains("[Text] bar", Play.Look(c, "[Text] bar"));
             Assert.DoesNotContain("[Text] bar", Menu(c, 0, "\"Drive\""));
