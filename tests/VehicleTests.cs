@@ -8,6 +8,16 @@ public class VehicleTests
 {
     internal static void Out(GameProcess c) => Play.Walk(c, 3.4f);
 
+    // Walks out to car A, buys it and unlocks it.
+    internal static void BuyAndUnlock(GameProcess c)
+    {
+        Out(c);
+        Menu(c, 0, "\"Buy\"");
+        c.Run("click Buy");
+        Menu(c, 0, "\"Unlock\"");
+        c.Run("click Unlock");
+    }
+
     // Turns the player by yaw degrees (mouse X; 3 degrees a unit) and opens the action menu of what it looks at, until it shows text.
     internal static string Menu(GameProcess c, float yaw, string text)
     {
@@ -91,11 +101,7 @@ public class VehicleTests
             Play.Register(rider, "rider");
             Play.Register(watcher, "watcher");
             foreach (var p in new[] { driver, rider, watcher }) p.Run("mouse 95 0");
-            Out(driver);
-            Menu(driver, 0, "\"Buy\"");
-            driver.Run("click Buy");
-            Menu(driver, 0, "\"Unlock\"");
-            driver.Run("click Unlock");
+            BuyAndUnlock(driver);
             // The watcher looks at car A from the side, 22.4 m out at 300 degrees, away from the others' way to it.
             watcher.Run("mouse 5 0");
             Play.Walk(watcher, 4.4f);
