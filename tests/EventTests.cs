@@ -196,9 +196,8 @@ public class EventTests
                 Assert.Contains("[Text] counterText \"2\"", Play.Look(c, "counterText"));
             p[1].Run("key Escape");
             p[1].Run("click Suicide");
-            string look = Play.Look(p[0], "won Battle");
-            Assert.Contains("[Text] messageText \"alice has won Battle Royale!\"", look);
-            Assert.Contains("3000 Money", look);
+            Assert.Contains("[Text] messageText \"alice has won Battle Royale!\"", Play.Look(p[0], "won Battle"));
+            Assert.Contains("3000 Money", Play.Look(p[0], "3000 Money"));
             p[1].Run("wait 1");
             Assert.DoesNotContain("counterText", p[1].Run("look"));
         });
