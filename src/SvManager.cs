@@ -828,7 +828,7 @@ public class SvManager : MonoBehaviour
     IEnumerator SingleplayerLoop()
     {
         yield return new WaitForSecondsRealtime(3f);
-        File.Create(manager.serverTempFile);
+        File.Create(manager.serverTempFile).Dispose();
         float endTime = Time.time + 20f;
         while (connections.Count == 0 && Time.time < endTime)
         {
@@ -1324,46 +1324,53 @@ public class SvManager : MonoBehaviour
             switch (manager.rData)
             {
                 case NetworkEventType.DataEvent:
-                    Buffers.reader.SeekZero();
-                    byte packet = Buffers.reader.ReadByte();
-                    if (packet == 2)
+                    try
                     {
-                        ConnectionInfo info;
-                        if (connections.TryGetValue(manager.rConnection, out info))
+                        Buffers.reader.SeekZero();
+                        byte packet = Buffers.reader.ReadByte();
+                        if (packet == 2)
                         {
-                            info.UpdatePing();
+                            ConnectionInfo info;
+                            if (connections.TryGetValue(manager.rConnection, out info))
+                            {
+                                info.UpdatePing();
+                            }
+                        }
+                        else if (players.ContainsKey(manager.rConnection))
+                        {
+                            Action<NetworkReader, ShPlayer> serverAction;
+                            if (handler.TryGetValue(packet, out serverAction))
+                            {
+                                serverAction(Buffers.reader, players[manager.rConnection]);
+                            }
+                        }
+                        else if (packet == 0)
+                        {
+                            if (CheckVersion())
+                            {
+                                SvRegister(Buffers.reader.ReadByte(), Buffers.reader.ReadString(), Buffers.reader.ReadInt32(), Buffers.reader.ReadBytesAndSize(),
+                                    manager.rConnection);
+                            }
+                            else
+                            {
+                                FailPassword(manager.rConnection);
+                            }
+                        }
+                        else if (packet == 1)
+                        {
+                            if (CheckVersion())
+                            {
+                                SvLogin(Buffers.reader.ReadString(), Buffers.reader.ReadInt32(), manager.rConnection);
+                            }
+                            else
+                            {
+                                FailPassword(manager.rConnection);
+                            }
                         }
                     }
-                    else if (players.ContainsKey(manager.rConnection))
+                    catch (Exception ex)
                     {
-                        Action<NetworkReader, ShPlayer> serverAction;
-                        if (handler.TryGetValue(packet, out serverAction))
-                        {
-                            serverAction(Buffers.reader, players[manager.rConnection]);
-                        }
-                    }
-                    else if (packet == 0)
-                    {
-                        if (CheckVersion())
-                        {
-                            SvRegister(Buffers.reader.ReadByte(), Buffers.reader.ReadString(), Buffers.reader.ReadInt32(), Buffers.reader.ReadBytesAndSize(),
-                                manager.rConnection);
-                        }
-                        else
-                        {
-                            FailPassword(manager.rConnection);
-                        }
-                    }
-                    else if (packet == 1)
-                    {
-                        if (CheckVersion())
-                        {
-                            SvLogin(Buffers.reader.ReadString(), Buffers.reader.ReadInt32(), manager.rConnection);
-                        }
-                        else
-                        {
-                            FailPassword(manager.rConnection);
-                        }
+                        Debug.Log("Exception: Failed to handle a packet from connection " + manager.rConnection + ": " + ex.Message);
                     }
                     break;
                 case NetworkEventType.ConnectEvent:

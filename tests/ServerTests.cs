@@ -187,6 +187,7 @@ public class ServerTests
                 Link link = Link.Open();
                 var watch = Stopwatch.StartNew();
                 Refused(link, (byte)1, "0.9", "Admin", 5);
+                link.Send((byte)1, "1.0", (byte)255, (byte)255);
                 Refused(link, (byte)1, "1.0", "Bob", 5);
                 Refused(link, (byte)0, "1.0", (byte)0, "Bob", 5, new byte[0]);
                 string bans = Path.Combine(dir, "Data/bans.txt");
