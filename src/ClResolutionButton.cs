@@ -48,7 +48,7 @@ public class ClResolutionButton : ClButton
 
     protected void SetResolutionAction()
     {
-        Screen.SetResolution(resolutionInfo.width, resolutionInfo.height, resolutionInfo.fullscreen);
+        Screen.SetResolution(resolutionInfo.width, resolutionInfo.height, resolutionInfo.fullscreen, resolutionInfo.refreshRate);
         // Screen.SetResolution applies its change later rather than at once, so the refill runs as
         // a coroutine on this button. The current menu must be a SettingsMenu, or the cast throws.
         StartCoroutine(((SettingsMenu)resolutionInfo.manager.clManager.currentMenu).DelayedRefill());

@@ -65,7 +65,7 @@ public class TitleTests
             Assert.Contains("hSensitivityField \"3\"", look);
             Assert.Contains("volumeField \"0.5\"", look);
             Assert.Contains("fogToggle on", look);
-            Assert.Equal(4, look.Split("ClResolutionButton").Length - 1);
+            Assert.Equal(6, look.Split("ClResolutionButton").Length - 1);
             Assert.Contains("\"1280\" (disabled)\n[Text] heightLabel \"720\"\n[Text] refreshLabel \"60\"\n[Text] fullscreenLabel \"False\"", look);
             game.Run("type hSensitivityField 5");
             game.Run("type volumeField 0.25");

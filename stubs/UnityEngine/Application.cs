@@ -1,6 +1,7 @@
 // Plain stand-in for the engine.
 using System;
 using System.IO;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -26,13 +27,16 @@ namespace UnityEngine
         public static int width { get; private set; } = PlayerPrefs.HasKey(W) ? PlayerPrefs.GetInt(W) : 1280;
         public static int height { get; private set; } = PlayerPrefs.HasKey(H) ? PlayerPrefs.GetInt(H) : 720;
         public static bool fullScreen { get; set; } = PlayerPrefs.GetInt(F) == 1;
-        public static Resolution currentResolution => new() { width = width, height = height, refreshRate = 60 };
-        public static Resolution[] resolutions => new Resolution[] { new() { width = 1280, height = 720, refreshRate = 60 }, new() { width = 1920, height = 1080, refreshRate = 60 } };
+        static int refreshRate = 60;
+        public static Resolution currentResolution => new() { width = width, height = height, refreshRate = refreshRate };
+        public static Resolution[] resolutions => new Resolution[] { new() { width = 1280, height = 720, refreshRate = 60 }, new() { width = 1920, height = 1080, refreshRate = 60 }, new() { width = 1920, height = 1080, refreshRate = 144 } };
 
-        public static void SetResolution(int width, int height, bool fullscreen)
+        // A preferred refresh rate of 0 takes the highest that the screen has for the size.
+        public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate = 0)
         {
             Screen.width = width;
             Screen.height = height;
+            refreshRate = preferredRefreshRate != 0 ? preferredRefreshRate : resolutions.Where(r => r.width == width && r.height == height).Select(r => r.refreshRate).DefaultIfEmpty(60).Max();
             fullScreen = fullscreen;
             PlayerPrefs.SetInt(W, width);
             PlayerPrefs.SetInt(H, height);
