@@ -66,7 +66,7 @@ public class CrimeMenu : ListMenu
         }
         fineText.text = "$" + fines;
         TimeSpan time = TimeSpan.FromSeconds(jailtime);
-        jailtimeText.text = string.Format(ClManager.timeFormat, time.Minutes, time.Seconds);
+        jailtimeText.text = string.Format(ClManager.timeFormat, (int)time.TotalMinutes, time.Seconds);
     }
 
     public override void Initialize(ShManager manager, object[] args)

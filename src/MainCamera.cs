@@ -328,7 +328,7 @@ public class MainCamera : MonoBehaviour
         }
         else
         {
-            SetHeadCastingMode(UnityEngine.Rendering.ShadowCastingMode.Off);
+            SetHeadCastingMode(UnityEngine.Rendering.ShadowCastingMode.On);
             if (cameraMode == CameraMode.Static)
             {
                 worldCameraT.position =

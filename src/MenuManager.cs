@@ -73,6 +73,7 @@ public class RemapPanel : MonoBehaviour {
 					controlsMenu.Refill();
 					
 					Cancel();
+					yield break;
 				}
 			}
 	

@@ -220,7 +220,7 @@ public class VehicleWaypointGroup : WaypointGroup
 						Bounds bounds = vehicle.svTransport.meshFilter.mesh.bounds;
                         if (Physics.CheckBox(spawn.position + bounds.center, bounds.extents, spawn.rotation, 1024))
                         {
-                            return;
+                            continue;
                         }
 						vehicle.Spawn(spawn.position, spawn.rotation, manager.places[0].transform);
 						player.svPlayer.SpawnBot(

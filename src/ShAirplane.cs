@@ -46,7 +46,7 @@ public class ShAirplane : ShAircraft {
         if (angleOfAttack > 0.0f)
             liftCoefficient = Mathf.Max(Mathf.Abs(criticalAngle - angleOfAttack) / criticalAngle, 0.0f);
         else
-            liftCoefficient = Mathf.Min(Mathf.Abs(-criticalAngle - angleOfAttack) / criticalAngle, 0.0f);
+            liftCoefficient = Mathf.Max(Mathf.Abs(-criticalAngle - angleOfAttack) / criticalAngle, 0.0f);
 
         ///lift
         positionRB.AddRelativeForce(liftCoefficient * liftStrength * normForwardVelocity * Vector3.up, ForceMode.Acceleration);

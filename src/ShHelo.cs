@@ -46,7 +46,7 @@ public class ShHelo : ShAircraft {
             return;
 
         positionRB.AddForceAtPosition(collision.contacts[0].normal * 0.25f,
-            GetPositionT().InverseTransformPoint(collision.contacts[0].point), ForceMode.VelocityChange);
+            collision.contacts[0].point, ForceMode.VelocityChange);
 
         if (manager.isServer) { 
 

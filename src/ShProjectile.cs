@@ -43,7 +43,9 @@ public class ShProjectile : ShUsable {
             else
                 player.clPlayer.ClSetEquipable(index);
         }
-        else
+        else if (manager.isServer)
             player.svPlayer.SvSetEquipable(manager.hands.index);
+        else
+            player.clPlayer.ClSetEquipable(manager.hands.index);
     }
 }

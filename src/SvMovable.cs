@@ -133,7 +133,7 @@ public abstract class SvMovable : SvPhysical {
 
         if (movable.Distance(corner) > player.waypointRange) {
 
-            int nextIndex = Mathf.Min(player.cornerIndex + 1, player.corners.Length - 1);
+            int nextIndex = Mathf.Min(player.cornerIndex + 1, corners - 1);
             MoveTo(corner, player.corners[nextIndex]);
         }
         else

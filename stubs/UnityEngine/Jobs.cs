@@ -70,7 +70,7 @@ namespace UnityEngine.Jobs
 
 namespace UnityEngine.Rendering
 {
-	public enum ShadowCastingMode { Off, ShadowsOnly }
+	public enum ShadowCastingMode { Off, On, ShadowsOnly }
 }
 
 namespace UnityEngine.AI
