@@ -449,7 +449,7 @@ public static class Program
         grass.transform.position = spawn.position + new Vector3(0, 0, 3.5f);
     }
 
-    // Territories, a vault, a fire, the bomb and the extinguisher, the death zone (J41-J43, J50).
+    // Territories, a vault, a fire, the bomb and the extinguisher, the death zone.
     static void Events(ShManager manager, Transform prefabs)
     {
         List<ShEntity> entities = new List<ShEntity>(manager.entityArray);
@@ -763,7 +763,7 @@ public static class Program
         manager.entityArray = entities.ToArray();
     }
 
-    // The NPC district 600 m east of the spawn (J56-J60, indices from 800): walkways, two one-way ring roads crossing at two lights, the NPC
+    // The NPC district 600 m east of the spawn (indices from 800): walkways, two one-way ring roads crossing at two lights, the NPC
     // pools in RandomIndex order with their cars, a police, medic and fire post, a parked police car, a fire and the SpecOps goal marker.
     static void AI(ShManager manager, Transform prefabs)
     {

@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
 
-// J14, J17, J51: the players list, server info and the admin actions.
+// The players list, server info and the admin actions.
 public class AdminTests
 {
     static readonly string[] names = { "alice", "bob", "carol" };

@@ -1,7 +1,7 @@
 using Xunit;
 using static VehicleTests;
 
-// J38-J40: entering buildings, apartments, invites and furniture.
+// Entering buildings, apartments, invites and furniture.
 public class ApartmentTests
 {
     [Fact]

@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using Xunit;
 using static Play;
 
-// J13, J15, J18, J19, J44-J48 between two clients: the gun store stands beside the spawn (22.5 degrees
+// Movement, equipment and combat between two clients: the gun store stands beside the spawn (22.5 degrees
 // right, below eye height); rows are sort indices: 200 ammo, 201 pistol, 202 bat, 204 grenade, 206 mine,
 // 210 medkit, 211 defibrillator, 212 vest, 213 handcuffs. A steps ahead of B, who stays on the spawn.
 public class CombatTests

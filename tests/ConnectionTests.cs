@@ -3,7 +3,7 @@ using System.IO;
 using System.Threading;
 using Xunit;
 
-// J6, J2, J3: a client connects to a server from the title menu.
+// A client connects to a server from the title menu.
 public class ConnectionTests
 {
     // Whether the child server started in dir still runs.

@@ -7,7 +7,7 @@ using Xunit;
 using static Play;
 using static VehicleTests;
 
-// J41-J43, J49, J50: gang wars, the vault, fires, votes and Battle Royale.
+// Gang wars, the vault, fires, votes and Battle Royale.
 public class EventTests
 {
     // A server (admins: eve) and clients; the saved player logs in with a job, a position and extra items (index, count).

@@ -6,7 +6,7 @@ using System.Threading;
 using UnityEngine.Networking;
 using Xunit;
 
-// J52, J53, J54: the dedicated server, its master registration and its admission control.
+// The dedicated server, its master registration and its admission control.
 public class ServerTests
 {
     // A test client that speaks the game's protocol through the engine stand-in's transport.

@@ -1,7 +1,7 @@
 using System.Threading;
 using Xunit;
 
-// J1, J4, J5: the title menu, settings and controls, driven through the client's console.
+// The title menu, settings and controls, driven through the client's console.
 public class TitleTests
 {
     static string Look(GameProcess game, string text)

@@ -1,7 +1,7 @@
 using System;
 using Xunit;
 
-// J34-J37: buying, driving, lockpicking and repairing cars, the siren, the horn and the police car's gun. The cars stand 25 m
+// Buying, driving, lockpicking and repairing cars, the siren, the horn and the police car's gun. The cars stand 25 m
 // from the spawn: A at 285 degrees, B at 225 (the lockpick lies 3 m out on the way, the toolkit at 255), the police car at 0
 // (the way a new player faces); a 3.4 s walk (Out) takes a player from the spawn to about 5 m short of a car, or back.
 public class VehicleTests

@@ -3,7 +3,7 @@ using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// J9-J12, J16: registered players in the world: loading, HUD, pause, chat and the function keys.
+// Registered players in the world: loading, HUD, pause, chat and the function keys.
 public class WorldTests
 {
     static readonly string[] names = { "alice", "bob" };
