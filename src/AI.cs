@@ -487,7 +487,7 @@ public class AttackState : CloseDistanceState
 		player.svPlayer.SvSetEquipable(player.svPlayer.GetBestWeapon());
 		if (!player.svPlayer.TargetInRange())
 		{
-			player.svPlayer.SetState(11);
+			player.svPlayer.SetState(StateIndex.ChaseAttack);
 		} else
 		{
 			player.svPlayer.SvExitTransport();
@@ -505,7 +505,7 @@ public class AttackState : CloseDistanceState
 		{
 			if (!player.svPlayer.TargetInRange())
 			{
-				player.svPlayer.SetState(11);
+				player.svPlayer.SetState(StateIndex.ChaseAttack);
 				return false;
 			}
 

@@ -56,11 +56,11 @@ public class Job
     {
         if (player.svPlayer.stop)
         {
-            player.svPlayer.SetState((int)StateIndex.Wait);
+            player.svPlayer.SetState(StateIndex.Stop);
         }
         else
         {
-            player.svPlayer.SetState((int)StateIndex.Idle);
+            player.svPlayer.SetState(StateIndex.Idle);
         }
     }
 
@@ -68,7 +68,7 @@ public class Job
     /// Points the AI at the player that spawned it. This requires the spawner to be outside, wanted
     /// at or above attackLevel and within visible range, and to pass a random roll; with
     /// wantedNormalized 0.3, the roll passes about 30% of the time. Returns false if any check
-    /// fails or SetState refuses Defend; in that last case, targetEntity stays set.
+    /// fails or SetState refuses ChaseAttack; in that last case, targetEntity stays set.
     /// </summary>
     protected bool SetSpawnTarget()
     {
@@ -78,7 +78,7 @@ public class Job
         {
             player.svPlayer.targetEntity = target;
             
-            if (player.svPlayer.SetState((int)StateIndex.Defend))
+            if (player.svPlayer.SetState(StateIndex.ChaseAttack))
             {
                 return true;
             }
@@ -92,7 +92,7 @@ public class Citizen : Job
     public override void ServerCoroutine()
     {
         // About a 0.5% chance per tick, and only for an idle serverside citizen that can move.
-        if (player.svPlayer.IsServerside() && Random.value < 0.005f && player.CanMove() && player.svPlayer.currentState.index == (int)StateIndex.Idle)
+        if (player.svPlayer.IsServerside() && Random.value < 0.005f && player.CanMove() && player.svPlayer.currentState.index == StateIndex.Idle)
         {
             player.svPlayer.TryFindInnocent();
         }
@@ -104,7 +104,7 @@ public class Criminal : Job
     public override void ServerCoroutine()
     {
         // Twice the citizen's rate: 1% per tick, and only while the criminal is idle.
-        if (player.svPlayer.IsServerside() && Random.value < 0.01f && player.CanMove() && player.svPlayer.currentState.index == (int)StateIndex.Idle)
+        if (player.svPlayer.IsServerside() && Random.value < 0.01f && player.CanMove() && player.svPlayer.currentState.index == StateIndex.Idle)
         {
             player.svPlayer.TryFindVictim();
         }
@@ -118,7 +118,7 @@ public class Prisoner : Job
     /// </summary>
     public override void ResetJobAI()
     {
-        player.svPlayer.SetState((int)StateIndex.Idle);
+        player.svPlayer.SetState(StateIndex.Idle);
     }
 }
 

@@ -95,7 +95,7 @@ public class ShGun : ShWeapon
                 if (localPlayer.svPlayer.IsServerside() && localPlayer.svPlayer.currentState.index == StateIndex.Waypoint &&
                     localPlayer.job.info.groupIndex != GroupIndex.LawEnforcement)
                 {
-                    localPlayer.svPlayer.SetState(StateIndex.Protecting);
+                    localPlayer.svPlayer.SetState(StateIndex.Flee);
                 }
             }
         }

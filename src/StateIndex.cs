@@ -3,11 +3,11 @@
 public static class StateIndex {
     public const int Waypoint = 0;
     public const int Idle = Waypoint;
-    public const int Stop = 2;
+    public const int PullOver = 2;
     public const int Freeze = 3;
     public const int Restrained = 4;
-    public const int Protecting = 5;
-    public const int Wait = 6;
+    public const int Flee = 5;
+    public const int Stop = 6;
     public const int Drive = 7;
-    public const int Defend = 11;
+    public const int ChaseAttack = 11;
 }

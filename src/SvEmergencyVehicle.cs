@@ -37,10 +37,10 @@ public class SvEmergencyVehicle : SvVehicle
                 {
                     ShPlayer driver = otherCar.ActiveController();
                     // Only drivers whose svPlayer is IsServerside, has no targetEntity and is not
-                    // already in Stop are switched to Stop.
-                    if (driver && driver.svPlayer.IsServerside() && !driver.svPlayer.targetEntity && driver.svPlayer.currentState.index != StateIndex.Stop)
+                    // already in PullOver are switched to PullOver.
+                    if (driver && driver.svPlayer.IsServerside() && !driver.svPlayer.targetEntity && driver.svPlayer.currentState.index != StateIndex.PullOver)
                     {
-                        driver.svPlayer.SetState(StateIndex.Stop);
+                        driver.svPlayer.SetState(StateIndex.PullOver);
                     }
                 }
             }

@@ -255,7 +255,7 @@ public class SvPlayer : SvMovable {
     }
 
     public void TryFindCriminal() {
-        TryFind<ShPlayer>(p => p.wantedLevel >= player.job.info.attackLevel && !p.IsDead() && !p.IsRestrained(), StateIndex.Defend);
+        TryFind<ShPlayer>(p => p.wantedLevel >= player.job.info.attackLevel && !p.IsDead() && !p.IsRestrained(), StateIndex.ChaseAttack);
     }
 
     public void TryFindVictim() {
@@ -356,7 +356,7 @@ public class SvPlayer : SvMovable {
         }
         else if (target) {
             targetEntity = target;
-            SetState(StateIndex.Defend);
+            SetState(StateIndex.ChaseAttack);
         }
         else
             ResetAI();
@@ -1013,7 +1013,7 @@ public class SvPlayer : SvMovable {
         if (target && target.CanMove() && !target.IsRestrained()) {
             target.svPlayer.Send(SendTo.Self, Channel.Reliable, ClPacket.HandsUp);
             if (target.svPlayer.IsServerside())
-                target.svPlayer.SetState(UnityEngine.Random.value < 0.5f ? StateIndex.Freeze : StateIndex.Protecting);
+                target.svPlayer.SetState(UnityEngine.Random.value < 0.5f ? StateIndex.Freeze : StateIndex.Flee);
             if (!LawEnforcement())
                 SvAddCrime(CrimeIndex.Intimidation, target);
         }
