@@ -215,86 +215,86 @@ public class ClManager : MonoBehaviour {
 
     void UpdateHandlers()
     {
-        handler.Add(0, VoiceChat);
-        handler.Add(1, UpdateTime);
-        handler.Add(2, AddEntity);
-        handler.Add(3, DestroyEntity);
-        handler.Add(4, DeactivateEntity);
-        handler.Add(5, ActivateEntity);
-        handler.Add(6, Relocate);
-        handler.Add(7, UpdateSmooth);
-        handler.Add(8, SetJob);
-        handler.Add(9, Murder);
-        handler.Add(10, GameMessage);
-        handler.Add(11, TransferItem);
-        handler.Add(12, View);
-        handler.Add(13, Searching);
-        handler.Add(14, Shopping);
-        handler.Add(15, ShowTradeInventory);
-        handler.Add(16, ShowSearchedInventory);
-        handler.Add(17, SetEquipable);
-        handler.Add(18, SetWearable);
-        handler.Add(19, OtherConfirmed);
-        handler.Add(20, SelfFinalized);
-        handler.Add(21, OtherFinalized);
-        handler.Add(22, FinishTrade);
-        handler.Add(23, UpdateShopValue);
-        handler.Add(24, Fire);
-        handler.Add(25, EnterTransport);
-        handler.Add(26, ExitTransport);
-        handler.Add(27, TransportState);
-        handler.Add(28, TransportOwner);
-        handler.Add(29, UpdateHealth);
-        handler.Add(30, HandsUp);
-        handler.Add(31, ShowCrimes);
-        handler.Add(32, DestroyMenu);
-        handler.Add(33, ClearCrimes);
-        handler.Add(34, AddCrime);
-        handler.Add(35, SetAdmin);
-        handler.Add(36, Spawn);
-        handler.Add(37, Effect);
-        handler.Add(38, Experience);
-        handler.Add(39, Rank);
-        handler.Add(40, ShowATMMenu);
-        handler.Add(41, UpdateBalance);
-        handler.Add(42, GlobalChatMessage);
-        handler.Add(43, LocalChatMessage);
-        handler.Add(44, Reload);
-        handler.Add(45, ShowTimer);
-        handler.Add(46, DestroyTimer);
-        handler.Add(47, Stats);
-        handler.Add(48, SetSiren);
-        handler.Add(49, FailPassword);
-        handler.Add(50, ServerInfo);
-        handler.Add(52, Jump);
-        handler.Add(53, Stance);
-        handler.Add(54, SetParent);
-        handler.Add(55, Explode);
-        handler.Add(56, SerializedItems);
-        handler.Add(57, SerializedWearables);
-        handler.Add(58, SerializedOffenses);
-        handler.Add(59, Timescale);
-        handler.Add(60, StartVote);
-        handler.Add(61, VoteUpdate);
-        handler.Add(64, CounterUpdate);
-        handler.Add(65, Reset);
-        handler.Add(66, SetVault);
-        handler.Add(67, SetTerritory);
-        handler.Add(68, TerritoryStats);
-        handler.Add(69, CloneInterior);
-        handler.Add(70, ApartmentOwner);
-        handler.Add(71, DestroyApartment);
-        handler.Add(72, LoadingMenu);
-        handler.Add(62, ShowFunctionMenu);
-        handler.Add(63, CloseFunctionMenu);
-        handler.Add(51, Force);
-        handler.Add(73, RequestAdd);
-        handler.Add(74, RequestRemove);
-        handler.Add(75, RemoveWitness);
-        handler.Add(76, Horn);
-        handler.Add(77, Consume);
-        handler.Add(78, ShowProgressBar);
-        handler.Add(79, DestroyProgressBar);
+        handler.Add(ClPacket.VoiceChat, VoiceChat);
+        handler.Add(ClPacket.UpdateTime, UpdateTime);
+        handler.Add(ClPacket.AddEntity, AddEntity);
+        handler.Add(ClPacket.DestroyEntity, DestroyEntity);
+        handler.Add(ClPacket.DeactivateEntity, DeactivateEntity);
+        handler.Add(ClPacket.ActivateEntity, ActivateEntity);
+        handler.Add(ClPacket.Relocate, Relocate);
+        handler.Add(ClPacket.UpdateSmooth, UpdateSmooth);
+        handler.Add(ClPacket.SetJob, SetJob);
+        handler.Add(ClPacket.Murder, Murder);
+        handler.Add(ClPacket.GameMessage, GameMessage);
+        handler.Add(ClPacket.TransferItem, TransferItem);
+        handler.Add(ClPacket.View, View);
+        handler.Add(ClPacket.Searching, Searching);
+        handler.Add(ClPacket.Shopping, Shopping);
+        handler.Add(ClPacket.ShowTradeInventory, ShowTradeInventory);
+        handler.Add(ClPacket.ShowSearchedInventory, ShowSearchedInventory);
+        handler.Add(ClPacket.SetEquipable, SetEquipable);
+        handler.Add(ClPacket.SetWearable, SetWearable);
+        handler.Add(ClPacket.OtherConfirmed, OtherConfirmed);
+        handler.Add(ClPacket.SelfFinalized, SelfFinalized);
+        handler.Add(ClPacket.OtherFinalized, OtherFinalized);
+        handler.Add(ClPacket.FinishTrade, FinishTrade);
+        handler.Add(ClPacket.UpdateShopValue, UpdateShopValue);
+        handler.Add(ClPacket.Fire, Fire);
+        handler.Add(ClPacket.EnterTransport, EnterTransport);
+        handler.Add(ClPacket.ExitTransport, ExitTransport);
+        handler.Add(ClPacket.TransportState, TransportState);
+        handler.Add(ClPacket.TransportOwner, TransportOwner);
+        handler.Add(ClPacket.UpdateHealth, UpdateHealth);
+        handler.Add(ClPacket.HandsUp, HandsUp);
+        handler.Add(ClPacket.ShowCrimes, ShowCrimes);
+        handler.Add(ClPacket.DestroyMenu, DestroyMenu);
+        handler.Add(ClPacket.ClearCrimes, ClearCrimes);
+        handler.Add(ClPacket.AddCrime, AddCrime);
+        handler.Add(ClPacket.SetAdmin, SetAdmin);
+        handler.Add(ClPacket.Spawn, Spawn);
+        handler.Add(ClPacket.Effect, Effect);
+        handler.Add(ClPacket.Experience, Experience);
+        handler.Add(ClPacket.Rank, Rank);
+        handler.Add(ClPacket.ShowATMMenu, ShowATMMenu);
+        handler.Add(ClPacket.UpdateBalance, UpdateBalance);
+        handler.Add(ClPacket.GlobalChatMessage, GlobalChatMessage);
+        handler.Add(ClPacket.LocalChatMessage, LocalChatMessage);
+        handler.Add(ClPacket.Reload, Reload);
+        handler.Add(ClPacket.ShowTimer, ShowTimer);
+        handler.Add(ClPacket.DestroyTimer, DestroyTimer);
+        handler.Add(ClPacket.Stats, Stats);
+        handler.Add(ClPacket.SetSiren, SetSiren);
+        handler.Add(ClPacket.FailPassword, FailPassword);
+        handler.Add(ClPacket.ServerInfo, ServerInfo);
+        handler.Add(ClPacket.Jump, Jump);
+        handler.Add(ClPacket.Stance, Stance);
+        handler.Add(ClPacket.SetParent, SetParent);
+        handler.Add(ClPacket.Explode, Explode);
+        handler.Add(ClPacket.SerializedItems, SerializedItems);
+        handler.Add(ClPacket.SerializedWearables, SerializedWearables);
+        handler.Add(ClPacket.SerializedOffenses, SerializedOffenses);
+        handler.Add(ClPacket.Timescale, Timescale);
+        handler.Add(ClPacket.StartVote, StartVote);
+        handler.Add(ClPacket.VoteUpdate, VoteUpdate);
+        handler.Add(ClPacket.CounterUpdate, CounterUpdate);
+        handler.Add(ClPacket.Reset, Reset);
+        handler.Add(ClPacket.SetVault, SetVault);
+        handler.Add(ClPacket.SetTerritory, SetTerritory);
+        handler.Add(ClPacket.TerritoryStats, TerritoryStats);
+        handler.Add(ClPacket.CloneInterior, CloneInterior);
+        handler.Add(ClPacket.ApartmentOwner, ApartmentOwner);
+        handler.Add(ClPacket.DestroyApartment, DestroyApartment);
+        handler.Add(ClPacket.LoadingMenu, LoadingMenu);
+        handler.Add(ClPacket.ShowFunctionMenu, ShowFunctionMenu);
+        handler.Add(ClPacket.CloseFunctionMenu, CloseFunctionMenu);
+        handler.Add(ClPacket.Force, Force);
+        handler.Add(ClPacket.RequestAdd, RequestAdd);
+        handler.Add(ClPacket.RequestRemove, RequestRemove);
+        handler.Add(ClPacket.RemoveWitness, RemoveWitness);
+        handler.Add(ClPacket.Horn, Horn);
+        handler.Add(ClPacket.Consume, Consume);
+        handler.Add(ClPacket.ShowProgressBar, ShowProgressBar);
+        handler.Add(ClPacket.DestroyProgressBar, DestroyProgressBar);
     }
 
     void Relocate(NetworkReader reader)
@@ -798,7 +798,7 @@ public class ClManager : MonoBehaviour {
                 case NetworkEventType.Nothing:
                     if (Time.time > nextPingTime)
                     {
-                        SendToServer((int)Channel.Unsequenced, MessageTypes.Ping);
+                        SendToServer(Channel.Unsequenced, MessageTypes.Ping);
                         nextPingTime = Time.time + manager.pingDelay;
                     }
                     yield return null;
@@ -1114,7 +1114,7 @@ public class ClManager : MonoBehaviour {
             }
             for (KeyCode keyCode = KeyCode.F1; keyCode <= KeyCode.F12; keyCode++) {
                 if (Input.GetKeyDown(keyCode)) {
-                    SendToServer((int)Channel.Reliable, MessageTypes.FunctionKey, (byte)(keyCode-KeyCode.F1+1));
+                    SendToServer(Channel.Reliable, MessageTypes.FunctionKey, (byte)(keyCode-KeyCode.F1+1));
                 }
             }
             if (GetKeyDown(Key.Screenshot))

@@ -21,7 +21,7 @@ public abstract class ClMovable : ClPhysical
 			ShPlayer shPlayer = this.movable.ActiveController();
 			if (shPlayer && shPlayer.clPlayer.isMain)
 			{
-				clManager.SendToServer(Channel.Reliable, MessageTypes.Horn, new object[0]);
+				clManager.SendToServer(Channel.Reliable, MessageTypes.Horn);
 			}
 		}
 	}

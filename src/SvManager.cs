@@ -894,83 +894,83 @@ public class SvManager : MonoBehaviour
 
         UpdateAdmins();
         // handlers
-        handler.Add(3, Fire);
-        handler.Add(4, TransferView);
-        handler.Add(5, TransferSearch);
-        handler.Add(6, TransferShop);
-        handler.Add(7, TransferTrade);
-        handler.Add(8, View);
-        handler.Add(9, Rob);
-        handler.Add(10, Collect);
-        handler.Add(11, StopInventory);
-        handler.Add(12, Drop);
-        handler.Add(13, TradeRequest);
-        handler.Add(14, FinalizeTrade);
-        handler.Add(15, ConfirmTrade);
-        handler.Add(16, GetItemValue);
-        handler.Add(17, CheckHit);
-        handler.Add(18, Reload);
-        handler.Add(19, ExitTransport);
-        handler.Add(20, Drive);
-        handler.Add(21, Passenger);
-        handler.Add(22, GetEntityValue);
-        handler.Add(23, BuyTransport);
-        handler.Add(24, BuyApartment);
-        handler.Add(25, BuyFurniture);
-        handler.Add(26, HandsUp);
-        handler.Add(27, ShowCrimes);
-        handler.Add(28, Search);
-        handler.Add(29, Shop);
-        handler.Add(30, GetJob);
-        handler.Add(31, QuitJob);
-        handler.Add(32, Restrict);
-        handler.Add(33, Unrestrict);
-        handler.Add(34, Free);
-        handler.Add(35, DeliverItem);
-        handler.Add(36, UpdateInput);
-        handler.Add(37, UpdatePlayer);
-        handler.Add(38, UpdateTransport);
-        handler.Add(39, UpdateRotation);
-        handler.Add(40, Jump);
-        handler.Add(41, Embark);
-        handler.Add(42, Disembark);
-        handler.Add(43, PlaceInJail);
-        handler.Add(44, AccessATM);
-        handler.Add(45, Deposit);
-        handler.Add(46, Withdraw);
-        handler.Add(47, LocalMessage);
-        handler.Add(48, GlobalMessage);
-        handler.Add(49, ProgressAction);
-        handler.Add(50, SetTransport);
-        handler.Add(51, SetSiren);
-        handler.Add(52, TrySetEquipable);
-        handler.Add(53, StartVote);
-        handler.Add(54, VoteYes);
-        handler.Add(55, Consume);
-        handler.Add(56, DrugTest);
-        handler.Add(57, Suicide);
-        handler.Add(58, Stance);
-        handler.Add(59, EnterPlace);
-        handler.Add(60, ExitPlace);
-        handler.Add(61, VoiceChat);
-        handler.Add(62, Timescale);
-        handler.Add(63, Kick);
-        handler.Add(64, Ban);
-        handler.Add(65, Restrain);
-        handler.Add(66, Teleport);
-        handler.Add(67, RemoveJob);
-        handler.Add(68, RequestServerInfo);
-        handler.Add(69, SellApartment);
-        handler.Add(70, Invite);
-        handler.Add(71, KickOut);
-        handler.Add(72, Horn);
-        handler.Add(73, RemoveEntity);
-        handler.Add(75, RequestAdd);
-        handler.Add(76, AcceptRequest);
-        handler.Add(77, DenyRequest);
-        handler.Add(78, SetWearable);
-        handler.Add(79, FunctionKey);
-        handler.Add(74, SendCall);
+        handler.Add(MessageTypes.Fire, Fire);
+        handler.Add(MessageTypes.TransferView, TransferView);
+        handler.Add(MessageTypes.TransferSearch, TransferSearch);
+        handler.Add(MessageTypes.TransferShop, TransferShop);
+        handler.Add(MessageTypes.TransferTrade, TransferTrade);
+        handler.Add(MessageTypes.ViewItems, View);
+        handler.Add(MessageTypes.Rob, Rob);
+        handler.Add(MessageTypes.Collect, Collect);
+        handler.Add(MessageTypes.StopInventory, StopInventory);
+        handler.Add(MessageTypes.Drop, Drop);
+        handler.Add(MessageTypes.TradeRequest, TradeRequest);
+        handler.Add(MessageTypes.FinalizeTrade, FinalizeTrade);
+        handler.Add(MessageTypes.ConfirmTrade, ConfirmTrade);
+        handler.Add(MessageTypes.GetItemValue, GetItemValue);
+        handler.Add(MessageTypes.CheckHit, CheckHit);
+        handler.Add(MessageTypes.Reload, Reload);
+        handler.Add(MessageTypes.ExitTransport, ExitTransport);
+        handler.Add(MessageTypes.Drive, Drive);
+        handler.Add(MessageTypes.Passenger, Passenger);
+        handler.Add(MessageTypes.EntityValue, GetEntityValue);
+        handler.Add(MessageTypes.BuyTransport, BuyTransport);
+        handler.Add(MessageTypes.BuyApartment, BuyApartment);
+        handler.Add(MessageTypes.BuyFurniture, BuyFurniture);
+        handler.Add(MessageTypes.HandsUp, HandsUp);
+        handler.Add(MessageTypes.ShowCrimes, ShowCrimes);
+        handler.Add(MessageTypes.Search, Search);
+        handler.Add(MessageTypes.OpenShop, Shop);
+        handler.Add(MessageTypes.GetJob, GetJob);
+        handler.Add(MessageTypes.QuitJob, QuitJob);
+        handler.Add(MessageTypes.Restrict, Restrict);
+        handler.Add(MessageTypes.Unrestrict, Unrestrict);
+        handler.Add(MessageTypes.Free, Free);
+        handler.Add(MessageTypes.DeliverItem, DeliverItem);
+        handler.Add(MessageTypes.UpdateInput, UpdateInput);
+        handler.Add(MessageTypes.UpdatePlayer, UpdatePlayer);
+        handler.Add(MessageTypes.UpdateTransport, UpdateTransport);
+        handler.Add(MessageTypes.UpdateRotation, UpdateRotation);
+        handler.Add(MessageTypes.Jump, Jump);
+        handler.Add(MessageTypes.Embark, Embark);
+        handler.Add(MessageTypes.Disembark, Disembark);
+        handler.Add(MessageTypes.PlaceInJail, PlaceInJail);
+        handler.Add(MessageTypes.Balance, AccessATM);
+        handler.Add(MessageTypes.Deposit, Deposit);
+        handler.Add(MessageTypes.Withdraw, Withdraw);
+        handler.Add(MessageTypes.LocalMessage, LocalMessage);
+        handler.Add(MessageTypes.GlobalMessage, GlobalMessage);
+        handler.Add(MessageTypes.ProgressAction, ProgressAction);
+        handler.Add(MessageTypes.SetTransport, SetTransport);
+        handler.Add(MessageTypes.SetSiren, SetSiren);
+        handler.Add(MessageTypes.TrySetEquipable, TrySetEquipable);
+        handler.Add(MessageTypes.StartVote, StartVote);
+        handler.Add(MessageTypes.VoteYes, VoteYes);
+        handler.Add(MessageTypes.Consume, Consume);
+        handler.Add(MessageTypes.DrugTest, DrugTest);
+        handler.Add(MessageTypes.Suicide, Suicide);
+        handler.Add(MessageTypes.Stance, Stance);
+        handler.Add(MessageTypes.EnterPlace, EnterPlace);
+        handler.Add(MessageTypes.ExitPlace, ExitPlace);
+        handler.Add(MessageTypes.VoiceChat, VoiceChat);
+        handler.Add(MessageTypes.Timescale, Timescale);
+        handler.Add(MessageTypes.AdminKick, Kick);
+        handler.Add(MessageTypes.AdminBan, Ban);
+        handler.Add(MessageTypes.Restrain, Restrain);
+        handler.Add(MessageTypes.AdminTeleport, Teleport);
+        handler.Add(MessageTypes.AdminRemoveJob, RemoveJob);
+        handler.Add(MessageTypes.RequestServerInfo, RequestServerInfo);
+        handler.Add(MessageTypes.SellApartment, SellApartment);
+        handler.Add(MessageTypes.Invite, Invite);
+        handler.Add(MessageTypes.KickOut, KickOut);
+        handler.Add(MessageTypes.Horn, Horn);
+        handler.Add(MessageTypes.RemoveEntity, RemoveEntity);
+        handler.Add(MessageTypes.RequestAdd, RequestAdd);
+        handler.Add(MessageTypes.AcceptRequest, AcceptRequest);
+        handler.Add(MessageTypes.DenyRequest, DenyRequest);
+        handler.Add(MessageTypes.SetWearable, SetWearable);
+        handler.Add(MessageTypes.FunctionKey, FunctionKey);
+        handler.Add(MessageTypes.SendCall, SendCall);
 
         manager.InitializeNetwork();
         manager.host = manager.StartHost(maxPlayers, manager.serverPort);
@@ -1031,8 +1031,7 @@ public class SvManager : MonoBehaviour
             switch (manager.rData)
             {
                 case NetworkEventType.ConnectEvent:
-                    object[] args = new object[] { manager.version, serverName, maxPlayers, whitelist };
-                    SendToMaster(0, args);
+                    SendToMaster(MasterPacket.Info, manager.version, serverName, maxPlayers, whitelist);
                     playerCount = -1; // a new master connection is sent the count again
                     break;
                 case NetworkEventType.DisconnectEvent:
@@ -1044,8 +1043,7 @@ public class SvManager : MonoBehaviour
                     if (connections.Count != playerCount)
                     {
                         playerCount = connections.Count;
-                        args = new object[] { (byte)playerCount };
-                        SendToMaster(1, args);
+                        SendToMaster(MasterPacket.PlayerCount, (byte)playerCount);
                     }    
                     yield return delay;
                     break;
@@ -1328,7 +1326,7 @@ public class SvManager : MonoBehaviour
                     {
                         Buffers.reader.SeekZero();
                         byte packet = Buffers.reader.ReadByte();
-                        if (packet == 2)
+                        if (packet == MessageTypes.Ping)
                         {
                             ConnectionInfo info;
                             if (connections.TryGetValue(manager.rConnection, out info))
@@ -1344,7 +1342,7 @@ public class SvManager : MonoBehaviour
                                 serverAction(Buffers.reader, players[manager.rConnection]);
                             }
                         }
-                        else if (packet == 0)
+                        else if (packet == MessageTypes.Register)
                         {
                             if (CheckVersion())
                             {
@@ -1356,7 +1354,7 @@ public class SvManager : MonoBehaviour
                                 FailPassword(manager.rConnection);
                             }
                         }
-                        else if (packet == 1)
+                        else if (packet == MessageTypes.Login)
                         {
                             if (CheckVersion())
                             {
@@ -1407,7 +1405,6 @@ public class SvManager : MonoBehaviour
             return;
         }
         Buffers.WriteObject(packet, args);
-        args = null;
         if (!NetworkTransport.Send(masterHost, masterConnection, Channel.Reliable, Buffers.writeBuffer, (int)Buffers.writer.Position, out manager.rError)
             || manager.rError != (byte)NetworkError.Ok)
         {

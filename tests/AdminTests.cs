@@ -60,10 +60,10 @@ public class AdminTests
     static void NonAdmin()
     {
         var link = ServerTests.Link.Open();
-        link.Send((byte)0, "1.0", (byte)0, "eve", 1, "");
+        link.Send(MessageTypes.Register, "1.0", (byte)0, "eve", 1, "");
         link.Next(2);
-        link.Send((byte)62, BitConverter.SingleToInt32Bits(10f));
-        for (byte action = 63; action <= 67; action++)
+        link.Send(MessageTypes.Timescale, BitConverter.SingleToInt32Bits(10f));
+        for (byte action = MessageTypes.AdminKick; action <= MessageTypes.AdminRemoveJob; action++)
             for (int id = 1; id <= 4; id++) link.Send(action, id);
         Thread.Sleep(1000);
     }

@@ -58,7 +58,7 @@ public class ServerTests
         public NetworkEventType Until(NetworkEventType type, string name = null)
         {
             NetworkEventType e;
-            while ((e = Next(10)) == NetworkEventType.DataEvent && (type != e || data[0] != 2 || !System.Text.Encoding.UTF8.GetString(data).Contains(name))) { }
+            while ((e = Next(10)) == NetworkEventType.DataEvent && (type != e || data[0] != ClPacket.AddEntity || !System.Text.Encoding.UTF8.GetString(data).Contains(name))) { }
             return e;
         }
 
@@ -186,19 +186,19 @@ public class ServerTests
             {
                 Link link = Link.Open();
                 var watch = Stopwatch.StartNew();
-                Refused(link, (byte)1, "0.9", "Admin", 5);
-                link.Send((byte)1, "1.0", (byte)255, (byte)255);
-                Refused(link, (byte)1, "1.0", "Bob", 5);
-                Refused(link, (byte)0, "1.0", (byte)0, "Bob", 5, new byte[0]);
+                Refused(link, MessageTypes.Login, "0.9", "Admin", 5);
+                link.Send(MessageTypes.Login, "1.0", (byte)255, (byte)255);
+                Refused(link, MessageTypes.Login, "1.0", "Bob", 5);
+                Refused(link, MessageTypes.Register, "1.0", (byte)0, "Bob", 5, new byte[0]);
                 string bans = Path.Combine(dir, "Data/bans.txt");
                 File.AppendAllText(bans, "::ffff:127.0.0.1\n");
                 Assert.Equal(NetworkEventType.DisconnectEvent, Link.Open().Next(3));
                 File.WriteAllText(bans, "");
                 Link admin = Link.Open(), victim = Link.Open();
-                admin.Send((byte)0, "1.0", (byte)0, "Admin", 5, new byte[0]);
-                victim.Send((byte)0, "1.0", (byte)0, "Victim", 5, new byte[0]);
+                admin.Send(MessageTypes.Register, "1.0", (byte)0, "Admin", 5, new byte[0]);
+                victim.Send(MessageTypes.Register, "1.0", (byte)0, "Victim", 5, new byte[0]);
                 Assert.Equal(NetworkEventType.DataEvent, admin.Until(NetworkEventType.DataEvent, "Victim"));
-                admin.Send((byte)63, BitConverter.ToInt32(admin.data, 5));
+                admin.Send(MessageTypes.AdminKick, BitConverter.ToInt32(admin.data, 5));
                 Assert.Equal(NetworkEventType.DisconnectEvent, victim.Until(NetworkEventType.DisconnectEvent));
                 Assert.Equal(NetworkEventType.DisconnectEvent, Link.Open().Next(3));
                 Assert.Equal(NetworkEventType.DisconnectEvent, link.Until(NetworkEventType.DisconnectEvent));
