@@ -120,7 +120,7 @@ public abstract class CloseDistanceState : MovingState
 	public override void EnterState()
 	{
 		base.EnterState();
-		player.mode = 0;
+		player.mode = MoveMode.Normal;
 	}
 	
 	public override bool UpdateState()
@@ -153,7 +153,7 @@ public abstract class CloseDistanceState : MovingState
 	public override void ExitState()
 	{
 		base.ExitState();
-		player.mode = 1;
+		player.mode = MoveMode.Slow;
 	}
 }
 
@@ -372,7 +372,7 @@ public class FleeState : WaypointState
 	{
 		base.EnterState();
 		stopFleeTime = Time.time + 10f;
-		player.mode = 2;
+		player.mode = MoveMode.Fast;
 	}
 	
 	public override bool UpdateState()
@@ -394,7 +394,7 @@ public class FleeState : WaypointState
 	public override void ExitState()
 	{
 		base.ExitState();
-		player.mode = 1;
+		player.mode = MoveMode.Slow;
 	}
 }
 
@@ -494,7 +494,7 @@ public class AttackState : CloseDistanceState
 			
 			if (player.stance.functional && player.curEquipable is ShGun && UnityEngine.Random.value < 0.25f)
 			{
-				player.svPlayer.SvSetStance(1);
+				player.svPlayer.SvSetStance(StanceIndex.Crouch);
 			}
 		}
 	}
@@ -548,8 +548,8 @@ public class AttackState : CloseDistanceState
 	public override void ExitState()
 	{
 		base.ExitState();
-		if (player.GetStanceIndex() == 1)
-			player.svPlayer.SvSetStance(0);
+		if (player.GetStanceIndex() == StanceIndex.Crouch)
+			player.svPlayer.SvSetStance(StanceIndex.Stand);
 	}
 }
 
@@ -566,7 +566,7 @@ public abstract class ChaseState : NavmeshState
 	{
 		base.EnterState();
 		initialPosition = player.svPlayer.targetEntity.GetPosition();
-		player.mode = 0;
+		player.mode = MoveMode.Normal;
 
 		if (player.curTransport)
 			player.svPlayer.SvSetSiren(true);
@@ -602,7 +602,7 @@ public abstract class ChaseState : NavmeshState
 	public override void ExitState()
 	{
 		base.ExitState();
-		player.mode = 1;
+		player.mode = MoveMode.Slow;
 		if (player.IsDriving())
 			player.svPlayer.SvSetSiren(false);
 	}
@@ -798,7 +798,7 @@ public class ReviveState : CloseDistanceState
 			if (player.curEquipable.index == player.manager.defibrillator.index)
 			{
 				ShPlayer target = player.svPlayer.targetEntity as ShPlayer;
-				if (target && target.GetStanceIndex() == 5)
+				if (target && target.GetStanceIndex() == StanceIndex.KnockedOut)
 				{
 					if (!player.svPlayer.TargetInRange())
 					{

@@ -133,7 +133,7 @@ public class ClEntity : ClActionable
             // instantiateInWorldSpace false, so it takes local coordinates and moves with the
             // entity.
             GameObject mapMarkerObj = Instantiate(clManager.mapMarkerPrefab, entity.GetPositionT(), false);
-            mapMarkerObj.layer = 12;
+            mapMarkerObj.layer = LayerIndex.mapLayer;
             mapMarkerSprite = mapMarkerObj.GetComponent<SpriteRenderer>();
             started = true;
         }

@@ -53,7 +53,7 @@ public class ClPhysical : ClDestroyable
 			Vector3 zero;
 			quaternion.ToAngleAxis(out num, out zero);
 			num = Mathf.DeltaAngle(0f, num);
-			this.physical.SetAngularVelocity(zero * num * 0.017453292f * this.physical.sendRate * this.lagFactor);
+			this.physical.SetAngularVelocity(zero * num * Mathf.Deg2Rad * this.physical.sendRate * this.lagFactor);
 		}
 	}
 

@@ -319,8 +319,8 @@ public static class Program
         manager.jobInfo = new JobInfo[jobs.Length];
         for (int i = 0; i < jobs.Length; i++)
             manager.jobInfo[i] = new JobInfo { jobName = jobs[i], jobDescription = "Work as " + jobs[i], attackLevel = 1, rankItems = new RankItems[0],
-                groupIndex = i == 3 || i == 12 ? GroupIndex.LawEnforcement : i == 1 || i == 2 || i >= 6 && i <= 8 ? GroupIndex.Criminal : GroupIndex.Citizen,
-                jobColor = i == 0 ? Color.white : new Color(i % 3 * 0.5f, i % 4 / 3f, i % 5 / 4f, 1f) };
+                groupIndex = i == JobIndex.Police || i == JobIndex.SpecOps ? GroupIndex.LawEnforcement : i == JobIndex.Criminal || i == JobIndex.Prisoner || i >= JobIndex.GangsterRed && i <= JobIndex.GangsterBlue ? GroupIndex.Criminal : GroupIndex.Citizen,
+                jobColor = i == JobIndex.Citizen ? Color.white : new Color(i % 3 * 0.5f, i % 4 / 3f, i % 5 / 4f, 1f) };
         manager.skinPrefabs = new GameObject[2];
         for (int i = 0; i < 2; i++)
         {
@@ -417,7 +417,7 @@ public static class Program
         CameraEffects[] effects = new CameraEffects[2];
         for (int i = 0; i < 2; i++)
         {
-            overlays[i] = Child(manager.clManager.UIRect, i == 0 ? "Intoxicated" : "Flashed").gameObject.AddComponent<Text>();
+            overlays[i] = Child(manager.clManager.UIRect, i == EffectIndex.Intoxicated ? "Intoxicated" : "Flashed").gameObject.AddComponent<Text>();
             overlays[i].text = overlays[i].name;
             overlays[i].enabled = false;
             effects[i] = new CameraEffects { behaviors = new Behaviour[] { overlays[i] } };

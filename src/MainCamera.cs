@@ -304,12 +304,12 @@ public class MainCamera : MonoBehaviour
 
     void SetHeadCastingMode(UnityEngine.Rendering.ShadowCastingMode mode)
     {
-        ShWearable wearable = player.curWearables[0];
+        ShWearable wearable = player.curWearables[(int)WearableType.Head];
         if (wearable && wearable.skinnedMesh)
         {
             wearable.skinnedMesh.shadowCastingMode = mode;
         }
-        wearable = player.curWearables[1];
+        wearable = player.curWearables[(int)WearableType.Face];
         if (wearable && wearable.skinnedMesh)
         {
             wearable.skinnedMesh.shadowCastingMode = mode;

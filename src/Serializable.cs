@@ -114,7 +114,7 @@ public class WaypointGroup
 	
 	public void SpawnAttack(ShPlayer target)
 	{
-		const int randomType = 2;
+		const int randomType = RandomIndex.Police;
 		ShPlayer player = GetAvailable(randomPlayers, randomPlayerIndex, randomType);
 		if (player)
 		{
@@ -218,7 +218,7 @@ public class VehicleWaypointGroup : WaypointGroup
 					if (vehicle)
 					{
 						Bounds bounds = vehicle.svTransport.meshFilter.mesh.bounds;
-                        if (Physics.CheckBox(spawn.position + bounds.center, bounds.extents, spawn.rotation, 1024))
+                        if (Physics.CheckBox(spawn.position + bounds.center, bounds.extents, spawn.rotation, MaskIndex.physicalMask))
                         {
                             continue;
                         }

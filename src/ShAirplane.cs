@@ -25,9 +25,9 @@ public class ShAirplane : ShAircraft {
 
         float thrust;
 
-        if (driver.mode == 2)
+        if (driver.mode == MoveMode.Fast)
             thrust = thrustStrength;
-        else if (driver.mode == 1)
+        else if (driver.mode == MoveMode.Slow)
             thrust = -0.5f * thrustStrength;
         else
             thrust = 0.0f;

@@ -54,7 +54,7 @@ public class ShGun : ShWeapon
             return false;
         }
         Vector3 direction = ShootVector();
-        int mask = player.IsClientMain() ? 26369 : 26373;
+        int mask = player.IsClientMain() ? MaskIndex.allHitscanMask : MaskIndex.selfHitscanMask;
         if (Physics.Raycast(player.originT.position, direction, out hit, range, mask))
         {
             ShMovable shMovable = hit.collider.GetComponentInParent<ShMovable>();
@@ -71,7 +71,7 @@ public class ShGun : ShWeapon
                 }
                 return hitTarget;
             }
-            else if (manager.isClient && hit.transform.gameObject.layer == 0)
+            else if (manager.isClient && hit.transform.gameObject.layer == LayerIndex.defaultLayer)
             {
                 manager.clManager.debrisBuffer.Execute(hit, player.GetParent());
             }

@@ -42,7 +42,7 @@ public class ShHealer : ShHitscan
                 shPlayer.svPlayer.Heal(healAmount);
                 if (ammoItem)
                 {
-                    player.TransferItem(2, ammoItem.index, 1, true);
+                    player.TransferItem(DeltaInv.RemoveFromMe, ammoItem.index, 1, true);
                 }
                 if (player.job is Paramedic)
                 {

@@ -24,9 +24,9 @@ public class ShHelo : ShAircraft {
         //heli
         float thrust = collectiveStrength;
 
-        if (driver.mode == 1)
+        if (driver.mode == MoveMode.Slow)
             thrust *= driver.slowInput;
-        else if (driver.mode == 2)
+        else if (driver.mode == MoveMode.Fast)
             thrust *= driver.fastInput;
 
         positionRB.AddRelativeForce(thrust * Vector3.up, ForceMode.Acceleration);

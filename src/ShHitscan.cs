@@ -12,7 +12,7 @@ public abstract class ShHitscan : ShUsable
     // Determines if the item creates a hit.
     public override bool HitCheck(ref RaycastHit hit)
     {
-        int mask = player.IsClientMain() ? 26369 : 26373;
+        int mask = player.IsClientMain() ? MaskIndex.allHitscanMask : MaskIndex.selfHitscanMask;
         if (Physics.Raycast(player.originT.position, player.originT.forward, out hit, range, mask))
         {
             ShEntity shEntity = hit.collider.GetComponentInParent<ShEntity>();

@@ -50,7 +50,7 @@ public abstract class ShItem : ShEntity {
 			}
 			clEntity.clManager = manager.clManager;
 			if (player.clPlayer.isMain && player.clPlayer.IsFirstPerson())
-				clItem.SetLayer(2);
+				clItem.SetLayer(LayerIndex.firstPersonLayer);
 			Destroy(svEntity);
 			svEntity = null;
 			clEntity.enabled = true;

@@ -291,20 +291,20 @@ public class ShManager : MonoBehaviour
 
         if (direction)
         {
-            if (modTime > cycleHalf) return 0; // red
-            else if (modTime > cycleHalf - 1f) return 1; // yellow
-            else return 2; // green
+            if (modTime > cycleHalf) return LightColor.Red;
+            else if (modTime > cycleHalf - 1f) return LightColor.Yellow;
+            else return LightColor.Green;
         }
-        else if (modTime < cycleHalf) return 0; // red
-        else if (modTime < cycle - 1f) return 2; // green
-        else return 1; // yellow
+        else if (modTime < cycleHalf) return LightColor.Red;
+        else if (modTime < cycle - 1f) return LightColor.Green;
+        else return LightColor.Yellow;
     }
 
     public bool HasTraffic(Transform junctionT)
     {
         float raycastDistance = 20f;
-        return Physics.Raycast(junctionT.TransformPoint(-7f, 0.75f, 7f), junctionT.right, raycastDistance, 1024)
-            || Physics.Raycast(junctionT.TransformPoint(-7f, 0.75f, -7f), -junctionT.right, raycastDistance, 1024);
+        return Physics.Raycast(junctionT.TransformPoint(-7f, 0.75f, 7f), junctionT.right, raycastDistance, MaskIndex.physicalMask)
+            || Physics.Raycast(junctionT.TransformPoint(-7f, 0.75f, -7f), -junctionT.right, raycastDistance, MaskIndex.physicalMask);
     }
 
     public Crime GetCrime(byte index)

@@ -13,12 +13,12 @@ public class ShPlaceable : ShUsable {
 	protected Vector3 colliderCenter, colliderExtents;
 
 	public bool UpdateHitPoint () {
-		return Physics.Raycast(player.originT.position, player.originT.forward, out hitPoint, 10, 1);
+		return Physics.Raycast(player.originT.position, player.originT.forward, out hitPoint, 10, MaskIndex.defaultMask);
 	}
 
 	public virtual bool CanPlace () {
 		UpdateHitPoint();
-		return !Physics.CheckBox(hitPoint.point + player.GetPositionT().TransformVector(-colliderCenter.x, colliderCenter.y, -colliderCenter.z), colliderExtents, Quaternion.LookRotation(-player.GetPositionT().forward), 1) && hitPoint.normal.y > -0.1f;
+		return !Physics.CheckBox(hitPoint.point + player.GetPositionT().TransformVector(-colliderCenter.x, colliderCenter.y, -colliderCenter.z), colliderExtents, Quaternion.LookRotation(-player.GetPositionT().forward), MaskIndex.defaultMask) && hitPoint.normal.y > -0.1f;
 	}
 
 	public override void InitializeOnPlayer (ShPlayer player) {

@@ -12,11 +12,11 @@ public class ShProcessor : ShFurniture {
         }
 
         foreach (InventoryItem item in input) {
-            player.TransferItem(2, item.item.index, item.count, true);
+            player.TransferItem(DeltaInv.RemoveFromMe, item.item.index, item.count, true);
         }
 
         foreach (InventoryItem item in output) {
-            player.TransferItem(1, item.item.index, item.count, true);
+            player.TransferItem(DeltaInv.AddToMe, item.item.index, item.count, true);
         }
     }
 }

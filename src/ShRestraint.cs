@@ -23,7 +23,7 @@ public class ShRestraint : ShHitscan
         {
             return;
         }
-        player.TransferItem(2, ammoItem.index, 1, true);
+        player.TransferItem(DeltaInv.RemoveFromMe, ammoItem.index, 1, true);
         target.svPlayer.Restrain(restrained);
         if (target.job.info.groupIndex == GroupIndex.LawEnforcement &&
             target.wantedLevel == 0)

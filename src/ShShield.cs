@@ -8,7 +8,7 @@ public class ShShield : ShEquipable
     public override void InitializeOnPlayer(ShPlayer player)
     {
         playerShield = new GameObject();
-        playerShield.layer = 14;
+        playerShield.layer = LayerIndex.shieldLayer;
         playerShield.transform.localRotation = Quaternion.Euler(-9f, 0f, 0f);
         playerShield.transform.SetParent(player.GetRotationT(), false);
         player.shieldCollider = playerShield.AddComponent<BoxCollider>();

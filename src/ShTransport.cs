@@ -129,9 +129,9 @@ public abstract class ShTransport : ShMovable {
 
         if (driver) {
 
-            if (driver.mode == 1)
+            if (driver.mode == MoveMode.Slow)
                 speedLimit *= driver.slowInput;
-            else if (driver.mode == 2)
+            else if (driver.mode == MoveMode.Fast)
                 speedLimit *= driver.fastInput;
         }
 
@@ -201,9 +201,9 @@ public abstract class ShTransport : ShMovable {
             limit = maxSpeed;
         }
 
-        if (driver.mode == 1)
+        if (driver.mode == MoveMode.Slow)
             limit *= driver.slowInput;
-        else if (driver.mode == 2)
+        else if (driver.mode == MoveMode.Fast)
             limit *= driver.fastInput;
 
         ///wheel turn

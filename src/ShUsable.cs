@@ -29,7 +29,7 @@ public abstract class ShUsable : ShEquipable {
     }
 
     public override bool CanUse () {
-        if (Time.time <= nextUsableTime || player.switching || player.mode == 2)
+        if (Time.time <= nextUsableTime || player.switching || player.mode == MoveMode.Fast)
             return false;
         
         if (!automatic)
@@ -43,7 +43,7 @@ public abstract class ShUsable : ShEquipable {
 
     protected void RemoveAmmo (bool dispatch) {
         if (ammoItem)
-            player.TransferItem(2, ammoItem.index, 1, dispatch);
+            player.TransferItem(DeltaInv.RemoveFromMe, ammoItem.index, 1, dispatch);
     }
 
     public override void UpdateInfo (int delta) {

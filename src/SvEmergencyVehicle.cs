@@ -30,7 +30,7 @@ public class SvEmergencyVehicle : SvVehicle
         {
             RaycastHit raycastHit;
             // Probes 50 m ahead from the front offset, limited to layer 10.
-            if (Physics.Raycast(emergencyVehicle.GetPositionT().TransformPoint(vehicle.frontOffset), emergencyVehicle.GetPositionT().forward, out raycastHit, 50f, 1 << 10))
+            if (Physics.Raycast(emergencyVehicle.GetPositionT().TransformPoint(vehicle.frontOffset), emergencyVehicle.GetPositionT().forward, out raycastHit, 50f, MaskIndex.physicalMask))
             {
                 ShTransport otherCar = raycastHit.collider.GetComponent<ShTransport>();
                 if (otherCar)

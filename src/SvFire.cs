@@ -43,7 +43,7 @@ public class SvFire : SvDamage
             // 1, meaning layer 0 only. A miss spawns nothing that tick.
             if (Physics.Raycast(
                 entity.GetPosition() + Vector3.up * 6f,
-                Random.onUnitSphere, out RaycastHit hit, 12f, 1))
+                Random.onUnitSphere, out RaycastHit hit, 12f, MaskIndex.defaultMask))
             {
                 svManager.AddNewEntity(
                     entity.manager.firePrefab, entity.GetPlace(),

@@ -16,7 +16,7 @@ public class SvJail : SvEntity {
             if (movable) {
                 ShPlayer pleyer = movable.ActiveController();
                 if (pleyer && !pleyer.svPlayer.IsServerside() && pleyer.job is Prisoner && pleyer.CanMove()) { //if not serverside and is a prisoner
-                    pleyer.svPlayer.SvAddCrime(9, null);
+                    pleyer.svPlayer.SvAddCrime(CrimeIndex.PrisonBreak, null);
                     pleyer.svPlayer.SvResetJob(false);
                     pleyer.svPlayer.Send(SendTo.Self, Channel.Reliable, ClPacket.DestroyTimer);
                 }

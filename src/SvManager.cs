@@ -1083,7 +1083,7 @@ public class SvManager : MonoBehaviour
         AddNewEntityExisting(p);
         p.svPlayer.SetInitialWearables();
         p.svPlayer.SvSetJob(p.jobs[0], false, false);
-        p.TransferMoney(1, startMoney, true);
+        p.TransferMoney(DeltaInv.AddToMe, startMoney, true);
         p.svPlayer.Save();
     }
 

@@ -351,7 +351,7 @@ public class SvPlayer : SvMovable {
         if (waypoint)
             nextNextWaypoint = Neighbor(waypoint, null);
         if (transport) {
-            SvEnterTransport(transport, 0);
+            SvEnterTransport(transport, Seat.Driver);
             SetState(StateIndex.Drive);
         }
         else if (target) {
@@ -659,7 +659,7 @@ public class SvPlayer : SvMovable {
                 SvAddCrime(CrimeIndex.DUI, null);
             if (transport.svTransport.license && !player.HasItem(transport.svTransport.license.index))
                 SvAddCrime(CrimeIndex.NoLicense, null);
-            SvEnterTransport(transport, 0);
+            SvEnterTransport(transport, Seat.Driver);
         }
     }
 

@@ -56,7 +56,7 @@ public abstract class SvTransport : SvMovable {
         Send(SendTo.LocalOthers, Channel.Reliable, ClPacket.Explode, transport.ID);
         ExplosionDamage(20.0f, 1500.0f, null);
 
-        if (Physics.Raycast(transport.GetPosition() + Vector3.up, Vector3.down, out RaycastHit hit, 10.0f, 1)) { 
+        if (Physics.Raycast(transport.GetPosition() + Vector3.up, Vector3.down, out RaycastHit hit, 10.0f, MaskIndex.defaultMask)) { 
 
             svManager.AddNewEntity(transport.manager.firePrefab,
                 transport.GetPlace(), hit.point, Quaternion.identity);

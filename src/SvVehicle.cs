@@ -21,7 +21,7 @@ public class SvVehicle : SvTransport
         Transform carT = vehicle.GetPositionT();
         // Casts from the front offset along the driver's facing, on layers 1, 9 and 10, within
         // brakeDistance.
-        if (Physics.Raycast(carT.TransformPoint(vehicle.frontOffset), vehicle.ActiveController().GetRotationT().forward, out raycastHit, brakeDistance, (1 << 1) + (1 << 9) + (1 << 10)))
+        if (Physics.Raycast(carT.TransformPoint(vehicle.frontOffset), vehicle.ActiveController().GetRotationT().forward, out raycastHit, brakeDistance, MaskIndex.entityJunctionMask))
         {
             if (raycastHit.transform.CompareTag("Intersection"))
             {

@@ -18,7 +18,7 @@ public class AdminTests
         {
             using (var server = AccountTests.Server(dir))
             {
-                if (clients > 1) AccountTests.Saved(dir, "bob", "{\"x\":20,\"y\":0,\"z\":20}", 3);
+                if (clients > 1) AccountTests.Saved(dir, "bob", "{\"x\":20,\"y\":0,\"z\":20}", JobIndex.Police);
                 for (int i = 0; i < clients; i++)
                 {
                     p[i] = Play.Client(dir);

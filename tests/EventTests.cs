@@ -92,7 +92,7 @@ public class EventTests
                 a.Run("wait 0.4");
             }
             Assert.Contains("Green Gangster defended their territory", Play.Look(b, "defended"));
-        }, "bob", 6, "{\"x\":0,\"y\":0,\"z\":-1.5}");
+        }, "bob", JobIndex.GangsterRed, "{\"x\":0,\"y\":0,\"z\":-1.5}");
     }
 
     // The vault stands 14 m out at 90 degrees; after the blast and the respawn it offers no bomb to a player who has one.
@@ -153,7 +153,7 @@ public class EventTests
             Assert.True(Hp(b, h => true) < 100, "the fire did not hurt");
             b.Run("key Mouse0");
             Assert.Contains("\"25 Money\"", Play.Look(b, "25 Money"));
-        }, "bob", 5, "{\"x\":36.96,\"y\":0,\"z\":-15.31}", 403, 1);
+        }, "bob", JobIndex.Firefighter, "{\"x\":36.96,\"y\":0,\"z\":-15.31}", 403, 1);
     }
 
     [Fact]

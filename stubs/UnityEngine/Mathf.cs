@@ -6,7 +6,7 @@ namespace UnityEngine
     public static class Mathf
     {
         public const float PI = (float)Math.PI;
-        internal const float Deg2Rad = PI / 180, Rad2Deg = 180 / PI;
+        public const float Deg2Rad = PI / 180, Rad2Deg = 180 / PI;
         public static float Abs(float f) => Math.Abs(f);
         public static float Ceil(float f) => (float)Math.Ceiling(f);
         public static float Floor(float f) => (float)Math.Floor(f);

@@ -135,7 +135,7 @@ namespace UnityEngine.Networking
 		{
 			bool ok = hosts[hostId].c.TryRemove(connectionId, out var x);
 			x.s?.Dispose();
-			error = (byte)(ok ? 0 : NetworkError.WrongConnection);
+			error = (byte)(ok ? NetworkError.Ok : NetworkError.WrongConnection);
 			return ok;
 		}
 
@@ -158,7 +158,7 @@ namespace UnityEngine.Networking
 			port = e?.Port ?? 0;
 			network = 0;
 			dstNode = 0;
-			error = (byte)(e == null ? NetworkError.WrongConnection : 0);
+			error = (byte)(e == null ? NetworkError.WrongConnection : NetworkError.Ok);
 		}
 
 		public static int GetNetworkTimestamp() => Environment.TickCount;
