@@ -1,7 +1,7 @@
 /*
  * Runs the siren sound and spinning lights for an emergency vehicle and offers its driver actions
  * to turn the siren on or off. The flag lives on the emergencyVehicle component and is set from
- * activation data or through SetSiren. The menu actions only send a SirenSet request and never
+ * activation data or through SetSiren. The menu actions only send a SetSiren request and never
  * change the flag here. A coroutine started in OnEnable checks the flag every physics step and
  * starts or stops the audio and lights to match.
  */

@@ -21,7 +21,7 @@ public class ClEntity : ClActionable
     /// Shared materials of the first renderer, captured before highlighting. They are put back when
     /// unhighlighting and during cleanup.
     /// </summary>
-    protected Material[] originalMaterals;
+    protected Material[] originalMaterials;
     protected Material[] highlightedMaterials;
 
     [System.NonSerialized]
@@ -86,7 +86,7 @@ public class ClEntity : ClActionable
     private void InitializeMaterials()
     {
         // Construct local edit materials to highlight entity.
-        originalMaterals = entity.renderers[0].sharedMaterials;
+        originalMaterials = entity.renderers[0].sharedMaterials;
         // Reading renderer.materials makes per-renderer copies, so the outline shader changes only
         // these copies and not the shared assets. CleanUpMaterials later destroys the copies.
         highlightedMaterials = entity.renderers[0].materials;
@@ -106,7 +106,7 @@ public class ClEntity : ClActionable
 
     private void CleanUpMaterials()
     {
-        entity.renderers[0].sharedMaterials = originalMaterals;
+        entity.renderers[0].sharedMaterials = originalMaterials;
 
         // Destroy materials that this entity locally created.
         foreach (Material mat in highlightedMaterials)
@@ -212,7 +212,7 @@ public class ClEntity : ClActionable
             }
             else
             {
-                entity.renderers[0].sharedMaterials = originalMaterals;
+                entity.renderers[0].sharedMaterials = originalMaterials;
             }
         }
     }

@@ -894,7 +894,7 @@ public class ClManager : MonoBehaviour {
                 GameObject obj = Instantiate(counterPrefab, UIRect, false);
                 counter = obj.GetComponent<Counter>();
             }
-            counter.UpdateTimer(count);
+            counter.UpdateCounter(count);
         } else {
             if (counter) {
                 Destroy(counter.gameObject);
@@ -929,7 +929,7 @@ public class ClManager : MonoBehaviour {
         ShowMenu(viewInventoryMenu);
     }
 
-    public void ShowShoppingingInventory() {
+    public void ShowShoppingInventory() {
         ShowMenu(shoppingInventoryMenu);
     }
 
@@ -1137,20 +1137,20 @@ public class ClManager : MonoBehaviour {
     }
 
     void FixedUpdate() {
-        float yearLength = 60 * 24;
-        float yearFraction = ShManager.Mod(manager.time, yearLength)/yearLength;
+        float dayLength = 60 * 24;
+        float dayFraction = ShManager.Mod(manager.time, dayLength)/dayLength;
         RenderSettings.fogStartDistance = 0.9f*(1-manager.cloudFraction) * RenderSettings.fogEndDistance;
         float rainVol = Mathf.InverseLerp(0.8f, 1, manager.cloudFraction);
         rainAudio.volume = Mathf.Lerp(0, 0.25f, rainVol);
         var em = rainParticles.emission;
         em.rateOverTime = Mathf.Lerp(0, 100, rainVol);
         manager.worldT.position = manager.mainCamera.worldCameraT.position;
-        Vector3 origin = new Vector3(manager.mainCamera.worldCameraT.position.x + -range, 0, manager.mainCamera.worldCameraT.position.z + -range);
+        Vector3 origin = new Vector3(manager.mainCamera.worldCameraT.position.x - range, 0, manager.mainCamera.worldCameraT.position.z - range);
         float scale = 0.5f+manager.cloudFraction*3;
         ExecuteTileJob(manager.cloudsT, cloudOffset * Time.deltaTime, new Vector3(scale,1,scale), origin, span);
         ExecuteTileJob(manager.oceanT, Vector3.zero, Vector3.one, origin, span);
-        skyT.localRotation = Quaternion.Euler(0, yearFraction*360, 0);
-        if ((yearFraction >= 0.25f && yearFraction < 0.75f) != dayTime) {
+        skyT.localRotation = Quaternion.Euler(0, dayFraction*360, 0);
+        if ((dayFraction >= 0.25f && dayFraction < 0.75f) != dayTime) {
             dayTime = !dayTime;
             if (dayTime) {
                 mainLightT.localRotation = Quaternion.Euler(0, 180, 0);
@@ -1161,7 +1161,7 @@ public class ClManager : MonoBehaviour {
             }
         }
         int height = skyMat.mainTexture.height/2;
-        int w = (int)(yearFraction * skyMat.mainTexture.width);
+        int w = (int)(dayFraction * skyMat.mainTexture.width);
         int h = (int)(manager.cloudFraction*height*0.9999f);
         Texture2D tex = (Texture2D)skyMat.mainTexture;
         Color color = tex.GetPixel(w, h);

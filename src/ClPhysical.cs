@@ -46,14 +46,14 @@ public class ClPhysical : ClDestroyable
 
 	protected void RotationVelocity()
 	{
-		Quaternion quaternion = this.latestState.rotation * Quaternion.Inverse(this.physical.GetRotation());
-		if (quaternion != this.bad)
+		Quaternion deltaRotation = this.latestState.rotation * Quaternion.Inverse(this.physical.GetRotation());
+		if (deltaRotation != this.bad)
 		{
-			float num;
-			Vector3 zero;
-			quaternion.ToAngleAxis(out num, out zero);
-			num = Mathf.DeltaAngle(0f, num);
-			this.physical.SetAngularVelocity(zero * num * Mathf.Deg2Rad * this.physical.sendRate * this.lagFactor);
+			float angle;
+			Vector3 axis;
+			deltaRotation.ToAngleAxis(out angle, out axis);
+			angle = Mathf.DeltaAngle(0f, angle);
+			this.physical.SetAngularVelocity(axis * angle * Mathf.Deg2Rad * this.physical.sendRate * this.lagFactor);
 		}
 	}
 
@@ -107,14 +107,14 @@ public class ClPhysical : ClDestroyable
 		{
 			return;
 		}
-		float num = Vector3.Dot(collision.relativeVelocity, collision.contacts[0].normal);
-		if (num <= this.entity.manager.collisionDamageMinimum)
+		float impactSpeed = Vector3.Dot(collision.relativeVelocity, collision.contacts[0].normal);
+		if (impactSpeed <= this.entity.manager.collisionDamageMinimum)
 		{
 			return;
 		}
-		num -= this.entity.manager.collisionDamageMinimum;
+		impactSpeed -= this.entity.manager.collisionDamageMinimum;
 		this.collisionSource.clip = this.collisionClips[UnityEngine.Random.Range(0, this.collisionClips.Length)];
-		this.collisionSource.volume = num * 0.1f;
+		this.collisionSource.volume = impactSpeed * 0.1f;
 		this.collisionSource.Play();
 	}
 

@@ -346,7 +346,7 @@ public class ClPlayer : ClMovable {
     }
     public void ClShopping(int shopID, byte[] items) {
         SetOtherItems(shopID, items);
-        clManager.ShowShoppingingInventory();
+        clManager.ShowShoppingInventory();
     }
 
     public void ClShowTradeInventory(int partnerID) {

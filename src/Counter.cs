@@ -6,7 +6,7 @@ public class Counter : MonoBehaviour {
     [SerializeField]
     Text counterText;
 
-    public void UpdateTimer(int count) {
+    public void UpdateCounter(int count) {
         counterText.text = count.ToString();
     }
 }

@@ -13,22 +13,22 @@ public class CrimeMenu : ListMenu
 
     public override void ClearButtons(params object[] args)
     {
-        byte byteArg;
+        byte crimeIndex;
         if (args.Length > 0)
         {
-            byteArg = (byte)args[0];
+            crimeIndex = (byte)args[0];
         }
         else
         {
-            byteArg = 0;
+            crimeIndex = 0;
         }
         for (int i = buttonList.Count - 1; i >= 0; i--)
         {
             ClButton child = buttonList[i];
-            if (byteArg != 0)
+            if (crimeIndex != 0)
             {
                 ClCrimeButton crimeButton = child as ClCrimeButton;
-                if (!crimeButton || crimeButton.crimeInfo.offense.crimeIndex != byteArg)
+                if (!crimeButton || crimeButton.crimeInfo.offense.crimeIndex != crimeIndex)
                 {
                     continue;
                 }
@@ -40,18 +40,18 @@ public class CrimeMenu : ListMenu
 
     public override void FillButtons(object[] args)
     {
-        byte byteArg;
+        byte crimeIndex;
         if (args.Length > 0)
         {
-            byteArg = (byte)args[0];
+            crimeIndex = (byte)args[0];
         }
         else
         {
-            byteArg = 0;
+            crimeIndex = 0;
         }
         foreach (Offense offense in player.offenses)
         {
-            if (byteArg == 0 || offense.crimeIndex == byteArg)
+            if (crimeIndex == 0 || offense.crimeIndex == crimeIndex)
             {
                 CreateButton(new CrimeInfo(manager, contentPanel, player, offense));
             }
@@ -71,8 +71,7 @@ public class CrimeMenu : ListMenu
 
     public override void Initialize(ShManager manager, object[] args)
     {
-        ShPlayer player = (ShPlayer)args[0];
-        this.player = player;
+        player = (ShPlayer)args[0];
         base.Initialize(manager, args);
     }
 }

@@ -18,12 +18,12 @@ public class FurnitureMenu : InventoryMenu
         {
             titleText.color = Color.white;
         }
-        foreach (ShFurniture clFurniture in manager.furnitureItems)
+        foreach (ShFurniture furniture in manager.furnitureItems)
         {
-            InventoryItem invItem = new InventoryItem(clFurniture, 0, clFurniture.value);
-            if (!item || clFurniture.index == item.index)
+            InventoryItem invItem = new InventoryItem(furniture, 0, furniture.value);
+            if (!item || furniture.index == item.index)
             {
-                CreateButton(new ItemInfo(manager, contentPanel, invItem, true, clFurniture.sortIndex.ToString(), ButtonType.Disabled));
+                CreateButton(new ItemInfo(manager, contentPanel, invItem, true, furniture.sortIndex.ToString(), ButtonType.Disabled));
             }
         }
     }

@@ -39,22 +39,22 @@ public abstract class InventoryMenu : ListMenu
 
     public override void ClearButtons(params object[] args)
     {
-        ShItem clItem;
+        ShItem specificItem;
         if (args.Length > 0)
         {
-            clItem = args[0] as ShItem;
+            specificItem = args[0] as ShItem;
         }
         else
         {
-            clItem = null;
+            specificItem = null;
         }
         for (int i = buttonList.Count - 1; i >= 0; i--)
         {
             ClButton child = buttonList[i];
-            if (clItem)
+            if (specificItem)
             {
                 ClItemButton itemButton = child as ClItemButton;
-                if (!itemButton || itemButton.itemInfo.invItem.item.index != clItem.index)
+                if (!itemButton || itemButton.itemInfo.invItem.item.index != specificItem.index)
                 {
                     continue;
                 }
@@ -79,24 +79,24 @@ public abstract class InventoryMenu : ListMenu
 
     public override void FillButtons(object[] args)
     {
-        ShItem clItem;
+        ShItem specificItem;
         if (args.Length > 0)
         {
-            clItem = args[0] as ShItem;
+            specificItem = args[0] as ShItem;
         }
         else
         {
-            clItem = null;
+            specificItem = null;
         }
         UpdateWeightText();
         foreach (KeyValuePair<int, InventoryItem> item in myPlayer.myItems)
         {
-            if (!clItem || item.Key == clItem.index)
+            if (!specificItem || item.Key == specificItem.index)
             {
                 CreateButton(new ItemInfo(manager, myInventory.myInventoryPanel, item.Value, false, item.Value.item.sortIndex.ToString(), myButtonType));
             }
         }
-        FillMainItems(clItem);
+        FillMainItems(specificItem);
     }
 
     public override void Initialize(ShManager manager, object[] args)

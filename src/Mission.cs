@@ -39,14 +39,14 @@ public abstract class Mission {
 }
 
 public class BattleRoyale : Mission {
-	private ShEntity deathZome;
+	private ShEntity deathZone;
 	private int lastCount;
 
 	public BattleRoyale(ShManager manager, byte index, string name) : base(manager, index, name){} 
 
 	private void SendCount(int count){
 		lastCount = count;
-		deathZome.svEntity.Send(SendTo.All, Channel.Reliable, ClPacket.CounterUpdate, count);
+		deathZone.svEntity.Send(SendTo.All, Channel.Reliable, ClPacket.CounterUpdate, count);
 	}
 
 	public override void EnterMission(){
@@ -56,8 +56,8 @@ public class BattleRoyale : Mission {
 		}
 		Bounds bounds = manager.bounds;
 		Vector3 randomPosition = new Vector3(Random.Range(bounds.min.x, bounds.max.x), 0, Random.Range(bounds.min.z, bounds.max.z));
-		deathZome = manager.svManager.AddNewEntity(manager.deathZonePrefab, manager.svManager.missionPlayers, randomPosition, Quaternion.identity);
-		SendCount(deathZome.svEntity.subscribedPlayers.Count);
+		deathZone = manager.svManager.AddNewEntity(manager.deathZonePrefab, manager.svManager.missionPlayers, randomPosition, Quaternion.identity);
+		SendCount(deathZone.svEntity.subscribedPlayers.Count);
 	}
 
 
@@ -65,32 +65,32 @@ public class BattleRoyale : Mission {
 		// Dead players are gathered first so that the subscribed collection is not changed while
 		// it is being enumerated.
 		List<ShPlayer> removeList = new List<ShPlayer>();
-		foreach (ShPlayer player in deathZome.svEntity.subscribedPlayers){
+		foreach (ShPlayer player in deathZone.svEntity.subscribedPlayers){
 			if (player.IsDead()) removeList.Add(player);
 		}
 		foreach(ShPlayer player in removeList){
 			player.svPlayer.Send(SendTo.Self, Channel.Reliable, ClPacket.CounterUpdate, 0);
-			deathZome.svEntity.RemoveSubscribedPlayer(player);
+			deathZone.svEntity.RemoveSubscribedPlayer(player);
 		}
 		// Example: four players start and two die, so the count of 2 differs from lastCount 4 and
 		// 2 is sent. When one remains, that survivor gets 3000 and curMission is cleared. With
 		// zero survivors nobody is paid.
-		if (deathZome.svEntity.subscribedPlayers.Count != lastCount){
-			if (deathZome.svEntity.subscribedPlayers.Count <= 1){
-				foreach (ShPlayer winner in deathZome.svEntity.subscribedPlayers) {
+		if (deathZone.svEntity.subscribedPlayers.Count != lastCount){
+			if (deathZone.svEntity.subscribedPlayers.Count <= 1){
+				foreach (ShPlayer winner in deathZone.svEntity.subscribedPlayers) {
 					winner.svEntity.Send(SendTo.All, Channel.Unsequenced, ClPacket.GameMessage, winner.username + " has won Battle Royale!");
 					winner.TransferMoney(DeltaInv.AddToMe, 3000, true);
                     break;
 				}
 				manager.svManager.curMission = null;
 			}
-			else SendCount(deathZome.svEntity.subscribedPlayers.Count);
+			else SendCount(deathZone.svEntity.subscribedPlayers.Count);
 		}
 	}
 
 	public override void ExitMission(){
 		SendCount(0);
-		deathZome.Destroy();
+		deathZone.Destroy();
 		base.ExitMission ();
 	}
 }

@@ -99,14 +99,14 @@ public sealed class Sector
     /// </summary>
     public int AreaTypeCount(System.Type type)
     {
-        var num = 0;
+        var count = 0;
         foreach (ShEntity ent in controlled)
         {
             if (type.IsInstanceOfType(ent))
             {
-                num++;
+                count++;
             }
         }
-        return num;
+        return count;
     }
 }

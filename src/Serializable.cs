@@ -38,8 +38,7 @@ public class WaypointGroup
 		{
 			for (int k = 0; k < manager.randomInfo[j].poolSize; k++)
 			{
-				ShEntity ent = manager.svManager.AddRandomSpawn(manager.skinPrefabs[UnityEngine.Random.Range(0, manager.skinPrefabs.Length)]);
-				ShPlayer player = ent as ShPlayer;
+				ShPlayer player = manager.svManager.AddRandomSpawn(manager.skinPrefabs[UnityEngine.Random.Range(0, manager.skinPrefabs.Length)]) as ShPlayer;
 				player.spawnJobIndex = manager.randomInfo[j].jobIndex;
 				player.spawnJobRank = UnityEngine.Random.Range(0, player.jobs[player.spawnJobIndex].info.rankItems.Length);
 				randomPlayers[j].Add(player);
@@ -54,8 +53,8 @@ public class WaypointGroup
 		const float stepDist = 8;
 		foreach (Transform ct in waypointT)
 		{
-			WaypointNode node1 = ct.GetComponent<WaypointNode>();
-			foreach (var neighbor in node1.neighbors)
+			WaypointNode node = ct.GetComponent<WaypointNode>();
+			foreach (var neighbor in node.neighbors)
 			{
 				Ray ray = new Ray(ct.position, neighbor.t.position - ct.position);
 				float length = Vector3.Distance(ct.position, neighbor.t.position);
@@ -192,8 +191,7 @@ public class VehicleWaypointGroup : WaypointGroup
 			{
 				for (int k = 0; k < manager.randomInfo[j].poolSize; k++)
 				{
-					ShEntity ent = manager.svManager.AddRandomSpawn(manager.randomInfo[j].vehicles[UnityEngine.Random.Range(0, manager.randomInfo[j].vehicles.Length)]);
-					ShTransport vehicle = ent as ShTransport;
+					ShTransport vehicle = manager.svManager.AddRandomSpawn(manager.randomInfo[j].vehicles[UnityEngine.Random.Range(0, manager.randomInfo[j].vehicles.Length)]) as ShTransport;
 					randomTransports[j].Add(vehicle);
 				}
 			}

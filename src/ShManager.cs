@@ -423,9 +423,9 @@ public class ShManager : MonoBehaviour
             new VoteKick(this, 1, clManager.voteKickPrefab)
         };
 
-        foreach (var place in FindObjectsOfType<ShEntity>())
+        foreach (var entity in FindObjectsOfType<ShEntity>())
         {
-            initialEntities.Add(place);
+            initialEntities.Add(entity);
         }
 
         clManager.intersections[0] = new HashSet<LensFlare>();
@@ -477,9 +477,9 @@ public class ShManager : MonoBehaviour
             place.transform.gameObject.SetActive(false);
         }
         places[0].transform.gameObject.SetActive(true);
-        foreach (var place in initialEntities)
+        foreach (var entity in initialEntities)
         {
-            Destroy(place.gameObject);
+            Destroy(entity.gameObject);
         }
         initialEntities = null;
         Destroy(spawnT.gameObject);
@@ -539,17 +539,17 @@ public class ShManager : MonoBehaviour
         }
         initialEntities.Clear();
 
-        foreach (var entity in FindObjectsOfType<Light>())
+        foreach (var light in FindObjectsOfType<Light>())
         {
-            Destroy(entity);
+            Destroy(light);
         }
-        foreach (var entity in FindObjectsOfType<LensFlare>())
+        foreach (var flare in FindObjectsOfType<LensFlare>())
         {
-            Destroy(entity);
+            Destroy(flare);
         }
-        foreach (var entity in FindObjectsOfType<MeshRenderer>())
+        foreach (var meshRenderer in FindObjectsOfType<MeshRenderer>())
         {
-            Destroy(entity);
+            Destroy(meshRenderer);
         }
 
         serverObjects.SetActive(true);

@@ -89,10 +89,10 @@ public class ShPhysical : ShDestroyable
 
         if (isUnderwater)
         {
-            Vector3 positionPos = GetWaterline();
+            Vector3 waterline = GetWaterline();
             // A waterline 2 m below the surface gives gravity × −2, an upward push of about 19.6
             // m/s²; above the surface the push turns downward.
-            positionRB.AddForce(Physics.gravity * (positionPos.y - OceanJob.WaterLevel(Time.time, manager.weatherFraction, positionPos.x, positionPos.z)), ForceMode.Acceleration);
+            positionRB.AddForce(Physics.gravity * (waterline.y - OceanJob.WaterLevel(Time.time, manager.weatherFraction, waterline.x, waterline.z)), ForceMode.Acceleration);
         }
     }
 

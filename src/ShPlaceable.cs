@@ -32,8 +32,8 @@ public class ShPlaceable : ShUsable {
 
 		if (manager.isClient) {
 			if (!showInHand && renderers != null) {
-				foreach (Renderer ree in renderers)
-					Destroy(ree);
+				foreach (Renderer ren in renderers)
+					Destroy(ren);
 				renderers = null;
 			}
 			if (player.clPlayer.isMain)

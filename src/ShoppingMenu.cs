@@ -16,7 +16,7 @@ public class ShoppingMenu : InventoryMenu {
     }
 
     public override void GiveAmount(int index, int amount) {
-        // Give and take share the Trade command and differ only in the byte, 5 or 6.
+        // Give and take share the TransferShop message and differ only in the byte, 5 or 6.
         manager.clManager.SendToServer(Channel.Reliable, MessageTypes.TransferShop, DeltaInv.MeToOther, index, amount);
     }
 

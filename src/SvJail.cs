@@ -14,11 +14,11 @@ public class SvJail : SvEntity {
 
             ShMovable movable = other.GetComponent<ShMovable>();
             if (movable) {
-                ShPlayer pleyer = movable.ActiveController();
-                if (pleyer && !pleyer.svPlayer.IsServerside() && pleyer.job is Prisoner && pleyer.CanMove()) { //if not serverside and is a prisoner
-                    pleyer.svPlayer.SvAddCrime(CrimeIndex.PrisonBreak, null);
-                    pleyer.svPlayer.SvResetJob(false);
-                    pleyer.svPlayer.Send(SendTo.Self, Channel.Reliable, ClPacket.DestroyTimer);
+                ShPlayer player = movable.ActiveController();
+                if (player && !player.svPlayer.IsServerside() && player.job is Prisoner && player.CanMove()) { //if not serverside and is a prisoner
+                    player.svPlayer.SvAddCrime(CrimeIndex.PrisonBreak, null);
+                    player.svPlayer.SvResetJob(false);
+                    player.svPlayer.Send(SendTo.Self, Channel.Reliable, ClPacket.DestroyTimer);
                 }
             }
 		}

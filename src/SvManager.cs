@@ -1134,16 +1134,16 @@ public class SvManager : MonoBehaviour
 
     public void AddNewEntityExisting(ShEntity entity)
     {
-        int newN;
+        int id;
         if (availableIDs.Count > 0)
         {
-            newN = availableIDs.Dequeue();
+            id = availableIDs.Dequeue();
         }
         else
         {
-            newN = manager.entities.Count + 1;
+            id = manager.entities.Count + 1;
         }
-        entity.PreInitialize(newN, manager, this);
+        entity.PreInitialize(id, manager, this);
         entity.Initialize();
     }
 

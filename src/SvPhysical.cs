@@ -14,7 +14,7 @@ public class SvPhysical : SvDestroyable
     public ShPhysical physical;
 
     [System.NonSerialized]
-    public ShEntity selfMarker;
+    public ShEntity goalMarker;
     [System.NonSerialized]
     public ShPlayer thrower;
 

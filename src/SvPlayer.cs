@@ -365,8 +365,8 @@ public class SvPlayer : SvMovable {
     public void StartGoalMarker(ShEntity target) {
         IDCollection<ShPlayer> subscriber = new IDCollection<ShPlayer>();
         subscriber.Add(player);
-        selfMarker = svManager.AddNewEntity(svManager.markerGoalPrefab, subscriber, target.GetPosition(), Quaternion.identity);
-        StartCoroutine(FollowGoal(selfMarker, target));
+        goalMarker = svManager.AddNewEntity(svManager.markerGoalPrefab, subscriber, target.GetPosition(), Quaternion.identity);
+        StartCoroutine(FollowGoal(goalMarker, target));
     }
 
     IEnumerator FollowGoal(ShEntity marker, ShEntity target) {
@@ -378,8 +378,8 @@ public class SvPlayer : SvMovable {
     }
 
     public void DestroyGoalMarker() {
-        if (selfMarker)
-            selfMarker.Destroy();
+        if (goalMarker)
+            goalMarker.Destroy();
     }
 
     public void DelayPlaceInJailCaller(ShPlayer officer) {

@@ -49,14 +49,14 @@ public class SvTerritory : SvEntity
 			svManager.gangWar = true;
 
 			// Get my job's territory count
-			int jobTotal = 0;
+			int territoryTotal = 0;
 			int ownedTotal = 0;
 			foreach (ShTerritory t in svManager.territories)
 			{
 				if (t.ownerIndex == attacker)
 					ownedTotal++;
 
-				jobTotal++;
+				territoryTotal++;
 			}
 
             // Add a timer to determine when the Gang War is over.
@@ -66,7 +66,7 @@ public class SvTerritory : SvEntity
             attackersKilled = 0;
             defendersKilled = 0;
             defenderLimit = 2 + ownedTotal;
-			attackerLimit = Mathf.CeilToInt((jobTotal-ownedTotal) * 0.25f);
+			attackerLimit = Mathf.CeilToInt((territoryTotal-ownedTotal) * 0.25f);
 
 			// Start color flashing
 			SvSetTerritory(territory.ownerIndex, attacker);

@@ -44,13 +44,13 @@ public class TrailBuffer : Buffer
 
         while (Time.time < endTime)
         {
-            // started falls from 1 to 0 over the fade, so width grows from 0 to 0.75 while alpha
+            // remaining falls from 1 to 0 over the fade, so width grows from 0 to 0.75 while alpha
             // falls from 0.5 to 0; halfway through, width is 0.375 and alpha 0.25.
-            float started = (endTime - Time.time) / time;
-            float width = (1 - started) * 0.75f;
+            float remaining = (endTime - Time.time) / time;
+            float width = (1 - remaining) * 0.75f;
             lineRenderer.startWidth = width;
             lineRenderer.endWidth = width;
-            lineRenderer.startColor = lineRenderer.endColor = new Color(0.5f, 0.5f, 0.5f, started * 0.5f);
+            lineRenderer.startColor = lineRenderer.endColor = new Color(0.5f, 0.5f, 0.5f, remaining * 0.5f);
             yield return wait;
         }
 

@@ -1,5 +1,5 @@
 /// <summary>
-/// Lists the other entity's items, and sends give or take requests under the Take command with the
+/// Lists the other entity's items, and sends give or take requests under the TransferView message with the
 /// same 5 and 6 bytes that the shopping menu uses.
 /// </summary>
 public class ViewMenu : InventoryMenu {
