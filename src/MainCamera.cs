@@ -106,7 +106,7 @@ public class MainCamera : MonoBehaviour
         QualitySettings.antiAliasing = 0;
         firstPersonCamera.allowMSAA = false;
         worldCamera.allowMSAA = false;
-        worldCamera.renderingPath = RenderingPath.Deferred;
+        worldCamera.renderingPath = RenderingPath.DeferredShading;
         ResetGraphics();
         screenshotCounter++;
     }

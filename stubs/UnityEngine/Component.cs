@@ -26,7 +26,7 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal bool started;
-        public Coroutine StartCoroutine(IEnumerator routine) => go.activeInHierarchy ? PlayerLoop.Start(this, routine) : null;
+        public Coroutine StartCoroutine(IEnumerator routine) => go.activeInHierarchy ? PlayerLoop.StartCoroutine(this, routine) : null;
         public void StopAllCoroutines() { foreach (var c in PlayerLoop.routines) if (c.owner == this) c.done = true; }
     }
 }

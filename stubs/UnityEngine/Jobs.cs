@@ -20,7 +20,7 @@ namespace Unity.Jobs
 
 namespace Unity.Jobs.LowLevel.Unsafe
 {
-	static class None { }
+	static class JobsUtility { }
 }
 
 namespace Unity.Collections

@@ -90,7 +90,7 @@ namespace UnityEngine
                 if (!m.started && m && m.awoken && m.isActiveAndEnabled)
                 {
                     m.started = true;
-                    if (Send(m, "Start") is IEnumerator e) Start(m, e);
+                    if (Send(m, "Start") is IEnumerator e) StartCoroutine(m, e);
                 }
             Destroys();
         }
@@ -167,7 +167,7 @@ namespace UnityEngine
             c.dead = true;
         }
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator e)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator e)
         {
             var c = new Coroutine { owner = owner };
             c.stack.Push(e);

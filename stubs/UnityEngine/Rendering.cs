@@ -13,7 +13,7 @@ namespace UnityEngine
         public float fieldOfView { get; set; } = 60;
     }
 
-    public enum RenderingPath { Forward = 1, Deferred = 3 }
+    public enum RenderingPath { Forward = 1, DeferredShading = 3 }
 
     public sealed class Light : Behaviour
     {
