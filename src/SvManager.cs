@@ -1054,7 +1054,7 @@ public class SvManager : MonoBehaviour
     public void LoadSavedPlayer(PlayerData playerData, int connection)
     {
         ShEntity prefabEntity = manager.GetEntity(playerData.skinEntityIndex);
-        if ((bool)prefabEntity)
+        if (prefabEntity)
         {
             GameObject go = Instantiate(prefabEntity.gameObject, manager.places[0].transform);
             ShPlayer p = go.GetComponent<ShPlayer>();
